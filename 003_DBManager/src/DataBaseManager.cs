@@ -1,0 +1,270 @@
+using GalveRixLib;
+using GalveRixLib.DataSources;
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Threading;
+
+namespace DBManager
+{
+    public class DataBaseManager
+    {
+        private static List<FileInfo> que = new List<FileInfo>();
+        private static List<jobQuery> waitForDelete = new List<jobQuery>();
+        private static bool working = false;
+        private static bool queRunning = false;
+        private static FileSystemWatcher fsw = new FileSystemWatcher();
+        private static Thread updater;
+        private static Dictionary<string, int> failedCounter = new Dictionary<string, int>();
+
+        /// <summary>
+        /// Counts failures per full path and returns true once a file has failed more than 20
+        /// times, on the 21st call.
+        /// </summary>
+        public static bool failedFinaly(string file)
+        {
+            if (!failedCounter.ContainsKey(file))
+            {
+                failedCounter.Add(file, 0);
+            }
+            failedCounter[file]++;
+            if (failedCounter[file] > 20)
+            {
+                return true;
+            }
+          return false;
+        }
+
+
+        public static void Init(SystemDataSource sdc)
+        {
+       
+
+            // The path is relative, so it resolves against the process working directory, and the
+            // same relative dbcache is used by update and logError.
+            fsw.Path = "dbcache";
+            fsw.Created += Fsw_Created;
+            fsw.EnableRaisingEvents = true;
+
+
+            Console.WriteLine("dbmanager init done");
+        }
+
+        private static void Fsw_Created(object sender, FileSystemEventArgs e)
+        {
+        
+            Console.WriteLine("dbmanager: detected changes");
+            update();
+        }
+
+        public static void DeleteJob(jobQuery query)
+        {
+            waitForDelete.Add(query);
+            startQue();
+        }
+
+
+        public static void update()
+        {
+         
+            Console.WriteLine("dbmanager: start update");
+            // The whole folder is rescanned on each event, and only one scan may fill the queue at
+            // a time. Later callers poll every second until the flag is clear.
+            while (working)
+            {
+                Console.WriteLine("dbmanager: waiting for reading");
+                Thread.Sleep(1000);
+            }
+            working = true;
+            Console.WriteLine("dbmanager: try read");
+            try
+            {
+                // Only *.job files are picked up, so errors.txt and the failed subfolder never
+                // enter the queue.
+                var temp = new DirectoryInfo("dbcache").GetFiles("*.job");
+                foreach (var file in temp)
+                {
+                    bool insight = false;
+                    // Entries are matched by file name, so a file already waiting is not queued
+                    // twice when several Created events trigger a rescan.
+                    foreach (var queFile in que)
+                    {
+                        if (queFile.Name == file.Name)
+                        {
+                            insight = true;
+                            break;
+                        }
+                    }
+                    if (!insight)
+                    {
+                        que.Add(file);
+                    }
+                }
+            }
+            catch
+            {
+                Console.WriteLine("dbmanager: read failed");
+            }
+
+  
+            working = false;
+            Console.WriteLine("dbmanager: start db update que");
+            // Each update starts a new thread, and a thread that finds a pass already running just
+            // logs and exits.
+            updater = new Thread(startQue);
+            updater.Start();
+        }
+
+        private static void startQue()
+        {
+          
+            Console.WriteLine("dbmanager: start transaction");
+            // The retry counts are reset on every pass, so the limit of 20 holds only within one
+            // run of the queue, not across runs.
+            failedCounter.Clear();
+            // This flag keeps a second thread from draining the same lists while a pass is
+            // running.
+            if (!queRunning)
+            {
+                try
+                {
+                    queRunning = true;
+                    while (que.Count > 0)
+                    {
+                        try
+                        {
+                            Job job = (Job)XSerializer.DeSerialize(typeof(Job), File.ReadAllText(que[0].FullName));
+                            SystemDataSource.StartTransaction(job.toQuery());
+                            //delete/move file
+
+                            if (File.Exists(que[0].FullName))
+                            {
+                                if (!SystemDataSource.UseFileBackup)
+                                {
+                                    Console.WriteLine("Deleting file: " + que[0].FullName);
+                                    File.Delete(que[0].FullName);
+                                    
+                                }
+                                else
+                                {
+                                    
+                                    string name = job.ID.ToString() + ".job"; //Fix for not recognizing double jobs because names are not unique
+                                    
+
+                                    // With backup on, the file is renamed to the job ID, so an
+                                    // older backup of the same job is replaced rather than making
+                                    // File.Move throw.
+                                    if (File.Exists(Path.Combine(Settings.settings.jobFolder, name)))
+                                    {
+                                        File.Delete(Path.Combine(Settings.settings.jobFolder, name));
+                                    }
+                                    Console.WriteLine("moving file: " + que[0].FullName + " --> " +
+                                                              Path.Combine(Settings.settings.jobFolder, name));
+                                    File.Move(que[0].FullName, Path.Combine(Settings.settings.jobFolder, name));
+                                  
+                                }
+                            }
+                            que.RemoveAt(0);
+                            Console.WriteLine("dbmanager: added to DB");
+
+                        }
+                        catch (FileNotFoundException ex)
+                        {
+                            // A missing or locked file is not removed from the queue, so the loop
+                            // retries the same head entry after a short pause until failedFinaly
+                            // gives up.
+                            Thread.Sleep(100);
+                            if (failedFinaly(que[0].FullName))
+                            {
+                                //Log, that we have make for than 20 attempts!
+                                logError("FileNotFoundException at :" + que[0].FullName + " - over 20 times!!");
+                                logError(ex.ToString());
+                                if (File.Exists(que[0].FullName))
+                                {
+                                    // The file goes to dbcache/failed under its own name, and the
+                                    // move can throw if that folder is missing.
+                                    File.Move(que[0].FullName, Path.Combine("dbcache", "failed", que[0].Name));
+                                  
+                                }
+                                que.RemoveAt(0);
+
+                            }
+                        }
+                        catch (IOException exIO)
+                        {
+                            Thread.Sleep(100);
+                            if (failedFinaly(que[0].FullName))
+                            {
+                                //Log, that we have make for than 20 attempts!
+                                logError("FileNotFoundException at :" + que[0].FullName + " - over 20 times!!");
+                                logError(exIO.ToString());
+                                if (File.Exists(que[0].FullName))
+                                {
+                                    File.Move(que[0].FullName, Path.Combine("dbcache", "failed", que[0].Name));
+                                   
+                                }
+                                que.RemoveAt(0);
+
+                            }
+                        }
+                        catch (Exception ex)
+                        {
+                            logError(ex.ToString());
+                            if (File.Exists(que[0].FullName))
+                            {
+                                File.Move(que[0].FullName, Path.Combine("dbcache", "failed",que[0].Name));
+                                
+                            }
+                            que.RemoveAt(0);
+                            Console.WriteLine("dbmanager: failed - view error.txt");
+                        }
+
+                    }
+
+                    //deletes
+                    while (waitForDelete.Count > 0)
+                    {
+                        try
+                        {
+                            SystemDataSource.StartTransaction(waitForDelete[0]);
+                        }
+                        catch (Exception ex)
+                        {
+                            logError(ex.ToString());
+                            Console.WriteLine("dbmanager: deleting failed - view error.txt");
+                        }
+                        finally
+                        {
+                            // Each delete query is tried once and dropped whether or not it
+                            // succeeded.
+                            waitForDelete.RemoveAt(0);
+                        }
+                    }
+               
+                  
+                    // The flag is also cleared in the outer catch, so a later call can start a new
+                    // pass after an error.
+                    queRunning = false;
+                }
+                catch (Exception e)
+                {
+                    Console.WriteLine("dbmanager: error on transaction");
+                    logError(e.ToString());
+                    queRunning = false;
+                }
+            }
+            else
+            {
+                Console.WriteLine("dbmanager: que still running");
+            }
+
+        }
+
+        private static void logError(string error)
+        {
+            // Errors are appended with a local date and time stamp, one line per call.
+            File.AppendAllText(Path.Combine("dbcache", "errors.txt"), DateTime.Now.ToShortDateString() + ":" + DateTime.Now.ToLongTimeString() + " - " + error + Environment.NewLine);
+        }
+    }
+
+}

@@ -1,0 +1,32 @@
+using Newtonsoft.Json;
+using System;
+
+namespace GalveRixLib
+{
+    public class ApiResp
+    {
+        #region Public Methods
+
+        private static readonly JsonSerializerSettings jss = new JsonSerializerSettings()
+        {
+            TypeNameHandling = TypeNameHandling.None // Prevents adding the $type property
+        };
+        public static string Post(Object o, UserSession us, ApiResult r = ApiResult.Success)
+        {
+            var ar = new ApiResp()
+            {
+                UserInfo = us,
+                Result = r.ToString(),
+                Content = o
+            };
+            var json = JsonConvert.SerializeObject(ar, Formatting.None,jss);
+            return json;
+        }
+
+        #endregion Public Methods
+
+        public string Result;
+        public UserSession UserInfo;
+        public Object Content;
+    }
+}

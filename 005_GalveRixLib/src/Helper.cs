@@ -1,0 +1,71 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Data.SqlClient;
+using System.Web.Services.Description;
+using System.Xml.Serialization;
+
+namespace GalveRixLib
+{
+    public static class Helper
+    {
+        /// <summary>
+        /// Output keeps input order, one record per user. A null list throws.
+        /// </summary>
+        public static List<UserSession> ConvertUserSessionList(List<LDAP.UserSession> lUsers) {
+
+            List<UserSession> lRet = new List<UserSession>();
+
+            foreach (LDAP.UserSession u in lUsers) {
+                UserSession us = new UserSession()
+                {
+                    UserFullName = u.UserFullName,
+                    sAMAccountName = u.sAMAccountName,
+                    userGuid = u.userGuid,
+                    UserLvl = u.UserLvl.ToString(),
+                    Groups = u.GroupsH.ToList(),
+                    Mail = u.Mail,
+                    AssignedDeputyUsers = new List<string>(),
+
+                };
+
+                // Domain is stored lower-cased. When it is null, LDAPDomain keeps its default.
+                if (u.Domain != null) {
+                    us.LDAPDomain = u.Domain.ToLower();
+                } 
+                
+                // Every record gets exactly one deputy entry, taken from deputySid even when it
+                // holds no real deputy.
+                us.AssignedDeputyUsers.Add(u.deputySid.ToString());
+
+                lRet.Add(us);
+            }
+
+            return lRet;
+
+        }
+
+        /// <summary>
+        /// True as soon as one of the groups matches an entry of jobList under EStringcompar. A
+        /// null jobList gives false, but a null groups with a non-null jobList throws.
+        /// </summary>
+        public static bool JobgoupContainsGroup(List<EString> jobList, List<string> groups)
+        {
+
+            if (jobList != null)
+            {
+
+                foreach (string group in groups)
+                {
+                    if (jobList.Contains(new EString(group), new EStringcompar()))
+                    {
+                        return true;
+                    }
+                }
+
+            }
+
+            return false;
+        }
+    }
+}

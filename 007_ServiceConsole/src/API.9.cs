@@ -1,0 +1,401 @@
+using DBManager;
+using GalveRixLib;
+using GalveRixLib.API;
+using GalveRixLib.DataSources;
+using Newtonsoft.Json;
+using System.Collections.Generic;
+using System.DirectoryServices.AccountManagement;
+using System.IO;
+using System.Linq;
+using System.Linq.Expressions;
+using System.Security.Cryptography.X509Certificates;
+using System.Dynamic;
+using System.Text;
+using System.ServiceModel.Web;
+using System;
+using GalveRixAdministration;
+using System.Threading;
+using System.Collections.ObjectModel;
+
+namespace ServiceConsole
+{ 
+    public partial class API : IAPI
+    {
+        FrontEndWCF fec = new FrontEndWCF();
+        EventWaitHandle waitHandle = new EventWaitHandle(true, EventResetMode.AutoReset, "SHARED_BY_ALL_PROCESSES");
+
+        public Stream TestDataSourceConnection(Stream post, string type)
+        {
+            ApiCall call = ApiCall.Get(post);
+            string Result = ApiResp.Post(null, null, ApiResult.Error);
+
+            if (call.UserInfo != null)
+            {
+                string path = "DataSources";
+                if (!Directory.Exists(path))
+                {
+                    Directory.CreateDirectory(path);
+                }
+
+                ObservableCollection<DataSourceSQL> datasourSQLCollection = new ObservableCollection<DataSourceSQL>();
+                ObservableCollection<DataSourceMySQL> datasourMySQLCollection = new ObservableCollection<DataSourceMySQL>();
+                ObservableCollection<DataSourceSAW> datasourSQLACollection = new ObservableCollection<DataSourceSAW>();
+                ObservableCollection<DataSourceOracle> datasourOracleCollection = new ObservableCollection<DataSourceOracle>();
+
+                foreach (DataSource ds in DataSource.Sources.Values)
+                {
+                    if (ds.GetType() == typeof(DataSourceSQL))
+                    {
+                        datasourSQLCollection.Add((DataSourceSQL)ds);
+                    }
+                    if (ds.GetType() == typeof(DataSourceSAW))
+                    {
+                        datasourSQLACollection.Add((DataSourceSAW)ds);
+                    }
+                    if (ds.GetType() == typeof(DataSourceOracle))
+                    {
+                        datasourOracleCollection.Add((DataSourceOracle)ds);
+                    }
+                    if (ds.GetType() == typeof(DataSourceMySQL))
+                    {
+                        datasourMySQLCollection.Add((DataSourceMySQL)ds);
+                    }
+                }
+
+                switch (type)
+                {
+                    case "SQL":
+                        DataSourceSQL datasourceSelectedSQL = JsonConvert.DeserializeObject<DataSourceSQL>(call.Content.ToString());
+                        DataSourceSQL datasourSQL = datasourSQLCollection.Where(x => x.ID == datasourceSelectedSQL.ID).First();
+                        var sqlRes = DataSourceSQL.TestSQLCon(datasourSQL);
+                        if (sqlRes.Item1)
+                        {
+                            Result = ApiResp.Post("Connection OK", call.UserInfo);
+                        }
+                        else
+                        {
+                            Result = ApiResp.Post(sqlRes.Item2, call.UserInfo, ApiResult.Error);
+                        }
+
+                        break;
+                    case "SQLAnywhere":
+                        DataSourceSAW datasourceSelectedSQLAnywhere = JsonConvert.DeserializeObject<DataSourceSAW>(call.Content.ToString());
+                        DataSourceSAW datasourSQLAnywhere = datasourSQLACollection.Where(x => x.ID == datasourceSelectedSQLAnywhere.ID).First();
+                        var sqlARes = DataSourceSAW.TestSQLAnywhereCon(datasourSQLAnywhere);
+                        if (sqlARes.Item1)
+                        {
+                            Result = ApiResp.Post("Connection OK", call.UserInfo);
+                        }
+                        else
+                        {
+                            Result = ApiResp.Post(sqlARes.Item2, call.UserInfo, ApiResult.Error);
+                        }
+                        break;
+                    case "Oracle":
+                        DataSourceOracle datasourceSelectedOracle = JsonConvert.DeserializeObject<DataSourceOracle>(call.Content.ToString());
+                        DataSourceOracle datasourOracle = datasourOracleCollection.Where(x => x.ID == datasourceSelectedOracle.ID).First();
+                        var oracleRes = DataSourceOracle.TestOracleCon(datasourOracle);
+                        if (oracleRes.Item1)
+                        {
+                            Result = ApiResp.Post("Connection OK", call.UserInfo);
+                        }
+                        else
+                        {
+                            Result = ApiResp.Post(oracleRes.Item2, call.UserInfo, ApiResult.Error);
+                        }
+
+                        break;
+                    case "MySQL":
+                        DataSourceMySQL datasourceSelectedMySQL = JsonConvert.DeserializeObject<DataSourceMySQL>(call.Content.ToString());
+                        DataSourceMySQL datasourMySQL = datasourMySQLCollection.Where(x => x.ID == datasourceSelectedMySQL.ID).First();
+                        var mySQLRes = DataSourceMySQL.TestMySQLCon(datasourMySQL);
+                        if (mySQLRes.Item1)
+                        {
+                            Result = ApiResp.Post("Connection OK", call.UserInfo);
+                        }
+                        else
+                        {
+                            Result = ApiResp.Post(mySQLRes.Item2, call.UserInfo, ApiResult.Error);
+                        }
+
+                        break;
+                    default:
+                        Result = ApiResp.Post("Error: " + type + " not implemented!", call.UserInfo, ApiResult.Error);
+                        break;
+                }
+            }
+            WebOperationContext.Current.OutgoingResponse.ContentType = "application/json; charset=UTF-8";
+            Stream s = new MemoryStream(Encoding.UTF8.GetBytes(Result));
+            return s;
+        }
+
+        public Stream GetQuery(Stream post, string name)
+        {
+            ApiCall call = ApiCall.Get(post);
+            string Result = ApiResp.Post(null, null, ApiResult.Error);
+
+            if (call.UserInfo != null)
+            {
+                name = DataSource.DecodeFrom64(name);
+                if (name != "")
+                {
+                    name = name + ".query";
+                    String query;
+                    try
+                    {
+                        query = DataSource.querys[name];
+                    }
+                    catch (Exception e)
+                    {
+                        Console.WriteLine(e.Message);
+                        query = "";
+                    }
+
+                    Result = ApiResp.Post(query, call.UserInfo);
+                }
+                else
+                {
+                    //Genererate QueryList for response Request return Querys without extenstion!
+                    List<String> querylist = DataSource.querys.Keys.Select(x => x.Replace(".query", "")).ToList();
+                    Result = ApiResp.Post(querylist, call.UserInfo);
+                }
+            }
+            WebOperationContext.Current.OutgoingResponse.ContentType = "application/json; charset=UTF-8";
+            Stream s = new MemoryStream(Encoding.UTF8.GetBytes(Result));
+            return s;
+        }
+        public Stream SaveQuery(Stream post, String strDelete)
+        {
+            ApiCall call = ApiCall.Get(post);
+            String Result = ApiResp.Post(null, null, ApiResult.Error);
+            bool delete = bool.Parse(strDelete);
+            String path = "querys/";
+
+            if (call.UserInfo != null)
+            {
+                if (!Directory.Exists(path + "backup"))
+                {
+                    Directory.CreateDirectory(path + "backup");
+                }
+
+                GalveRixLib.Models.QueryModel qm = JsonConvert.DeserializeObject<GalveRixLib.Models.QueryModel>(call.Content.ToString());
+                //delete or save (query may not exist)
+                if (delete)
+                {
+                    DataSource.querys.Remove(qm.name + ".query");
+                    File.Delete("querys/" + qm.name + ".query");
+                }
+                else
+                {
+                    //new query
+                    if (string.IsNullOrEmpty(qm.oldName))
+                    {
+                        DataSource.querys.Add(qm.name + ".query", qm.content);
+                        File.WriteAllText("querys/" + qm.name + ".query", qm.content);
+                    }
+                    else
+                    {
+                        String sourcePath = path + qm.oldName + ".query";
+                        bool rename = qm.name != qm.oldName;
+                        if (File.Exists(sourcePath))
+                        {
+                            if (rename)
+                            {
+                                File.Copy(sourcePath, path + "backup/" + DateTime.Now.ToString("yyyyMMdd_HHmmss") + " (Rename from " + qm.oldName + ") " + qm.name + ".query");
+                            }
+                            else
+                            {
+                                File.Copy(sourcePath, path + "backup/" + DateTime.Now.ToString("yyyyMMdd_HHmmss") + "_" + qm.oldName + ".query");
+                            }
+                        }
+                        //rename 
+                        if (rename)
+                        {
+                            DataSource.querys.Remove(qm.oldName + ".query");
+                            File.Delete(sourcePath);
+                        }
+                        DataSource.querys[qm.name + ".query"] = qm.content;
+                        File.WriteAllText("querys/" + qm.name + ".query", qm.content);
+                    }
+                }
+
+                List<String> querylist = DataSource.querys.Keys.Select(x => x.Replace(".query", "")).ToList();
+                Result = ApiResp.Post(querylist, call.UserInfo);
+            }
+            WebOperationContext.Current.OutgoingResponse.ContentType = "application/json; charset=UTF-8";
+            Stream s = new MemoryStream(Encoding.UTF8.GetBytes(Result));
+            return s;
+        }
+
+        public Stream ExtendSession(Stream post)
+        {
+            ApiCall call = ApiCall.Get(post);
+            double minutessFromStart = double.Parse(call.Content.ToString());
+            DateTime now = DateTime.Now;
+            now = now.AddMinutes(minutessFromStart);
+            string result = now.ToString("dd.MM.yyyy HH:mm:ss");
+            string response = ApiResp.Post(result, null);
+
+            WebOperationContext.Current.OutgoingResponse.ContentType = "application/json; charset=UTF-8";
+            Stream s = new MemoryStream(Encoding.UTF8.GetBytes(response));
+            return s;
+        }
+
+        public Stream DecomposeExportConfig(string type)
+        {
+            string response = ConfigActions.DecomposeExportConfigLogic(type);
+
+            WebOperationContext.Current.OutgoingResponse.ContentType = "application/json; charset=UTF-8";
+            Stream s = new MemoryStream(Encoding.UTF8.GetBytes(response));
+            return s;
+        }
+
+        public Stream DecomposeImportConfig(Stream post, string type)
+        {
+            string response = ConfigActions.DecomposeImportConfigLogic(post, type);
+            WebOperationContext.Current.OutgoingResponse.ContentType = "application/json; charset=UTF-8";
+            Stream s = new MemoryStream(Encoding.UTF8.GetBytes(response));
+            return s;
+        }
+
+        public Stream ExportConfig(Stream post, string type)
+        {
+            string response = ConfigActions.ExportConfigLogic(post, type);
+
+            WebOperationContext.Current.OutgoingResponse.ContentType = "application/json; charset=UTF-8";
+            Stream s = new MemoryStream(Encoding.UTF8.GetBytes(response));
+            return s;
+        }
+
+        public Stream ImportConfig(Stream post, string type, string mergeAreas, string replace, string newWFLKeep, string pathKeep)
+        {
+            // Convert the keep flags into bool, defaulting to false if the string is empty
+            bool newWFLKeepBool = !string.IsNullOrEmpty(newWFLKeep) && Convert.ToBoolean(newWFLKeep);
+            bool pathKeepBool = !string.IsNullOrEmpty(pathKeep) && Convert.ToBoolean(pathKeep);
+
+            string response = ConfigActions.ImportConfigLogic(post, type, Convert.ToBoolean(mergeAreas), Convert.ToBoolean(replace), newWFLKeepBool, pathKeepBool);
+            WebOperationContext.Current.OutgoingResponse.ContentType = "application/json; charset=UTF-8";
+            Stream s = new MemoryStream(Encoding.UTF8.GetBytes(response));
+            return s;
+        }
+
+        public Stream GetLayouts(Stream post)
+        {
+            List<Layout> list = Layout.GetLayouts();
+            ApiCall call = ApiCall.Get(post);
+            string response = ApiResp.Post(list, call.UserInfo);
+
+            WebOperationContext.Current.OutgoingResponse.ContentType = "application/json; charset=UTF-8";
+            Stream s = new MemoryStream(Encoding.UTF8.GetBytes(response));
+
+            return s;
+        }
+
+        public Stream GetStamps(Stream post)
+        {
+            ApiCall call = ApiCall.Get(post);
+            StampAsFile stampList = DPCWcf.GetStampFiles(call.UserInfo);
+
+            string response = ApiResp.Post(stampList, call.UserInfo);
+
+            WebOperationContext.Current.OutgoingResponse.ContentType = "application/json; charset=UTF-8";
+            Stream s = new MemoryStream(Encoding.UTF8.GetBytes(response));
+
+            return s;
+        }
+
+        public Stream AddStamp(Stream post)
+        {
+            ApiCall call = ApiCall.Get(post);
+            GalveRixLib.Models.StampFileModel stampInfo = JsonConvert.DeserializeObject<GalveRixLib.Models.StampFileModel>(call.Content.ToString());
+            StampAsFile save = DPCWcf.AddNewStamp(stampInfo);
+            string response = ApiResp.Post(save, call.UserInfo);
+
+            WebOperationContext.Current.OutgoingResponse.ContentType = "application/json; charset=UTF-8";
+            Stream s = new MemoryStream(Encoding.UTF8.GetBytes(response));
+
+            return s;
+        }
+
+        public Stream UpdateStamp(Stream post)
+        {
+            ApiCall call = ApiCall.Get(post);
+            GalveRixLib.Models.StampFileModel stampInfo = JsonConvert.DeserializeObject<GalveRixLib.Models.StampFileModel>(call.Content.ToString());
+
+
+            StampAsFile save = DPCWcf.UpdateStamp(stampInfo);
+            string response = ApiResp.Post(save, call.UserInfo);
+
+            WebOperationContext.Current.OutgoingResponse.ContentType = "application/json; charset=UTF-8";
+            Stream s = new MemoryStream(Encoding.UTF8.GetBytes(response));
+
+            return s;
+        }
+
+        public Stream DeleteStamp(Stream post, String stampID)
+        {
+            ApiCall call = ApiCall.Get(post);
+            StampAsFile result = DPCWcf.DeleteStampFile(stampID);
+            string response = ApiResp.Post(result, call.UserInfo);
+
+            WebOperationContext.Current.OutgoingResponse.ContentType = "application/json; charset=UTF-8";
+            Stream s = new MemoryStream(Encoding.UTF8.GetBytes(response));
+
+            return s;
+        }
+
+        public Stream GetMaintanance(Stream post)
+        {
+            ApiCall call = ApiCall.Get(post);
+            string response = "No current maintanance message active.";
+            GalveRixLib.Models.Maintanance maintanancemessage = Core.maintananceMessage;
+            if (maintanancemessage != null)
+                response = ApiResp.Post(maintanancemessage, call.UserInfo);
+
+            WebOperationContext.Current.OutgoingResponse.ContentType = "application/json; charset=UTF-8";
+            Stream s = new MemoryStream(Encoding.UTF8.GetBytes(response));
+
+            return s;
+        }
+
+        public Stream SetMaintanance(Stream post)
+        {
+            ApiCall call = ApiCall.Get(post);
+
+            WebOperationContext.Current.OutgoingResponse.ContentType = "application/json; charset=UTF-8";
+
+            String maintanancefile = "cfg/maintanance.json";
+            GalveRixLib.Models.Maintanance maintanancemessage = JsonConvert.DeserializeObject<GalveRixLib.Models.Maintanance>(call.Content.ToString());
+            maintanancemessage.Id = Guid.NewGuid().ToString(); //Makes sure first message replaces everything else.
+            string response = ApiResp.Post(maintanancemessage, call.UserInfo);
+            if (!File.Exists(maintanancefile))
+            {
+                try
+                {
+                    File.Create(maintanancefile).Dispose();
+                }
+                catch (Exception e)
+                {
+                    Console.WriteLine(e.ToString());
+                    response = e.ToString();
+                    return new MemoryStream(Encoding.UTF8.GetBytes(response));
+                }
+            }
+
+            try
+            {
+                String mm = "";
+                mm = JsonConvert.SerializeObject(maintanancemessage, Formatting.Indented);
+                File.WriteAllText(maintanancefile, mm);
+                Core.maintananceMessage = maintanancemessage;
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine(e.ToString());
+                response = e.ToString();
+            }
+
+            return new MemoryStream(Encoding.UTF8.GetBytes(response));
+        }
+    }
+}

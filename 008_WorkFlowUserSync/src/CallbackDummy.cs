@@ -1,0 +1,45 @@
+using System;
+using System.Collections.Generic;
+using WorkFlowUserSync.wfRef;
+
+namespace WorkFlowUserSync
+{
+	/// <summary>
+	/// Callback implementation with empty members, used where the WCF duplex contract needs a
+	/// callback object but nothing is done with server pushes.
+	/// </summary>
+	public class CallbackDummy : IFrontEndWCFCallback
+	{
+		public void Kick(string msg)
+		{
+		}
+
+		public void Message(string Message1)
+		{
+		}
+
+		public void ping()
+		{
+		}
+
+		public void PushJobsToUser(List<FJob> jobs)
+		{
+		}
+
+		public void UpdateMaps(Dictionary<Guid, FMap> maps, Guid user)
+		{
+		}
+
+		public void UpdateTemplates(List<MapTemplate> templates)
+		{
+		}
+
+		public void UpdateUndefinedDocs(List<FUMFile> maps)
+		{
+		}
+
+        public void NextTaksID(Guid ntID)
+        {
+        }
+    }
+}

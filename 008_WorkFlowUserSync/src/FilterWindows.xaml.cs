@@ -1,0 +1,327 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace WorkFlowUserSync
+{
+    /// <summary>
+    /// Interaction logic for FilterWindows.xaml
+    /// </summary>
+    public partial class FilterWindows : Window
+    {
+        /// <summary>
+        /// Editable copy of UserLevel.lvels bound to lbUserLevels; the static list is only
+        /// overwritten from it on save or apply, so edits can be dropped by closing the window.
+        /// </summary>
+        public System.Collections.ObjectModel.ObservableCollection<UserLevel> lvls { get; set; }
+        /// <summary>
+        /// Level currently shown in the editor; stays set after the list selection clears, since
+        /// the selection handler only assigns non-null items.
+        /// </summary>
+        private UserLevel ul = null;
+        /// <summary>
+        /// Filter currently shown in the filter group box; like ul, it is only replaced by a
+        /// non-null selection.
+        /// </summary>
+        private TaskFilter tf = null;
+        public FilterWindows()
+        {
+            InitializeComponent();
+
+            lvls = new System.Collections.ObjectModel.ObservableCollection<UserLevel>();
+
+            foreach (UserLevel l in UserLevel.lvels)
+            {
+                lvls.Add(l);
+            }
+            lbUserLevels.ItemsSource = lvls;
+            // resetUi runs before any level is selected, so ul is null and its lvls.Remove(null)
+            // call is a no-op; it disables the level editors until a selection is made.
+            resetUi();
+            resetFilter();
+        }
+
+        private void tbPropname_TextChanged(object sender, TextChangedEventArgs e)
+        {
+            if (tf != null)
+            {
+                tf.PropertyName = tbPropname.Text;
+                // Resetting ItemsSource forces the list to re-read the item text, which a plain
+                // property change on the filter does not trigger; reselecting tf keeps the editor
+                // on the same filter.
+                lbFilters.ItemsSource = null;
+                lbFilters.ItemsSource = ul.OFilters;
+                lbFilters.SelectedItem = tf;
+            }
+        }
+
+
+        private void btnAdd_Click(object sender, RoutedEventArgs e)
+        {
+            lvls.Add(new UserLevel());
+        }
+
+        /// <summary>
+        /// Removes the current level through resetUi, which calls lvls.Remove(ul) and clears the
+        /// editors.
+        /// </summary>
+        private void btnRem_Click(object sender, RoutedEventArgs e)
+        {
+            resetUi();
+        }
+
+        private void btnAddfilter_Click(object sender, RoutedEventArgs e)
+        {
+            if (ul != null)
+            {
+                ul.OFilters.Add(new TaskFilter());
+            }
+        }
+
+        /// <summary>
+        /// Removes the current filter through resetFilter, which deletes tf from ul.OFilters.
+        /// </summary>
+        private void btnRemfilter_Click(object sender, RoutedEventArgs e)
+        {
+            resetFilter();
+        }
+
+        private void btnLoad_Click(object sender, RoutedEventArgs e)
+        {
+            System.Windows.Forms.OpenFileDialog Dlg = new System.Windows.Forms.OpenFileDialog();
+            Dlg.Filter = "XML Template (*.xml)|*.xml|Alle (*.*)|*.*";
+            System.Windows.Forms.DialogResult result = Dlg.ShowDialog();
+            if (Dlg.FileName != "" && result == System.Windows.Forms.DialogResult.OK)
+            {
+                try
+                {
+                    // UserLevel.load fills the static list; the local copy is refilled only if
+                    // loading does not throw, so a bad file leaves the editor contents untouched.
+                    UserLevel.load(Dlg.FileName);
+                    lvls.Clear();
+                    foreach (UserLevel l in UserLevel.lvels)
+                    {
+                        lvls.Add(l);
+                    }
+                }
+                catch
+                {
+                    MessageBox.Show("Fehler beim Einlesen der Vorlage");
+                }
+
+            }
+        }
+
+        private void btnSave_Click(object sender, RoutedEventArgs e)
+        {
+            System.Windows.Forms.SaveFileDialog Dlg = new System.Windows.Forms.SaveFileDialog();
+            Dlg.DefaultExt = ".xml";
+            Dlg.FileName = "userlevels.xml";
+            Dlg.Filter = "WorkFlow UserLevels (*.xml)|*.xml|Alle (*.*)|*.*";
+            Dlg.OverwritePrompt = true;
+            System.Windows.Forms.DialogResult result = Dlg.ShowDialog();
+            if (Dlg.FileName != "" && result == System.Windows.Forms.DialogResult.OK)
+            {
+                // The static list is replaced by the edited copy before writing, so the saved file
+                // and the in-memory levels stay the same even when save then fails.
+                UserLevel.lvels.Clear();
+                foreach (UserLevel l in lvls)
+                {
+                    UserLevel.lvels.Add(l);
+                }
+               
+                try
+                {
+                   
+                    UserLevel.save(Dlg.FileName);
+                }
+                catch
+                {
+                    MessageBox.Show("Fehler beim Speichern - Berechtigung prüfen.");
+                }
+               
+            }
+        }
+
+        private void tbName_TextChanged(object sender, TextChangedEventArgs e)
+        {
+            if (ul != null)
+            {
+                ul.name = tbName.Text;
+                // Same rebind as for filters: the level list shows the name only after ItemsSource
+                // is reset, and reselecting ul keeps it as the edited level.
+                lbUserLevels.ItemsSource = null;
+                lbUserLevels.ItemsSource = lvls;
+                lbUserLevels.SelectedItem = ul;
+            }
+        }
+
+        private void tbValue_TextChanged(object sender, TextChangedEventArgs e)
+        {
+            if (tf != null)
+            {
+                tf.Value = tbValue.Text;
+                lbFilters.ItemsSource = null;
+                lbFilters.ItemsSource = ul.OFilters;
+                lbFilters.SelectedItem = tf;
+            }
+        }
+
+        private void lbUserLevels_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            if ((UserLevel)lbUserLevels.SelectedItem != null)
+            { ul = (UserLevel)lbUserLevels.SelectedItem;}
+            loadUi();
+        }
+
+        private void cbxFtype_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            if (tf != null)
+            {
+                if (cbxFtype.SelectedItem != null)
+                {
+                    // Comparing first avoids a rebind when loadFilter sets SelectedItem to the
+                    // value the filter already has.
+                    if ((TaskFilter.PropertyTypes)cbxFtype.SelectedItem != tf.PropertyType)
+                    {
+                        tf.PropertyType = (TaskFilter.PropertyTypes)cbxFtype.SelectedItem;
+                        lbFilters.ItemsSource = null;
+                        lbFilters.ItemsSource = ul.OFilters;
+                        lbFilters.SelectedItem = tf;
+                    }
+                }
+            }
+        }
+
+        private void cbxSysLVL_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            if (cbxSysLVL.SelectedItem != null)
+            {
+                // ul is not checked here; loadUi, which fills this box, only runs after a level
+                // was selected.
+                ul.syslvl = (UserLevel.SysLevel)cbxSysLVL.SelectedItem;
+            }
+        }
+
+        private void lbFilters_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            if ((TaskFilter)lbFilters.SelectedItem != null)
+            {
+                if ((TaskFilter)lbFilters.SelectedItem != tf)
+                {
+                    tf = (TaskFilter)lbFilters.SelectedItem;
+                }
+            }
+            loadFilter();
+        }
+
+        private void loadUi()
+        {
+            tbName.IsEnabled = true;
+            lbFilters.IsEnabled = true;
+            cbxSysLVL.IsEnabled = true;
+
+            tbName.Text = ul.name;
+            lbFilters.ItemsSource = ul.OFilters;
+
+            // Items are rebuilt on every load because resetUi clears them; the fixed order is
+            // superuser, superuserReadOnly, admin.
+            cbxSysLVL.Items.Clear();
+            cbxSysLVL.Items.Add(UserLevel.SysLevel.superuser);
+            cbxSysLVL.Items.Add(UserLevel.SysLevel.superuserReadOnly);
+            cbxSysLVL.Items.Add(UserLevel.SysLevel.admin);
+
+            // Setting SelectedItem raises cbxSysLVL_SelectionChanged, which writes the same value
+            // back to ul.
+            cbxSysLVL.SelectedItem = ul.syslvl;
+        }
+
+        private void resetUi()
+        {
+            resetFilter();
+            tbName.Text = "";
+            lbFilters.ItemsSource = null;
+            cbxSysLVL.Items.Clear();
+            // Deleting the level happens here, so every call to resetUi also removes the current
+            // ul from lvls.
+            lvls.Remove(ul);
+
+            tbName.IsEnabled = false;
+            lbFilters.IsEnabled = false;
+            cbxSysLVL.IsEnabled = false;
+        }
+
+        private void loadFilter()
+        {
+            tbPropname.IsEnabled = true;
+            tbValue.IsEnabled = true;
+            cbxFtype.IsEnabled = true;
+            cbxOperator.IsEnabled = true;
+
+            tbPropname.Text = tf.PropertyName;
+            tbValue.Text = tf.Value;
+            cbxFtype.Items.Clear();
+            cbxFtype.Items.Add(TaskFilter.PropertyTypes.Task);
+            cbxFtype.Items.Add(TaskFilter.PropertyTypes.User);
+            // Only Task and User are offered; Contains is the only operator offered below.
+            cbxFtype.SelectedItem = tf.PropertyType;
+
+            cbxOperator.Items.Clear();
+            cbxOperator.Items.Add(TaskFilter.Operators.Contains);
+            cbxOperator.SelectedItem = tf.Operator;
+        }
+
+        private void resetFilter()
+        {
+            tbPropname.Text = "";
+            tbValue.Text = "";
+            cbxFtype.Items.Clear();
+            cbxOperator.Items.Clear();
+            // Deleting the filter happens here, so every call to resetFilter also removes tf from
+            // the current level.
+            if (ul != null && ul.OFilters.Contains(tf))
+            {
+                ul.OFilters.Remove(tf);
+            }
+            
+            tbPropname.IsEnabled = false;
+            tbValue.IsEnabled = false;
+            cbxFtype.IsEnabled = false;
+            cbxOperator.IsEnabled = false;
+        }
+
+        private void cbxOperator_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            if (tf != null)
+            {
+                if (cbxOperator.SelectedItem != null)
+                {
+                    if ((TaskFilter.Operators)cbxOperator.SelectedItem != tf.Operator)
+                    {
+                        tf.Operator = (TaskFilter.Operators)cbxOperator.SelectedItem;
+                        lbFilters.ItemsSource = null;
+                        lbFilters.ItemsSource = ul.OFilters;
+                        lbFilters.SelectedItem = tf;
+                    }
+                }
+            }
+        }
+
+        private void btnApp_Click(object sender, RoutedEventArgs e)
+        {
+            // Same copy step as on save: the static list takes over the edited levels before the
+            // main window refreshes from it.
+            UserLevel.lvels.Clear();
+            foreach (UserLevel l in lvls)
+            {
+                UserLevel.lvels.Add(l);
+            }
+            // The main window reads UserLevel.lvels, so this call must follow the copy above.
+            MainWindow.UpdateUserLVL();
+            this.Close();
+        }
+    }
+}

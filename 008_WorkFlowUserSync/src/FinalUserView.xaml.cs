@@ -1,0 +1,116 @@
+using System;
+using System.Collections.Generic;
+using System.DirectoryServices;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using System.Windows.Media;
+using System.Windows.Media.Animation;
+using SwMessageBox;
+using WorkFlowUserSync.Api.Rest;
+using GroupMapping = WorkFlowUserSync.Api.Rest.GroupMapping;
+
+namespace WorkFlowUserSync
+{
+    /// <summary>
+    /// Interaktionslogik für FinalUserView.xaml
+    /// </summary>
+    public partial class FinalUserView : UserControl
+    {
+        #region Properties
+
+        UserSession myUser;
+
+        #endregion
+
+        #region Constructors
+
+        public FinalUserView()
+        {
+            InitializeComponent();
+        }
+
+        public FinalUserView(UserSession us)
+        {
+            InitializeComponent();
+            // Shows one user with their groups; the name gets the same level prefix and colours as
+            // in the group view.
+            txtUsr.Text = us.UserFullName;
+
+            if (us.UserLvl == "admin")
+            {
+                txtUsr.Foreground = new SolidColorBrush(Colors.Blue);
+                txtUsr.FontWeight = FontWeights.Bold;
+                txtUsr.Text = "(A)" + txtUsr.Text;
+            }
+            else if (us.UserLvl == "superuser")
+            {
+                txtUsr.Foreground = new SolidColorBrush(Colors.Crimson);
+                txtUsr.FontWeight = FontWeights.SemiBold;
+                txtUsr.Text = "(S)" + txtUsr.Text;
+            }
+            else if (us.UserLvl == "directuser")
+            {
+                txtUsr.Foreground = new SolidColorBrush(Colors.DarkGreen);
+                txtUsr.FontWeight = FontWeights.SemiBold;
+                txtUsr.Text = "(D)" + txtUsr.Text;
+            }
+            else if (us.UserLvl == "branchuser")
+            {
+                txtUsr.Foreground = new SolidColorBrush(Colors.Beige);
+                txtUsr.FontWeight = FontWeights.SemiBold;
+                txtUsr.Text = "(B)" + txtUsr.Text;
+            }
+            else if (us.UserLvl == "disabled")
+            {
+                txtUsr.Foreground = new SolidColorBrush(Colors.LightGray);
+                txtUsr.FontWeight = FontWeights.SemiBold;
+                txtUsr.FontStyle = FontStyles.Italic;
+                txtUsr.Text = "(X)" + txtUsr.Text;
+            }
+            else if (us.UserLvl != "user")
+            {
+                txtUsr.Foreground = new SolidColorBrush(Colors.Lime);
+                txtUsr.FontWeight = FontWeights.SemiBold;
+                txtUsr.Text = "(C)" + txtUsr.Text;
+            }
+
+
+            // Kept so the user stays reachable after construction.
+            myUser = us;
+
+            // Each entry of GroupsH becomes one line with a group icon, listed in the same order.
+            foreach (string s in us.GroupsH)
+            {
+                StackPanel sp = new StackPanel();
+                sp.Orientation = Orientation.Horizontal;
+                sp.Children.Add(MainWindow.GetIcon(MainWindow.ico.group));
+                sp.Children.Add(new TextBlock() { Text = s });
+
+                stpGroups.Children.Add(sp);
+            }
+        }
+
+        /// <summary>
+        /// Builds two placeholder entries told apart by their Guids: the fixed one labelled
+        /// "Unverändert" and Guid.Empty labelled "Keiner".
+        /// </summary>
+        public void SetUserList(List<UserSession> usrs)
+        {
+
+            UserSession noUser = new UserSession();
+            noUser.userGuid = new Guid("00000000-1337-0000-0000-000000000000");
+            noUser.UserFullName = " -- Unverändert -- ";
+
+            UserSession anyUser = new UserSession();
+            anyUser.userGuid = Guid.Empty;
+            anyUser.UserFullName = " -- Keiner -- ";
+        }
+
+        #endregion
+
+      
+    }
+
+   
+}

@@ -1,0 +1,228 @@
+using System;
+using System.Collections.Generic;
+using System.DirectoryServices;
+using System.IO;
+using System.Linq;
+using System.ServiceModel;
+using WorkFlowUserSync.wfRef;
+
+namespace WorkFlowUserSync
+{
+    public static class LdapReader
+    {
+        public static bool UseNativGuids = false;
+
+        private static Dictionary<Guid, List<string>> UserDeps = new Dictionary<Guid, List<string>>();
+
+
+        public static wfRef.UserSession Convert(WorkFlowUserSync.UserSession lUser)
+        {
+            return new wfRef.UserSession() {
+                UserFullName = lUser.UserFullName,
+                sAMAccountName = lUser.sAMAccountName,
+                userGuid = lUser.userGuid,
+                UserLvl = lUser.UserLvl.ToString(),
+                Groups = lUser.GroupsH.ToList(),
+                Mail = lUser.Mail
+            };
+        }
+
+        /// <summary>
+        /// Builds one session per user GUID from all mappings; a user found through several paths
+        /// keeps the highest-ranked level and collects every group name of the mappings not
+        /// excluded from the workflow.
+        /// </summary>
+        public static List<WorkFlowUserSync.UserSession> GenerateFinalUseres(List<GroupMapping> mappings, bool disabledUseres)
+        {
+            // Reloads the custom levels first, since GetAllUserLvl throws on any level name it
+            // does not know.
+            UserLevel.load("..\\users\\userlevels.xml");
+            Dictionary<Guid, WorkFlowUserSync.UserSession> finalUsers = new Dictionary<Guid, WorkFlowUserSync.UserSession>();
+
+            foreach (GroupMapping maping in mappings)
+            {
+                foreach (KeyValuePair<string, string> lPath in maping.LdapPaths)
+                {
+                    foreach (KeyValuePair<DirectoryEntry, bool> uDE in SearchForUseres(lPath.Key, disabledUseres))
+                    {
+                        // The level comes from the value of the path entry, so different paths of
+                        // one mapping can grant different levels.
+                        string luslv = lPath.Value;
+                        // A disabled account (only returned when disabledUseres is true) gets the
+                        // level "disabled", ranked int.MaxValue, so it outranks every other level
+                        // the user holds.
+                        if (uDE.Value == false) {
+                            luslv = "disabled";
+                        }
+                        WorkFlowUserSync.UserSession lUser = new WorkFlowUserSync.UserSession(uDE.Key, luslv);
+                        
+                        // The first hit creates the session with its own level; later hits only
+                        // raise the level or add groups.
+                        if (!finalUsers.ContainsKey(lUser.userGuid))
+                        {
+                            finalUsers.Add(lUser.userGuid, lUser);
+                        }
+
+                        if (!maping.ExcludeFromWF)
+                        {
+                            finalUsers[lUser.userGuid].GroupsH.Add(maping.GroupName);
+                        }
+
+                        // Levels compare by rank: "user" 0 is replaced by "superuser" 50, but
+                        // never the other way round.
+                        if (UserLevel.GetAllUserLvl(finalUsers[lUser.userGuid].UserLvl) < UserLevel.GetAllUserLvl(luslv))
+                        {
+                            finalUsers[lUser.userGuid].UserLvl = luslv;
+                        }
+                    }
+                }
+            }
+
+            Console.WriteLine("to list");
+            List<WorkFlowUserSync.UserSession> toList = finalUsers.Values.ToList<WorkFlowUserSync.UserSession>();
+
+            Console.WriteLine("sort");
+            // Sorting by full name happens only after merging; dictionary order is not stable.
+            toList.Sort(new UserCompare());
+
+            return toList;
+        }
+
+        /// <summary>
+        /// Converts every session to the service type and sends the whole list in a single Inject
+        /// call.
+        /// </summary>
+        public static void InjectToWorkFlow(List<WorkFlowUserSync.UserSession> sessions)
+        {
+            List<wfRef.UserSession> uss = new List<wfRef.UserSession>();
+            foreach (WorkFlowUserSync.UserSession us in sessions)
+            {
+                uss.Add(Convert(us));
+            }
+
+            // The client is duplex, so it needs an instance context with a callback object even
+            // though no callback is handled here.
+            var instanceContext = new InstanceContext(new CallbackDummy());
+            wfRef.FrontEndWCFClient client = new wfRef.FrontEndWCFClient(instanceContext);
+
+            client.Inject(uss);
+        }
+
+
+        
+        /// <summary>
+        /// Walks a path recursively: the entry itself if it is a user, its child containers, and
+        /// every DN in its member attribute. Disabled users (userAccountControl exactly 514) are
+        /// flagged false when addDisabled is set, otherwise removed.
+        /// </summary>
+        public static Dictionary<DirectoryEntry, bool> SearchForUseres(string path, bool addDisabled)
+        {
+            DirectoryEntry de = new DirectoryEntry(path);
+
+            // Enter User directly
+            Dictionary<DirectoryEntry, bool> individuums = new Dictionary<DirectoryEntry, bool>();
+            if (MainWindow.getClassType(de) == "user")
+            {
+                individuums.Add(de, true);
+            }
+
+            // Search child objects
+            foreach (object obj in de.Children)
+            {
+                DirectoryEntry child = (DirectoryEntry)obj;
+                if (MainWindow.getClassType(child) == "user")
+                {
+                    individuums.Add(child, true);
+                }
+                else
+                {
+                    foreach (KeyValuePair<DirectoryEntry, bool> user in SearchForUseres(child.Path, addDisabled))
+                    {
+                        individuums.Add(user.Key, user.Value);
+                    }
+                }
+            }
+
+            // search member / links
+            foreach (object obj in de.Properties.PropertyNames)
+            {
+                string name = obj.ToString();
+                if (name == "member")
+                {
+                    // member holds an object array for several values and a single string for one
+                    // value; both are turned into one array.
+                    object[] items = new object[1];
+
+                    if (de.Properties[name].Value.GetType() == typeof(object[]))
+                    {
+                        items = (object[])de.Properties[name].Value;
+                    }
+
+                    if (de.Properties[name].Value.GetType() == typeof(string))
+                    {
+                        items[0] = (string)de.Properties[name].Value;
+                    }
+
+                    foreach (object item in items)
+                    {
+                        // Member values are distinguished names, so the prefix makes them bindable
+                        // paths.
+                        foreach (KeyValuePair<DirectoryEntry, bool> user in SearchForUseres("LDAP://" + item.ToString(), addDisabled))
+                        {
+                            // Add throws on duplicate keys, so a user reached twice within one
+                            // search aborts it.
+                            individuums.Add(user.Key, user.Value);
+                        }
+                    }
+                }
+            }
+
+            // Search  disabled User
+            List<DirectoryEntry> list = new List<DirectoryEntry>();
+
+            foreach (DirectoryEntry user in individuums.Keys)
+            {
+
+                foreach (object o in user.Properties.PropertyNames)
+                {
+                    if (o.ToString() == "userAccountControl")
+                    {
+                        // Only the exact value 514 counts; other flag combinations are kept as
+                        // enabled.
+                        if (user.Properties[o.ToString()].Value.ToString() == "514")
+                        {
+                            list.Add(user);
+                            break;
+                        }
+                    }
+                }
+            }
+
+                // remove disabled
+                foreach (DirectoryEntry user in list)
+                {
+                    if (addDisabled)
+                    {
+                        individuums[user] = false;
+                    }
+                    else
+                    {
+                        individuums.Remove(user);
+                    }
+                }
+            
+
+            return individuums;
+        }
+
+
+    }
+
+    internal class UserCompare : IComparer<WorkFlowUserSync.UserSession>
+    {
+        public int Compare(WorkFlowUserSync.UserSession x, WorkFlowUserSync.UserSession y)
+        {
+            return string.Compare(x.UserFullName, y.UserFullName);
+        }
+    }
+}
