@@ -22,7 +22,24 @@ namespace GalveRixLib
         FileExists,
         FileNotExists,
         Unknown,
-        Error
+        Error,
+        OK,
+        Failed,
+        Init,
+        Invalid,
+        Denied,
+        internalERR,
+        invalidData,
+        InvalidUser,
+        BadRequest,
+        NoFile,
+        NoLogin,
+        InvalidContent,
+        EA_SUCCESS,
+        EA_MODULE_NOTFOUND,
+        EA_DBO_FILE_NOT_EXIST,
+        EA_PERM_ACCESS_DENIED,
+        EA_UNKNOWN_ERR
     }
     /// <summary>
     /// Represents the update info for something.
@@ -31,7 +48,8 @@ namespace GalveRixLib
     {
         delete,
         update,
-        added
+        added,
+        nothing
     }
     /// <summary>
     /// Represents the possible options to get a permission resolved.

@@ -79,8 +79,8 @@ namespace GalveRixLib
             Groups = Groups.OrderBy(x => x.GroupName).ToList();
             return Groups;
         }
-        private async static Task<List<UserSession>> SearchSpecificUser(string type, string id) {
-            List<UserSession> Users = new List<UserSession>();
+        private async static Task<List<LDAP.UserSession>> SearchSpecificUser(string type, string id) {
+            List<LDAP.UserSession> Users = new List<LDAP.UserSession>();
             var graphService = BuildServiceClient();
             if (graphService == null) {
                 return null;
@@ -92,7 +92,7 @@ namespace GalveRixLib
                     {
                         requestConfiguration.QueryParameters.Select = new string[] { "displayName", "id", "mail", "userPrincipalName" };
                     });
-                    Users.Add(new UserSession { userGuid = Guid.Parse(user.Id), sAMAccountName = user.UserPrincipalName, Mail = user.Mail, UserFullName = user.DisplayName });
+                    Users.Add(new LDAP.UserSession { userGuid = Guid.Parse(user.Id), sAMAccountName = user.UserPrincipalName, Mail = user.Mail, UserFullName = user.DisplayName });
                 break;
                 }
                 case "group":
@@ -102,7 +102,7 @@ namespace GalveRixLib
                         requestConfiguration.QueryParameters.Select = new string[] { "displayName", "id", "mail", "userPrincipalName" };
                     });
                     foreach (User member in groupMembers.Value) {
-                        Users.Add(new UserSession { userGuid = Guid.Parse(member.Id), sAMAccountName = member.UserPrincipalName, UserFullName = member.DisplayName, Mail = member.Mail });
+                        Users.Add(new LDAP.UserSession { userGuid = Guid.Parse(member.Id), sAMAccountName = member.UserPrincipalName, UserFullName = member.DisplayName, Mail = member.Mail });
                     }
                 break;
                 }
@@ -113,8 +113,8 @@ namespace GalveRixLib
             return Users;
         }
 
-        public static List<UserSession> SyncEntraUsers(List<EntraGroupMapping> mappings) {
-            Dictionary <Guid, UserSession> Users = new Dictionary<Guid, UserSession>();
+        public static List<LDAP.UserSession> SyncEntraUsers(List<EntraGroupMapping> mappings) {
+            Dictionary <Guid, LDAP.UserSession> Users = new Dictionary<Guid, LDAP.UserSession>();
             foreach (EntraGroupMapping mapping in mappings) {
                 foreach (Entralvl entraName in mapping.EntraNamesKvp) {
                     var tasks = SearchSpecificUser(entraName.type, entraName.id);
@@ -122,7 +122,7 @@ namespace GalveRixLib
                     if (result == null) {
                         return null;
                     }
-                    foreach (UserSession userSession in result) {
+                    foreach (LDAP.UserSession userSession in result) {
                         string lvl = entraName.lvl;
                         userSession.UserLvl = lvl;
                         if (!Users.ContainsKey(userSession.userGuid)) {
@@ -131,20 +131,20 @@ namespace GalveRixLib
                         if (!mapping.ExcludeFromWF) {
                             Users[userSession.userGuid].GroupsH.Add(mapping.GroupName);
                         }
-                        if (UserLevel.GetAllUserLvl(Users[userSession.userGuid].UserLvl) < UserLevel.GetAllUserLvl(lvl)) {
+                        if (LDAP.UserLevel.GetAllUserLvl(Users[userSession.userGuid].UserLvl) < LDAP.UserLevel.GetAllUserLvl(lvl)) {
                             Users[userSession.userGuid].UserLvl = lvl;
                         }
                     }
                 }
             }
-            List <UserSession> res = Users.Values.ToList();
-            foreach (UserSession userSession in res) {
+            List <LDAP.UserSession> res = Users.Values.ToList();
+            foreach (LDAP.UserSession userSession in res) {
                 Guid sid = LdapReader.GetDep(userSession.userGuid);
                 if (sid != Guid.Parse("00000000-1337-0000-0000-000000000000")) {
                     userSession.deputySid = sid;
                 }
             }
-            res.Sort(new UserCompare());
+            res.Sort(new LDAP.UserCompare());
             return res;
         }
         public static string LoadEntraTemplate(string xml) { //return json

@@ -611,6 +611,34 @@ namespace GalveRixLib
             return retVal;
         }
 
+        /// <summary>
+        /// Takes the edited field values of the web client: Base64 of a JSON object that maps an
+        /// attribute caption to its new value (an array for a multi-value field). Every named
+        /// attribute is set; false when one of them is refused.
+        /// </summary>
+        public bool SaveAttributes(string base64Json)
+        {
+            bool saved = true;
+            Newtonsoft.Json.Linq.JObject values = Newtonsoft.Json.Linq.JObject.Parse(Encryption.B64Decode(base64Json));
+            foreach (var value in values)
+            {
+                WFAttribute wfa = Attributes.Find(a => a.Caption == value.Key);
+                if (wfa == null)
+                {
+                    continue;
+                }
+                if (value.Value is Newtonsoft.Json.Linq.JArray list)
+                {
+                    saved &= SaveWFMultiValueAttribute(wfa, list.Select(v => v.ToString()).ToList());
+                }
+                else
+                {
+                    saved &= SaveWFAttribute(wfa, value.Value.Type == Newtonsoft.Json.Linq.JTokenType.Null ? "" : value.Value.ToString());
+                }
+            }
+            return saved;
+        }
+
         private bool SaveWFAttribute(WFAttribute wfa, string newValue)
         {
             Console.WriteLine("Try save Att:" + wfa.Caption + " to: " + newValue + " (req? " + wfa.IsMandatory.ToString() + ")");
@@ -622,7 +650,7 @@ namespace GalveRixLib
                     wfa.Value = val;
                     wfa.valBool = val;
                 }
-                if (wfa.Type == WFAttribute.AttributeType.String || wfa.Type == WFAttribute.AttributeType.Memo || wfa.Type == WFAttribute.AttributeType.List)
+                if (wfa.Type == WFAttribute.AttributeType.Text || wfa.Type == WFAttribute.AttributeType.Memo || wfa.Type == WFAttribute.AttributeType.List)
                 {
                     wfa.Value = newValue;
                     wfa.valString = newValue;

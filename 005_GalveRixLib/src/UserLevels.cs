@@ -34,6 +34,14 @@ namespace GalveRixLib
         }
 
         public Operators Operator;
+
+        /// <summary>
+        /// The names the task filters compare with; EQ is the Contains operator.
+        /// </summary>
+        public static class OperatorType
+        {
+            public const Operators EQ = Operators.Contains;
+        }
         public string Value = "#Value#";
         public enum PropertyTypes
         {

@@ -9,8 +9,10 @@ using System.Xml.Serialization;
 
 namespace GalveRixLib.DataSources
 {
-    public abstract class DataSource
+    public abstract class DataSource : IDataSource
     {
+        public abstract List<AutoCompleteItem> Query(string queryName, string connection, Dictionary<string, string> args, Job task = null);
+
         public static bool ShowQuerys = false;
 
         public static Dictionary<string, DataSource> Sources = new Dictionary<string, DataSource>();

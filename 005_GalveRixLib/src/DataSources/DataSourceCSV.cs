@@ -35,7 +35,7 @@ namespace GalveRixLib.DataSources
             }
         }
 
-        public List<AutoCompleteItem> Query(string queryName, string connection, Dictionary<string, string> args, Job task = null)
+        public override List<AutoCompleteItem> Query(string queryName, string connection, Dictionary<string, string> args, Job task = null)
         {
             return new List<AutoCompleteItem>();
         }

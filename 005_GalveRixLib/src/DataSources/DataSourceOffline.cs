@@ -14,7 +14,7 @@ namespace GalveRixLib.DataSources
         }
 
         #region methodes    
-        public List<AutoCompleteItem> Query(string queryName, string connection, Dictionary<string, string> args, Job task = null)
+        public override List<AutoCompleteItem> Query(string queryName, string connection, Dictionary<string, string> args, Job task = null)
         {
             List<AutoCompleteItem> output = new List<AutoCompleteItem>();
             // open con sql server

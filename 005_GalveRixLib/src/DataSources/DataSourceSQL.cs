@@ -42,7 +42,7 @@ namespace GalveRixLib.DataSources
         [XmlIgnore]
         public string PW { get { return ENCPassword; } set { ENCPassword = EncodeTo64(value); } }
 
-        public List<AutoCompleteItem> Query(String queryName, String connection, Dictionary<string, string> args, Job task = null)
+        public override List<AutoCompleteItem> Query(String queryName, String connection, Dictionary<string, string> args, Job task = null)
         {
             List<AutoCompleteItem> Result = new List<AutoCompleteItem>();
             string connectionString = $"Server={this.DataBaseServer};User ID={this.UserName};Password=\"{this.DecPW}\"";
@@ -220,7 +220,7 @@ namespace GalveRixLib.DataSources
             }
         }
 
-        public List<AutoCompleteItem> Query(String queryName, String connection, Dictionary<string, string> args, Job task = null)
+        public override List<AutoCompleteItem> Query(String queryName, String connection, Dictionary<string, string> args, Job task = null)
         {
             Console.Write("Building query");
             List<AutoCompleteItem> Result = new List<AutoCompleteItem>();

@@ -407,11 +407,11 @@ namespace GalveRixLib.DataSources
                 comm2.ExecuteNonQuery();
 
 
-                SqlCommand comm = new SqlCommand(
+                SqlCommand delete = new SqlCommand(
                     "" +
                     "UPDATE Tasks SET Deleted = 1 WHERE TaskID = '" + jq.ID.ToString() + "'; "
                     , sql);
-                comm.ExecuteNonQuery();
+                delete.ExecuteNonQuery();
 
                 return;
             }

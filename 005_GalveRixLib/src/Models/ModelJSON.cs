@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Microsoft.Graph.Models;
-using ScanWorkflow.dbStuff;
 
 namespace GalveRixLib.Models
 {

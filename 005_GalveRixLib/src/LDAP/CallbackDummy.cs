@@ -1,8 +1,9 @@
 using System;
 using System.Collections.Generic;
+using GalveRixLib;
 using WorkFlowUserSync.wfRef;
 
-namespace WorkFlowUserSync
+namespace LDAP
 {
 	/// <summary>
 	/// Callback implementation with empty members, used where the WCF duplex contract needs a
@@ -23,18 +24,6 @@ namespace WorkFlowUserSync
 		}
 
 		public void PushJobsToUser(List<FJob> jobs)
-		{
-		}
-
-		public void UpdateMaps(Dictionary<Guid, FMap> maps, Guid user)
-		{
-		}
-
-		public void UpdateTemplates(List<MapTemplate> templates)
-		{
-		}
-
-		public void UpdateUndefinedDocs(List<FUMFile> maps)
 		{
 		}
 

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.DirectoryServices;
 using System.Xml.Serialization;
 
-namespace WorkFlowUserSync
+namespace LDAP
 {
     public class UserSession
     {
@@ -23,6 +23,8 @@ namespace WorkFlowUserSync
 
         public string UserLvl;
         public string Mail;
+        public string Domain;
+        public Guid deputySid;
 
         /// <summary>
         /// The key is the native GUID parsed from its string form when UseNativGuids is set, else
@@ -32,7 +34,7 @@ namespace WorkFlowUserSync
         {
 
             UserLvl = usl;
-            UserFullName = MainWindow.GetNameFromDE(De);
+            UserFullName = LdapReader.GetNameFromDE(De);
             if (LdapReader.UseNativGuids)
             {
                 userGuid = Guid.Parse(De.NativeGuid);

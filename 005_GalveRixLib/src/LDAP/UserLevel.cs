@@ -5,7 +5,7 @@ using System.IO;
 using System.Threading.Tasks;
 using System.Xml.Serialization;
 
-namespace WorkFlowUserSync
+namespace LDAP
 {
     public class UserLevel
     {

@@ -6,7 +6,7 @@ using System.Linq;
 using System.ServiceModel;
 using WorkFlowUserSync.wfRef;
 
-namespace WorkFlowUserSync
+namespace LDAP
 {
     public static class LdapReader
     {
@@ -14,10 +14,45 @@ namespace WorkFlowUserSync
 
         private static Dictionary<Guid, List<string>> UserDeps = new Dictionary<Guid, List<string>>();
 
-
-        public static wfRef.UserSession Convert(WorkFlowUserSync.UserSession lUser)
+        /// <summary>
+        /// The deputy a known workflow user has (the first of AssignedDeputyUsers), so that a sync
+        /// keeps it; 00000000-1337-0000-0000-000000000000 when there is none.
+        /// </summary>
+        public static Guid GetDep(Guid user)
         {
-            return new wfRef.UserSession() {
+            GalveRixLib.UserSession known = GalveRixLib.UserManagement.GetWFUserByGuid(user);
+            if (known != null && known.AssignedDeputyUsers.Count > 0 && Guid.TryParse(known.AssignedDeputyUsers[0], out Guid dep))
+            {
+                return dep;
+            }
+            return Guid.Parse("00000000-1337-0000-0000-000000000000");
+        }
+
+        /// <summary>
+        /// The object class of an entry as the directory names it ("user", "group",
+        /// "organizationalUnit", ...).
+        /// </summary>
+        public static string getClassType(DirectoryEntry de)
+        {
+            return de.SchemaClassName;
+        }
+
+        /// <summary>
+        /// The display name of an entry, else its RDN value (the name without "CN=").
+        /// </summary>
+        public static string GetNameFromDE(DirectoryEntry de)
+        {
+            if (de.Properties["displayName"].Count > 0)
+            {
+                return de.Properties["displayName"].Value.ToString();
+            }
+            return de.Name.Substring(de.Name.IndexOf('=') + 1);
+        }
+
+
+        public static GalveRixLib.UserSession Convert(LDAP.UserSession lUser)
+        {
+            return new GalveRixLib.UserSession() {
                 UserFullName = lUser.UserFullName,
                 sAMAccountName = lUser.sAMAccountName,
                 userGuid = lUser.userGuid,
@@ -32,12 +67,12 @@ namespace WorkFlowUserSync
         /// keeps the highest-ranked level and collects every group name of the mappings not
         /// excluded from the workflow.
         /// </summary>
-        public static List<WorkFlowUserSync.UserSession> GenerateFinalUseres(List<GroupMapping> mappings, bool disabledUseres)
+        public static List<LDAP.UserSession> GenerateFinalUseres(List<GroupMapping> mappings, bool disabledUseres)
         {
             // Reloads the custom levels first, since GetAllUserLvl throws on any level name it
             // does not know.
             UserLevel.load("..\\users\\userlevels.xml");
-            Dictionary<Guid, WorkFlowUserSync.UserSession> finalUsers = new Dictionary<Guid, WorkFlowUserSync.UserSession>();
+            Dictionary<Guid, LDAP.UserSession> finalUsers = new Dictionary<Guid, LDAP.UserSession>();
 
             foreach (GroupMapping maping in mappings)
             {
@@ -54,7 +89,7 @@ namespace WorkFlowUserSync
                         if (uDE.Value == false) {
                             luslv = "disabled";
                         }
-                        WorkFlowUserSync.UserSession lUser = new WorkFlowUserSync.UserSession(uDE.Key, luslv);
+                        LDAP.UserSession lUser = new LDAP.UserSession(uDE.Key, luslv);
                         
                         // The first hit creates the session with its own level; later hits only
                         // raise the level or add groups.
@@ -79,7 +114,7 @@ namespace WorkFlowUserSync
             }
 
             Console.WriteLine("to list");
-            List<WorkFlowUserSync.UserSession> toList = finalUsers.Values.ToList<WorkFlowUserSync.UserSession>();
+            List<LDAP.UserSession> toList = finalUsers.Values.ToList<LDAP.UserSession>();
 
             Console.WriteLine("sort");
             // Sorting by full name happens only after merging; dictionary order is not stable.
@@ -92,10 +127,10 @@ namespace WorkFlowUserSync
         /// Converts every session to the service type and sends the whole list in a single Inject
         /// call.
         /// </summary>
-        public static void InjectToWorkFlow(List<WorkFlowUserSync.UserSession> sessions)
+        public static void InjectToWorkFlow(List<LDAP.UserSession> sessions)
         {
-            List<wfRef.UserSession> uss = new List<wfRef.UserSession>();
-            foreach (WorkFlowUserSync.UserSession us in sessions)
+            List<GalveRixLib.UserSession> uss = new List<GalveRixLib.UserSession>();
+            foreach (LDAP.UserSession us in sessions)
             {
                 uss.Add(Convert(us));
             }
@@ -103,7 +138,7 @@ namespace WorkFlowUserSync
             // The client is duplex, so it needs an instance context with a callback object even
             // though no callback is handled here.
             var instanceContext = new InstanceContext(new CallbackDummy());
-            wfRef.FrontEndWCFClient client = new wfRef.FrontEndWCFClient(instanceContext);
+            FrontEndWCFClient client = new FrontEndWCFClient(instanceContext);
 
             client.Inject(uss);
         }
@@ -121,7 +156,7 @@ namespace WorkFlowUserSync
 
             // Enter User directly
             Dictionary<DirectoryEntry, bool> individuums = new Dictionary<DirectoryEntry, bool>();
-            if (MainWindow.getClassType(de) == "user")
+            if (LdapReader.getClassType(de) == "user")
             {
                 individuums.Add(de, true);
             }
@@ -130,7 +165,7 @@ namespace WorkFlowUserSync
             foreach (object obj in de.Children)
             {
                 DirectoryEntry child = (DirectoryEntry)obj;
-                if (MainWindow.getClassType(child) == "user")
+                if (LdapReader.getClassType(child) == "user")
                 {
                     individuums.Add(child, true);
                 }
@@ -218,9 +253,9 @@ namespace WorkFlowUserSync
 
     }
 
-    internal class UserCompare : IComparer<WorkFlowUserSync.UserSession>
+    internal class UserCompare : IComparer<LDAP.UserSession>
     {
-        public int Compare(WorkFlowUserSync.UserSession x, WorkFlowUserSync.UserSession y)
+        public int Compare(LDAP.UserSession x, LDAP.UserSession y)
         {
             return string.Compare(x.UserFullName, y.UserFullName);
         }

@@ -1,6 +1,6 @@
 using System.DirectoryServices;
 
-namespace WorkFlowUserSync
+namespace LDAP
 {
     public class WatchSource
     {
@@ -15,7 +15,7 @@ namespace WorkFlowUserSync
         public WatchSource(DirectoryEntry de)
         {
             root = de;
-            DisplayName = MainWindow.GetNameFromDE(de);
+            DisplayName = LdapReader.GetNameFromDE(de);
             ADgroup = de.Path;
 
         }

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-namespace WorkFlowUserSync
+namespace LDAP
 {
     public class GroupMapping
     {
@@ -36,10 +36,11 @@ namespace WorkFlowUserSync
 
 
         /// <summary>
-        /// Serialized form of LdapPaths: the getter rebuilds the list from the dictionary each
-        /// time, and the setter replaces the dictionary; a duplicate path in the value throws.
+        /// Serialized form of LdapPaths: the getter rebuilds the array from the dictionary each
+        /// time, and the setter replaces the dictionary; a duplicate path in the value throws. An
+        /// array, so that XML and JSON readers hand the paths to the setter.
         /// </summary>
-        public List<LdapLvl> LdapPathsKvp
+        public LdapLvl[] LdapPathsKvp
         {
 
             get
@@ -50,7 +51,7 @@ namespace WorkFlowUserSync
                     ldapPathsKvp.Add(new LdapLvl(k.Key, k.Value));
                 }
 
-                return ldapPathsKvp;
+                return ldapPathsKvp.ToArray();
             }
             set
             {

@@ -1,0 +1,61 @@
+using GalveRixLib.DataSources;
+using Mono.Data.Sqlite;
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Xunit;
+
+namespace WorkFlow.Tests
+{
+    /// <summary>
+    /// The Oracle and SQL Anywhere sources, through their stand-in clients on a SQLite file.
+    /// </summary>
+    public class DataSourceStandInTests
+    {
+        static string Server()
+        {
+            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".db");
+            using (var con = new SqliteConnection("Data Source=" + file + ";Version=3"))
+            {
+                con.Open();
+                var cmd = con.CreateCommand();
+                cmd.CommandText = "CREATE TABLE stub_users(name TEXT, password TEXT); INSERT INTO stub_users VALUES('wf','geheim');" +
+                    "CREATE TABLE kunden(nr INTEGER, name TEXT); INSERT INTO kunden VALUES(1,'Meyer'); INSERT INTO kunden VALUES(2,'Mertens'); INSERT INTO kunden VALUES(3,'Schulz');";
+                cmd.ExecuteNonQuery();
+            }
+            DataSource.querys["kunden.query"] = "SELECT nr, name FROM kunden WHERE name LIKE '#filter#%' ORDER BY nr";
+            return file;
+        }
+
+        [Fact]
+        public void OracleSourceAnswersTheQueryWithItsArguments()
+        {
+            var source = new DataSourceOracle() { ID = "orcl", DataBaseServer = Server(), UserName = "wf", PW = "geheim" };
+            var rows = source.Query("kunden.query", "", new Dictionary<string, string> { { "filter", "Me" } });
+            Assert.Equal(2, rows.Count);
+            Assert.Equal("Mertens", rows[1].sqlResult["name"]);
+            Assert.Empty(source.Query("unknown.query", "", new Dictionary<string, string>()));
+        }
+
+        [Fact]
+        public void SqlAnywhereSourceAnswersTheQueryAndRefusesAWrongPassword()
+        {
+            var source = new DataSourceSAW() { ID = "saw", DataBaseServer = Server(), UserName = "wf", PW = "geheim" };
+            var rows = source.Query("kunden.query", "", new Dictionary<string, string> { { "filter", "Sch" } });
+            Assert.Equal("3", Assert.Single(rows).sqlResult["nr"]);
+
+            source.PW = "falsch";
+            Assert.False(DataSourceSAW.TestSQLAnywhereCon(source).Item1);
+            Assert.Contains("__ERROR", source.Query("kunden.query", "", new Dictionary<string, string> { { "filter", "Sch" } })[0].sqlResult.Keys);
+        }
+
+        [Fact]
+        public void OracleConnectionTestReportsAMissingServer()
+        {
+            var source = new DataSourceOracle() { ID = "orcl", DataBaseServer = "/nonexistent/orcl.db", UserName = "wf", PW = "geheim" };
+            var result = DataSourceOracle.TestOracleCon(source);
+            Assert.False(result.Item1);
+            Assert.Contains("not found", result.Item2);
+        }
+    }
+}
