@@ -11,12 +11,12 @@ namespace GalveRixLib
         {
             TypeNameHandling = TypeNameHandling.None // Prevents adding the $type property
         };
-        public static string Post(Object o, UserSession us, ApiResult r = ApiResult.Success)
+        public static string Post(Object o = null, UserSession us = null, ApiResult result = ApiResult.Success)
         {
             var ar = new ApiResp()
             {
                 UserInfo = us,
-                Result = r.ToString(),
+                Result = result.ToString(),
                 Content = o
             };
             var json = JsonConvert.SerializeObject(ar, Formatting.None,jss);

@@ -753,7 +753,7 @@ namespace GalveRixLib
             return "";
         }
         //Save is invoked anywhere in portal - changed fields, velocity vars, skript calls, action calls etc.. - that means we have to lock/unlock the file here or better in getversion etc
-        public bool Save(string sAMAcc, bool dpcForceFinishTask = false)
+        public bool Save(string sAMAcc = "", bool dpcForceFinishTask = false)
         {
             Console.WriteLine("Save Task - LUE: " + LastUserEdit);
             if (!IsPublished)

@@ -343,7 +343,9 @@ namespace GalveRixLib
         public enum lng
         {
             GER,
-            ENG
+            ENG,
+            deu = GER,
+            eng = ENG
         }
     }
 }

@@ -57,7 +57,17 @@ namespace GalveRixLib
             List,
             Separator,
             Memo,
-            MultiValue
+            MultiValue,
+            // the type names of the capture engine (DPC)
+            BOOLEAN,
+            STRING,
+            DATETIME,
+            DECIMAL,
+            INTEGER,
+            NOTHING,
+            REGIONALSTRING,
+            STRINGFROMLIST,
+            STRINGLIST
         }
         #endregion Public Enums
         #region Public Methods

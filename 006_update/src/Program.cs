@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using WorkFlowUserSync;
+using LDAP;
 
 namespace update
 {

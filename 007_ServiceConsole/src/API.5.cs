@@ -1,10 +1,10 @@
 using DBManager;
 using GalveRixLib;
 using GalveRixLib.API;
-using GalveRixLib.DBTemplates;
 using GalveRixLib.Models;
-using GalveRixLib.WorkFlow;
 using LDAP;
+using UserLevel = GalveRixLib.UserLevel;
+using UserSession = GalveRixLib.UserSession;
 using LDAP.Models;
 using Microsoft.CSharp;
 using Newtonsoft.Json;
@@ -303,7 +303,7 @@ namespace ServiceConsole {
                     }
 
                     if (name == "ClientSecret" || name == "LDAPPassword") {
-                        value = EntraIDHandler.EncryptSecret(value);
+                        value = GalveRixLib.EntraIDHandler.EncryptSecret(value);
                         Core.ChangeSettings(name, value);
                         result = ApiResp.Post("", co.UserInfo);
                     } else {
@@ -369,7 +369,7 @@ namespace ServiceConsole {
                         ldapUser = Core.LDAPPaths.Find(x => x.LDAPName == Name);
                         string decodedLDAPPassword = ldapUser.LDAPPassword;
                         if ( decodedLDAPPassword != "" ) {
-                            decodedLDAPPassword = EntraIDHandler.DecryptSecret( decodedLDAPPassword );
+                            decodedLDAPPassword = GalveRixLib.EntraIDHandler.DecryptSecret( decodedLDAPPassword );
                         }
 
 

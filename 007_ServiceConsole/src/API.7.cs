@@ -4,6 +4,7 @@ using System.Text;
 using System.IO;
 using GalveRixLib.API;
 using GalveRixLib;
+using DataSources = GalveRixLib.DataSources;
 using System.ServiceModel.Web;
 using Newtonsoft.Json;
 namespace ServiceConsole

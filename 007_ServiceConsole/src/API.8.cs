@@ -20,10 +20,8 @@ using System.Net.Http;
 using System.Net.Mail;
 using System.Dynamic;
 using System.ServiceModel.Web;
-using GalveRixLib.Activities;
 using GalveRixLib.DataSources;
 using Newtonsoft.Json;
-using static GalveRixLib.Enums;
 using System.DirectoryServices;
 using System.Threading;
 using System.Net.Http.Headers;
@@ -31,7 +29,7 @@ using System.Security.AccessControl;
 
 namespace ServiceConsole
 {
-    public class API : GalveRixLib.API.IAPI
+    public partial class API : GalveRixLib.API.IAPI
     {
         public Stream SaveDataSources(Stream post, String type, String delete)
         {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using GalveRixLib;
+using DataSources = GalveRixLib.DataSources;
 using System.Linq;
 using System.Threading;
 using DBManager;

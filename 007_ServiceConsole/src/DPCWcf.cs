@@ -407,7 +407,7 @@ namespace ServiceConsole
 
         public List<Guid> SearchTasksAdvanced(SearchModel search)
         {
-            return Core.SearchTasksAdvanced(search, true);
+            return Core.SearchTasksAdvanced(search, true).Select(j => j.ID).ToList();
         }
 
         public List<Job> GetWorkFlowTasks(Guid WorkFlowID)

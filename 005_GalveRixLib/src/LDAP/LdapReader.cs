@@ -4,6 +4,8 @@ using System.DirectoryServices;
 using System.IO;
 using System.Linq;
 using System.ServiceModel;
+using LDAP.Models;
+using Newtonsoft.Json;
 using WorkFlowUserSync.wfRef;
 
 namespace LDAP
@@ -11,6 +13,64 @@ namespace LDAP
     public static class LdapReader
     {
         public static bool UseNativGuids = false;
+
+        /// <summary>
+        /// The account name the last failed walk stopped at, for the error message.
+        /// </summary>
+        public static string ErrUser = "";
+
+        /// <summary>
+        /// The configured directories; a path is bound with the account of the one on its server.
+        /// </summary>
+        private static List<LDAPPaths> Paths = new List<LDAPPaths>();
+
+        /// <summary>
+        /// Takes the template as the web client sends it (JSON) and returns it as the XML file.
+        /// </summary>
+        public static string CreateTemplate(string json)
+        {
+            GroupMapping.Mappings = JsonConvert.DeserializeObject<List<GroupMapping>>(json);
+            return XS.Serialize(typeof(List<GroupMapping>), GroupMapping.Mappings);
+        }
+
+        /// <summary>
+        /// Reads the template file (XML) and returns it as JSON for the web client.
+        /// </summary>
+        public static string LoadTemplate(string xml)
+        {
+            GroupMapping.Mappings = (List<GroupMapping>)XS.DeSerialize(typeof(List<GroupMapping>), xml);
+            return JsonConvert.SerializeObject(GroupMapping.Mappings);
+        }
+
+        /// <summary>
+        /// The users a JSON template would give, as JSON, without saving anything.
+        /// </summary>
+        public static string CreatePreview(string json, bool addDisabled, List<LDAPPaths> paths)
+        {
+            return JsonConvert.SerializeObject(GenerateFinalUseres(JsonConvert.DeserializeObject<List<GroupMapping>>(json), addDisabled, paths));
+        }
+
+        public static List<LDAP.UserSession> GenerateFinalUseres(List<GroupMapping> mappings, bool disabledUseres, List<LDAPPaths> paths)
+        {
+            Paths = paths ?? new List<LDAPPaths>();
+            return GenerateFinalUseres(mappings, disabledUseres);
+        }
+
+        private static string Server(string path)
+        {
+            path = path.Substring(path.IndexOf("//") + 2);
+            return path.Split('/')[0].ToLower();
+        }
+
+        private static DirectoryEntry Bind(string path)
+        {
+            LDAPPaths p = Paths.Find(x => !string.IsNullOrEmpty(x.LDAPPath) && !string.IsNullOrEmpty(x.LDAPUsername) && Server(x.LDAPPath) == Server(path));
+            if (p == null)
+            {
+                return new DirectoryEntry(path);
+            }
+            return new DirectoryEntry(path, p.LDAPUsername, string.IsNullOrEmpty(p.LDAPPassword) ? "" : GalveRixLib.EntraIDHandler.DecryptSecret(p.LDAPPassword));
+        }
 
         private static Dictionary<Guid, List<string>> UserDeps = new Dictionary<Guid, List<string>>();
 
@@ -152,7 +212,7 @@ namespace LDAP
         /// </summary>
         public static Dictionary<DirectoryEntry, bool> SearchForUseres(string path, bool addDisabled)
         {
-            DirectoryEntry de = new DirectoryEntry(path);
+            DirectoryEntry de = Bind(path);
 
             // Enter User directly
             Dictionary<DirectoryEntry, bool> individuums = new Dictionary<DirectoryEntry, bool>();
