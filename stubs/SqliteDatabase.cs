@@ -5,6 +5,7 @@
 using Mono.Data.Sqlite;
 using System;
 using System.Data;
+using System.Data.Common;
 using System.IO;
 
 namespace StandIn
@@ -43,5 +44,26 @@ namespace StandIn
             cmd.CommandText = sql;
             return cmd.ExecuteReader();
         }
+
+        /// <summary>
+        /// A connection-string value, or "" when it is not set.
+        /// </summary>
+        public static string Value(this DbConnectionStringBuilder builder, string key)
+        {
+            return builder.TryGetValue(key, out object v) ? v.ToString() : "";
+        }
+    }
+
+    /// <summary>
+    /// The reader members the data sources call, over the SQLite reader.
+    /// </summary>
+    public class DataReader
+    {
+        readonly IDataReader reader;
+        internal DataReader(IDataReader reader) { this.reader = reader; }
+        public bool Read() => reader.Read();
+        public int FieldCount => reader.FieldCount;
+        public string GetName(int i) => reader.GetName(i);
+        public object GetValue(int i) => reader.GetValue(i);
     }
 }

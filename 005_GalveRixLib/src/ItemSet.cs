@@ -1,5 +1,4 @@
 using GalveRixLib.DataSources;
-using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
@@ -28,7 +27,7 @@ namespace GalveRixLib
                     ret.Add(new ItemSet()
                     {
                         ID = Guid.Parse(RDR["ItemID"].ToString()),
-                        Values = JsonConvert.DeserializeObject<List<KeyValue<string, string>>>(RDR["ItemValues"].ToString())
+                        Values = ToSQL.FromList<KeyValue<string, string>>(RDR["ItemValues"].ToString())
                     });
                 }
             }
@@ -38,12 +37,7 @@ namespace GalveRixLib
         public string toQuery(DateTime lastAction, Guid taskId)
         {
             return "INSERT INTO [DB_PREFIX]Items (\"dbID\", \"ItemID\", \"ItemValues\") VALUES ('[DBID]', '"
-                + ID.ToString() + "', '" + GetListID(JsonConvert.SerializeObject(Values)) + "'); ";
-        }
-
-        private static string GetListID(string content)
-        {
-            return SystemDataSource.GetListID(content).ToString();
+                + ID.ToString() + "', '" + ToSQL.ListID(Values) + "'); ";
         }
     }
 }

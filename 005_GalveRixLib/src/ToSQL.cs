@@ -34,8 +34,8 @@ namespace GalveRixLib
         public static List<EGUID> ToListEGuid(string s) => FromList<Guid>(s).Select(x => new EGUID() { guid = x }).ToList();
         public static List<KeyValue<Guid, Guid>> ToFilePositionRelations(string s) => FromList<KeyValue<Guid, Guid>>(s);
 
-        private static string ListID<T>(List<T> l) => SystemDataSource.GetListID(JsonConvert.SerializeObject(l ?? new List<T>())).ToString();
+        internal static string ListID<T>(List<T> l) => SystemDataSource.GetListID(JsonConvert.SerializeObject(l ?? new List<T>())).ToString();
 
-        private static List<T> FromList<T>(string s) => string.IsNullOrEmpty(s) ? new List<T>() : JsonConvert.DeserializeObject<List<T>>(s);
+        internal static List<T> FromList<T>(string s) => string.IsNullOrEmpty(s) ? new List<T>() : JsonConvert.DeserializeObject<List<T>>(s);
     }
 }

@@ -10,10 +10,9 @@ namespace Oracle.ManagedDataAccess.Client
 {
     public class OracleConnectionStringBuilder : DbConnectionStringBuilder
     {
-        string Get(string key) => TryGetValue(key, out object v) ? v.ToString() : "";
-        public string UserID { get => Get("User ID"); set => this["User ID"] = value; }
-        public string Password { get => Get("Password"); set => this["Password"] = value; }
-        public string DataSource { get => Get("Data Source"); set => this["Data Source"] = value; }
+        public string UserID { get => this.Value("User ID"); set => this["User ID"] = value; }
+        public string Password { get => this.Value("Password"); set => this["Password"] = value; }
+        public string DataSource { get => this.Value("Data Source"); set => this["Data Source"] = value; }
     }
 
     public class OracleConnection
@@ -40,13 +39,8 @@ namespace Oracle.ManagedDataAccess.Client
         public OracleDataReader ExecuteReader() => new OracleDataReader(SqliteDatabase.Execute(Connection?.Database, CommandText));
     }
 
-    public class OracleDataReader
+    public class OracleDataReader : DataReader
     {
-        readonly IDataReader reader;
-        internal OracleDataReader(IDataReader reader) { this.reader = reader; }
-        public bool Read() => reader.Read();
-        public int FieldCount => reader.FieldCount;
-        public string GetName(int i) => reader.GetName(i);
-        public object GetValue(int i) => reader.GetValue(i);
+        internal OracleDataReader(IDataReader reader) : base(reader) { }
     }
 }

@@ -10,12 +10,11 @@ namespace Sap.Data.SQLAnywhere
 {
     public class SAConnectionStringBuilder : DbConnectionStringBuilder
     {
-        string Get(string key) => TryGetValue(key, out object v) ? v.ToString() : "";
-        public string UserID { get => Get("UID"); set => this["UID"] = value; }
-        public string Password { get => Get("PWD"); set => this["PWD"] = value; }
-        public string DatabaseName { get => Get("DBN"); set => this["DBN"] = value; }
-        public string ServerName { get => Get("ServerName"); set => this["ServerName"] = value; }
-        public string Host { get => Get("Host"); set => this["Host"] = value; }
+        public string UserID { get => this.Value("UID"); set => this["UID"] = value; }
+        public string Password { get => this.Value("PWD"); set => this["PWD"] = value; }
+        public string DatabaseName { get => this.Value("DBN"); set => this["DBN"] = value; }
+        public string ServerName { get => this.Value("ServerName"); set => this["ServerName"] = value; }
+        public string Host { get => this.Value("Host"); set => this["Host"] = value; }
     }
 
     public class SAConnection
@@ -44,13 +43,8 @@ namespace Sap.Data.SQLAnywhere
         public SADataReader ExecuteReader() => new SADataReader(SqliteDatabase.Execute(connection.Database, CommandText));
     }
 
-    public class SADataReader
+    public class SADataReader : DataReader
     {
-        readonly IDataReader reader;
-        internal SADataReader(IDataReader reader) { this.reader = reader; }
-        public bool Read() => reader.Read();
-        public int FieldCount => reader.FieldCount;
-        public string GetName(int i) => reader.GetName(i);
-        public object GetValue(int i) => reader.GetValue(i);
+        internal SADataReader(IDataReader reader) : base(reader) { }
     }
 }

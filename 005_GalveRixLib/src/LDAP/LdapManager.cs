@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.DirectoryServices;
+using System.Linq;
 
 namespace LDAP
 {
@@ -19,8 +20,9 @@ namespace LDAP
             {
                 children.Add(Describe(child));
             }
-            var element = Describe(root);
-            return new Dictionary<string, object>() { { "Name", element["Name"] }, { "Path", element["Path"] }, { "Type", element["Type"] }, { "Children", children } };
+            var element = Describe(root).ToDictionary(kv => kv.Key, kv => (object)kv.Value);
+            element.Add("Children", children);
+            return element;
         }
 
         private static Dictionary<string, string> Describe(DirectoryEntry de)

@@ -15,7 +15,8 @@ namespace LDAP
         public static bool UseNativGuids = false;
 
         /// <summary>
-        /// The account name the last failed walk stopped at, for the error message.
+        /// The directory entry the last walk was reading when it failed, for the error message;
+        /// empty when the walk went through.
         /// </summary>
         public static string ErrUser = "";
 
@@ -132,12 +133,14 @@ namespace LDAP
             // Reloads the custom levels first, since GetAllUserLvl throws on any level name it
             // does not know.
             UserLevel.load("..\\users\\userlevels.xml");
+            ErrUser = "";
             Dictionary<Guid, LDAP.UserSession> finalUsers = new Dictionary<Guid, LDAP.UserSession>();
 
             foreach (GroupMapping maping in mappings)
             {
                 foreach (KeyValuePair<string, string> lPath in maping.LdapPaths)
                 {
+                    ErrUser = lPath.Key;
                     foreach (KeyValuePair<DirectoryEntry, bool> uDE in SearchForUseres(lPath.Key, disabledUseres))
                     {
                         // The level comes from the value of the path entry, so different paths of
@@ -149,6 +152,7 @@ namespace LDAP
                         if (uDE.Value == false) {
                             luslv = "disabled";
                         }
+                        ErrUser = uDE.Key.Path;
                         LDAP.UserSession lUser = new LDAP.UserSession(uDE.Key, luslv);
                         
                         // The first hit creates the session with its own level; later hits only
@@ -180,6 +184,7 @@ namespace LDAP
             // Sorting by full name happens only after merging; dictionary order is not stable.
             toList.Sort(new UserCompare());
 
+            ErrUser = "";
             return toList;
         }
 
