@@ -82,6 +82,7 @@ namespace GalveRixLib
         {
             TL = new LNG();
             slng = l;
+            lngs.Clear();
             // Every key added for one language should also be added for the other, so a language
             // switch and ToCSV find the same set.
             if (l == LNG.lng.GER)

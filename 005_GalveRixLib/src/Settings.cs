@@ -206,11 +206,12 @@ namespace GalveRixLib
         }
 
         /// <summary>
-        /// Uses Add, so it throws if any key is already present; it must run only once per process,
-        /// before the ini is read.
+        /// Starts from the defaults again, so a restart inside the same process reads the ini anew;
+        /// it runs before the ini is read.
         /// </summary>
         public static void CreateIni()
         {
+            SetDict.Clear();
             SetDict.Add("RootFolder", "");
             SetDict.Add("JobFolder", @"jobs\");
             SetDict.Add("CfgFolder", @"cfg\");

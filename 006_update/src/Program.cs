@@ -82,6 +82,8 @@ namespace update
                     error = true;
                 }
             }
+            // The template is required; without -t the usage is shown.
+            if (temaplatePath == "") { error = true; }
 
             if (!error)
             {
@@ -115,8 +117,7 @@ namespace update
                     Log("Template Path:   " + temaplatePath);
                 } catch
                 {
-                    // An empty or invalid template path makes Path.GetFullPath throw, so in
-                    // practice the tool cannot run without -t.
+                    // An invalid template path makes Path.GetFullPath throw.
                     StopThis(logs);
                 }
                 Log("");

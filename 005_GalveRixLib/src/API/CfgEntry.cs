@@ -45,7 +45,8 @@ namespace GalveRixLib.API
         // Define a method to initialize the CfgEntry.
         public static void Init()
         {
-            // Add all the configuration entries and their default values to the dictionary.
+            // Add all the configuration entries and their default values to the dictionary, anew on a restart.
+            CfgEntrys.Clear();
             CfgEntrys.Add("JobFolder", new CfgEntry("JobFolder", "string", "__PATH_TSKS__", "jobs\\", ""));
             CfgEntrys.Add("CfgFolder", new CfgEntry("CfgFolder", "string", "__PATH_CFG__", "cfg\\", ""));
             CfgEntrys.Add("NewFolder", new CfgEntry("NewFolder", "string", "__PATH_NEW__", "jobs\\new\\", ""));

@@ -1,0 +1,68 @@
+using System;
+using System.Collections.Concurrent;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Threading;
+
+namespace WorkFlow.Tests
+{
+    /// <summary>
+    /// The built server (ServiceConsole.exe exe) started under Mono in a fresh working folder,
+    /// with its console at hand. Needs the stand-ins of stubs/start.sh running.
+    /// </summary>
+    public sealed class RunningService : IDisposable
+    {
+        public static readonly string Root = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../.."));
+        public readonly string Folder = Path.Combine(Path.GetTempPath(), "wf-" + Guid.NewGuid().ToString("N"));
+        readonly Process process;
+        readonly BlockingCollection<string> lines = new BlockingCollection<string>();
+
+        public RunningService()
+        {
+            string bin = Path.Combine(Root, "007_ServiceConsole/bin/Debug");
+            foreach (string folder in new[] { "cfg", "querys", "web/html" })
+                Directory.CreateDirectory(Path.Combine(Folder, folder));
+            File.Copy(Path.Combine(bin, "config.ini"), Path.Combine(Folder, "config.ini"));
+            var start = new ProcessStartInfo("mono", "\"" + Path.Combine(bin, "ServiceConsole.exe") + "\" exe")
+            {
+                WorkingDirectory = Folder, UseShellExecute = false,
+                RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true,
+            };
+            start.EnvironmentVariables["MONO_IOMAP"] = "all";
+            process = Process.Start(start);
+            process.OutputDataReceived += (s, e) => { if (e.Data != null) lines.Add(e.Data); };
+            process.ErrorDataReceived += (s, e) => { if (e.Data != null) lines.Add(e.Data); };
+            process.BeginOutputReadLine();
+            process.BeginErrorReadLine();
+            WaitFor("max file l");
+            for (int i = 0; i < 100 && !Get("/api/status").Contains("Running"); i++) Thread.Sleep(200);
+        }
+
+        /// <summary>Types a console command.</summary>
+        public void Type(string command) => process.StandardInput.WriteLine(command);
+
+        /// <summary>The first console line from now on that contains the text, or null after the wait.</summary>
+        public string WaitFor(string text, int seconds = 60)
+        {
+            DateTime end = DateTime.Now.AddSeconds(seconds);
+            while (lines.TryTake(out string line, Math.Max(0, (int)(end - DateTime.Now).TotalMilliseconds)))
+                if (line.Contains(text)) return line;
+            return null;
+        }
+
+        public static string Get(string path, int port = 9084)
+        {
+            try { using (var web = new WebClient()) return web.DownloadString("http://127.0.0.1:" + port + path); }
+            catch (WebException) { return ""; }
+        }
+
+        public bool Exited(int seconds) => process.WaitForExit(seconds * 1000);
+
+        public void Dispose()
+        {
+            if (!process.HasExited) { Type("shutdown"); if (!Exited(20)) process.Kill(); }
+            try { Directory.Delete(Folder, true); } catch (IOException) { }
+        }
+    }
+}
