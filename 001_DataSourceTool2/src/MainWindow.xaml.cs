@@ -107,7 +107,7 @@ namespace DataSourceTool2
 
         private void btnCloseCSV_Click(object sender, RoutedEventArgs e)
         {
-
+            Close();
         }
 
         private void btnOpenCSV_Click(object sender, RoutedEventArgs e)

@@ -20,7 +20,7 @@ namespace GalveRixLib.DataSources
         #region Methods
         public static void ReadSources(string path)
         {
-            string test = Path.Combine(path, "DataSourceCSV.xml");
+            string test = Path.Combine(path, "DataSourcesCSV.xml");
             if (File.Exists(test))
             {
                 List<DataSourceCSV> sources = (List<DataSourceCSV>)XSerializer.DeSerialize(typeof(List<DataSourceCSV>), File.ReadAllText(test));
