@@ -2,7 +2,7 @@ using System.DirectoryServices;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Media.Animation;
-using SwMessageBox;
+using LDAP;
 
 namespace WorkFlowUserSync
 {

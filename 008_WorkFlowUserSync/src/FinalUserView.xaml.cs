@@ -1,14 +1,14 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.DirectoryServices;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
-using SwMessageBox;
-using WorkFlowUserSync.Api.Rest;
-using GroupMapping = WorkFlowUserSync.Api.Rest.GroupMapping;
+using LDAP;
+using GroupMapping = LDAP.GroupMapping;
 
 namespace WorkFlowUserSync
 {
@@ -92,8 +92,8 @@ namespace WorkFlowUserSync
         }
 
         /// <summary>
-        /// Builds two placeholder entries told apart by their Guids: the fixed one labelled
-        /// "Unverändert" and Guid.Empty labelled "Keiner".
+        /// Lists the users to choose from, after two placeholder entries told apart by their Guids:
+        /// the fixed one labelled "Unverändert" and Guid.Empty labelled "Keiner".
         /// </summary>
         public void SetUserList(List<UserSession> usrs)
         {
@@ -105,6 +105,12 @@ namespace WorkFlowUserSync
             UserSession anyUser = new UserSession();
             anyUser.userGuid = Guid.Empty;
             anyUser.UserFullName = " -- Keiner -- ";
+
+            stpGroups.Children.Clear();
+            foreach (UserSession us in new[] { noUser, anyUser }.Concat(usrs))
+            {
+                stpGroups.Children.Add(new TextBlock() { Text = us.UserFullName, Tag = us.userGuid });
+            }
         }
 
         #endregion

@@ -9,11 +9,10 @@ using System.IO;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media.Animation;
-using SwMessageBox;
-using MessageBox = SwMessageBox.SWMessageBox;
-using MessageBoxButton = SwMessageBox.SWMessageBoxButton;
-using MessageBoxImage = SwMessageBox.SWMessageBoxImage;
-using WorkFlowUserSync.Api.Rest;
+using LDAP;
+using MessageBox = System.Windows.MessageBox;
+using MessageBoxButton = System.Windows.MessageBoxButton;
+using MessageBoxImage = System.Windows.MessageBoxImage;
 
 namespace WorkFlowUserSync
 {

@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace WorkFlowUserSync
+{
+    public partial class App : Application
+    {
+    }
+}
