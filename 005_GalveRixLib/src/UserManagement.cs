@@ -59,9 +59,8 @@ namespace GalveRixLib
         public static List<DirectoryEntry> FindAdUsers()
         {
             List<DirectoryEntry> entries = new List<DirectoryEntry>();
-            // Searches only the fixed OU given in this path, not Settings.settings.LdapRootPath,
-            // which GetUserMemberOf uses.
-            DirectorySearcher srchr = new DirectorySearcher(new DirectoryEntry(@"LDAP://dc01.corp.example:389/OU=MyBusiness,DC=corp,DC=example"));
+            // Searches the directory under Settings.settings.LdapRootPath, as GetUserMemberOf does.
+            DirectorySearcher srchr = new DirectorySearcher(new DirectoryEntry(Settings.settings.LdapRootPath));
             srchr.Filter = "(objectClass=user)";
             // A nonzero PageSize turns on paged search, so results above the server's per-query
             // limit still come back, page by page.

@@ -1,6 +1,6 @@
 // Stand-in for System.DirectoryServices.AccountManagement, which Mono does not ship: only the
-// members the server calls. It looks the identity up over LDAP with Mono's
-// System.DirectoryServices (sAMAccountName, else userPrincipalName or the distinguished name).
+// members the server calls. It looks the identity up over LDAP with the
+// System.DirectoryServices stand-in (sAMAccountName, else userPrincipalName or the distinguished name).
 using System;
 using System.DirectoryServices;
 
