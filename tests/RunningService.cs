@@ -4,6 +4,8 @@ using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Threading;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 
 namespace WorkFlow.Tests
 {
@@ -24,6 +26,8 @@ namespace WorkFlow.Tests
             foreach (string folder in new[] { "cfg", "querys", "web/html" })
                 Directory.CreateDirectory(Path.Combine(Folder, folder));
             File.Copy(Path.Combine(bin, "config.ini"), Path.Combine(Folder, "config.ini"));
+            Directory.CreateDirectory(Path.Combine(Folder, "users"));
+            File.Copy(Path.Combine(bin, "users/users.usr"), Path.Combine(Folder, "users/users.usr"));
             var start = new ProcessStartInfo("mono", "\"" + Path.Combine(bin, "ServiceConsole.exe") + "\" exe")
             {
                 WorkingDirectory = Folder, UseShellExecute = false,
@@ -56,6 +60,23 @@ namespace WorkFlow.Tests
             try { using (var web = new WebClient()) return web.DownloadString("http://127.0.0.1:" + port + path); }
             catch (WebException) { return ""; }
         }
+
+        /// <summary>A REST call as the web front end makes it: {USID, Content} in, ApiResp out.</summary>
+        public static JObject Post(string route, object content, string usid = "")
+        {
+            string body = JsonConvert.SerializeObject(new { USID = usid, Content = content is string ? content : JsonConvert.SerializeObject(content) });
+            var request = (HttpWebRequest)WebRequest.Create("http://127.0.0.1:9084/api/" + route);
+            request.Method = "POST";
+            request.KeepAlive = false;
+            request.ContentType = "text/plain; charset=utf-8";
+            byte[] bytes = System.Text.Encoding.UTF8.GetBytes(body);
+            using (Stream stream = request.GetRequestStream()) stream.Write(bytes, 0, bytes.Length);
+            using (var response = request.GetResponse())
+            using (var reader = new StreamReader(response.GetResponseStream()))
+                return JObject.Parse(reader.ReadToEnd());
+        }
+
+        public static string B64(string text) => Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(text));
 
         public bool Exited(int seconds) => process.WaitForExit(seconds * 1000);
 

@@ -381,14 +381,14 @@ namespace GalveRixLib
                     pair[0] = split[0].Trim();
                     pair[1] = split[1].Trim();
 
-                    // check to add "\" at the end of the string
+                    // check to add "\" at the end of the string, unless it ends with "/" already
                     if (pair[0].Contains("Folder") || pair[0].Contains("Path"))
                     {
                         if (!pair[0].Contains("Ldap"))
                         {
                             // Safe against an empty value only because the two-part split never
                             // yields an empty string.
-                            if (pair[1].Substring(pair[1].Length - 1) != "\\")
+                            if (pair[1].Substring(pair[1].Length - 1) != "\\" && pair[1].Substring(pair[1].Length - 1) != "/")
                             {
                                 pair[1] += "\\";
                             }
