@@ -1,4 +1,6 @@
 using System;
+using System.IO;
+using System.Linq;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -11,6 +13,10 @@ namespace WorkFlow.Tests
     [Collection("service")]
     public class RestApiTests : IClassFixture<RunningService>
     {
+        readonly RunningService service;
+
+        public RestApiTests(RunningService running) { service = running; }
+
         const string Admin = "0a000000-0000-4000-8000-000000000001";
         const string Maria = "0a000000-0000-4000-8000-000000000002";
 
@@ -27,6 +33,53 @@ namespace WorkFlow.Tests
             Assert.Equal("Success", (string)Login("bernd", "Bernd-2026")["Result"]);
             Assert.Equal("Failed", (string)Login("bernd", "falsch")["Result"]);
             Assert.Equal("Failed", (string)Login("carla", "Carla-2026")["Result"]);
+        }
+    
+
+        [Fact]
+        public void TaskIsListedOpenedAndFinishedWithAnActionThatWritesTheDoneEvent()
+        {
+            const string task = "7a5c0000-0000-4000-8000-000000000001";
+            var list = (JArray)RunningService.Post("tasks", new { types = "Rechnung", updatelvl = 0 }, Maria)["Content"]["d"];
+            Assert.Contains(list, t => (string)t["ID"] == task);
+
+            JObject opened = RunningService.Post("task/" + task + "/", "", Maria);
+            Assert.Equal("Meyer", (string)opened["Content"]["Jobdata"]["Attributes"][0]["Value"]);
+            Assert.True((bool)RunningService.Post("task/" + task + "/", "", "b2b2b2b2-0000-4000-8000-000000000002")["Content"]["AccessDenied"]);
+
+            RunningService.Post("task/" + task + "?action=" + RunningService.B64("Freigeben") + "&param=", RunningService.B64("{\"Betrag\":\"12,5\"}"), Maria);
+
+            string done = File.ReadAllText(Directory.GetFiles(Path.Combine(service.Folder, "jobs/done"))[0]);
+            Assert.Contains("<Action>Freigeben</Action>", done);
+            Assert.Contains("<valDouble>12.5</valDouble>", File.ReadAllText(Path.Combine(service.Folder, "jobs", task + ".job")));
+            Assert.Empty((JArray)RunningService.Post("tasks", new { types = "Rechnung", updatelvl = 0 }, Maria)["Content"]["d"]);
+        }
+
+        [Fact]
+        public void OnlyAnAdminChangesTheServerSettings()
+        {
+            Assert.Equal("invalidData", (string)RunningService.Post("setcfg", new { name = "SessionTimeOut", value = "30" }, Maria)["Result"]);
+            RunningService.Post("setcfg", new { name = "SessionTimeOut", value = "45" }, Admin);
+            Assert.Contains("\"45\"", File.ReadAllText(Path.Combine(service.Folder, "config.ini")));
+        }
+
+        [Fact]
+        public void ManualUserIsSavedAndCanLogOn()
+        {
+            RunningService.Post("savemanualuser?update=false", new { Login = "jonas", Password = RunningService.B64("Jonas-1"), EMail = "jonas@wf.local", FullName = "Jonas Neu", UserLvl = "user", Groups = new[] { "Sachbearbeitung" } }, Admin);
+            Assert.Equal("Jonas Neu", (string)Login("jonas", "Jonas-1")["UserInfo"]["UserFullName"]);
+            Assert.Contains("<sAMAccountName>jonas</sAMAccountName>", File.ReadAllText(Path.Combine(service.Folder, "users/users.usr")));
+        }
+
+        [Fact]
+        public void DirectoryTreeAndSyncPreviewComeFromTheConfiguredDirectory()
+        {
+            var tree = RunningService.Post("ldap?path=", "Default", Admin)["Content"];
+            Assert.Contains((JArray)tree["Children"], c => (string)c["Name"] == "Benutzer");
+
+            string template = "[{\"GroupName\":\"Verwaltung\",\"LdapPathsKvp\":[{\"lvl\":\"admin\",\"path\":\"LDAP://127.0.0.1:3890/CN=WF-Admins,OU=Gruppen,DC=wf,DC=local\"}]}]";
+            var preview = JArray.Parse((string)RunningService.Post("ldapPreview?addDisabled=false", template, Admin)["Content"]);
+            Assert.Equal("anna", (string)preview.Single()["sAMAccountName"]);
         }
     }
 }

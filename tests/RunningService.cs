@@ -28,6 +28,9 @@ namespace WorkFlow.Tests
             File.Copy(Path.Combine(bin, "config.ini"), Path.Combine(Folder, "config.ini"));
             Directory.CreateDirectory(Path.Combine(Folder, "users"));
             File.Copy(Path.Combine(bin, "users/users.usr"), Path.Combine(Folder, "users/users.usr"));
+            Directory.CreateDirectory(Path.Combine(Folder, "jobs"));
+            foreach (string task in Directory.GetFiles(Path.Combine(bin, "jobs"), "*.job"))
+                File.Copy(task, Path.Combine(Folder, "jobs", Path.GetFileName(task)));
             var start = new ProcessStartInfo("mono", "\"" + Path.Combine(bin, "ServiceConsole.exe") + "\" exe")
             {
                 WorkingDirectory = Folder, UseShellExecute = false,
@@ -35,8 +38,12 @@ namespace WorkFlow.Tests
             };
             start.EnvironmentVariables["MONO_IOMAP"] = "all";
             process = Process.Start(start);
-            process.OutputDataReceived += (s, e) => { if (e.Data != null) lines.Add(e.Data); };
-            process.ErrorDataReceived += (s, e) => { if (e.Data != null) lines.Add(e.Data); };
+            // The console is also kept in wf-service.log in the temp folder, for a failed run.
+            string log = Path.Combine(Path.GetTempPath(), "wf-service.log");
+            File.WriteAllText(log, "");
+            DataReceivedEventHandler keep = (s, e) => { if (e.Data != null) { lines.Add(e.Data); lock (lines) File.AppendAllText(log, e.Data + "\n"); } };
+            process.OutputDataReceived += keep;
+            process.ErrorDataReceived += keep;
             process.BeginOutputReadLine();
             process.BeginErrorReadLine();
             WaitFor("max file l");

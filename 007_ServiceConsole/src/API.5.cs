@@ -297,7 +297,7 @@ namespace ServiceConsole {
                     if (name.Contains("Folder")) {
                         string last = value.Substring(value.Length - 1);
 
-                        if (last != @"\") {
+                        if (last != @"\" && last != "/") {
                             value += @"\";
                         }
                     }

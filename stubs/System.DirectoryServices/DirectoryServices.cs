@@ -16,7 +16,6 @@ namespace System.DirectoryServices
 
     public class DirectoryEntry : IDisposable
     {
-        LdapConnection connection;
         PropertyCollection properties;
         string entryDn;
 
@@ -61,26 +60,41 @@ namespace System.DirectoryServices
             return Regex.IsMatch(Regex.Replace(Path ?? "", "^LDAP://", "", RegexOptions.IgnoreCase), "^[^/=<]*/") ? "LDAP://" + Server + "/" + dn : "LDAP://" + dn;
         }
 
-        internal LdapConnection Connection
+        /// <summary>
+        /// One connection per server for the whole process, bound anew with this entry's
+        /// credentials for each operation: closing a connection under Mono lets Novell's reader
+        /// thread end the process, so none is ever closed.
+        /// </summary>
+        static readonly Dictionary<string, LdapConnection> Connections = new Dictionary<string, LdapConnection>();
+
+        internal List<LdapEntry> Search(string dn, int scope, string filter)
         {
-            get
+            LdapConnection conn;
+            lock (Connections)
             {
-                if (connection == null)
+                if (!Connections.TryGetValue(Server, out conn) || !conn.Connected)
                 {
                     string[] hostPort = Server.Split(':');
-                    var conn = new LdapConnection();
+                    conn = new LdapConnection();
                     conn.Connect(hostPort[0], hostPort.Length > 1 ? int.Parse(hostPort[1]) : 389);
-                    try
-                    {
-                        conn.Bind(3, Username ?? "", Password ?? "");
-                    }
-                    catch (LdapException e)
-                    {
-                        throw new DirectoryServicesCOMException(e.Message);
-                    }
-                    connection = conn;
+                    Connections[Server] = conn;
                 }
-                return connection;
+            }
+            lock (conn)
+            {
+                try
+                {
+                    conn.Bind(3, Username ?? "", Password ?? "");
+                }
+                catch (LdapException e)
+                {
+                    throw new DirectoryServicesCOMException(e.Message);
+                }
+                var found = new List<LdapEntry>();
+                LdapSearchResults results = conn.Search(dn, scope, filter, null, false);
+                while (results.hasMore())
+                    found.Add(results.next());
+                return found;
             }
         }
 
@@ -103,8 +117,7 @@ namespace System.DirectoryServices
 
         public void RefreshCache(string[] propertyNames)
         {
-            LdapSearchResults results = Connection.Search(Dn, LdapConnection.SCOPE_BASE, "(objectClass=*)", null, false);
-            LdapEntry found = results.next();
+            LdapEntry found = Search(Dn, LdapConnection.SCOPE_BASE, "(objectClass=*)")[0];
             entryDn = found.DN;
             properties = new PropertyCollection(found);
         }
@@ -129,21 +142,13 @@ namespace System.DirectoryServices
         {
             get
             {
-                var children = new List<DirectoryEntry>();
-                LdapSearchResults results = Connection.Search(Dn, LdapConnection.SCOPE_ONE, "(objectClass=*)", null, false);
-                while (results.hasMore())
-                    children.Add(FromResult(this, results.next()));
-                return children;
+                return Search(Dn, LdapConnection.SCOPE_ONE, "(objectClass=*)").Select(found => FromResult(this, found)).ToList();
             }
         }
 
-        public void Close()
-        {
-            if (connection != null && connection.Connected) connection.Disconnect();
-            connection = null;
-        }
+        public void Close() { }
 
-        public void Dispose() => Close();
+        public void Dispose() { }
     }
 
     /// <summary>The attributes of an entry by name, in any case; objectGUID and objectSid as bytes.</summary>
@@ -203,10 +208,9 @@ namespace System.DirectoryServices
         {
             // Active Directory takes blanks between the parts of a filter; the LDAP syntax does not.
             string filter = Regex.Replace(string.IsNullOrEmpty(Filter) ? "(objectClass=*)" : Filter, @"\)\s+\(", ")(");
-            LdapSearchResults results = root.Connection.Search(root.Dn, (int)SearchScope, filter, null, false);
             var found = new SearchResultCollection();
-            while (results.hasMore())
-                found.Add(new SearchResult(DirectoryEntry.FromResult(root, results.next())));
+            foreach (LdapEntry entry in root.Search(root.Dn, (int)SearchScope, filter))
+                found.Add(new SearchResult(DirectoryEntry.FromResult(root, entry)));
             return found;
         }
 
