@@ -1,6 +1,8 @@
 using LDAP;
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using Xunit;
 
@@ -13,6 +15,25 @@ namespace WorkFlow.Tests
     public class DirectoryTests
     {
         const string Groups = "LDAP://127.0.0.1:3890/OU=Gruppen,DC=wf,DC=local";
+
+        /// <summary>Runs update.exe in a fresh folder holding the template; its console output.</summary>
+        internal static string RunUpdate(string folder, string arguments)
+        {
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(Path.Combine(folder, "template.xml"), XS.Serialize(typeof(List<GroupMapping>), Template()));
+            var start = new ProcessStartInfo("mono", "\"" + Path.Combine(RunningService.Root, "006_update/bin/Debug/update.exe") + "\" -t template.xml -nolog " + arguments)
+            {
+                WorkingDirectory = folder, UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardInput = true,
+            };
+            start.EnvironmentVariables["MONO_IOMAP"] = "all";
+            using (Process update = Process.Start(start))
+            {
+                update.StandardInput.Close();
+                string output = update.StandardOutput.ReadToEnd();
+                update.WaitForExit();
+                return output;
+            }
+        }
 
         static List<GroupMapping> Template()
         {
@@ -41,6 +62,20 @@ namespace WorkFlow.Tests
             Assert.Equal("bernd", file[1].sAMAccountName);
 
             Assert.DoesNotContain(LdapReader.GenerateFinalUseres(Template(), false), u => u.sAMAccountName == "carla");
+        }
+
+        [Fact]
+        public void UpdateWritesTheUsersFileAndKeepsTheOldOneAsBackup()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "wf-update-" + Guid.NewGuid().ToString("N"));
+            RunUpdate(folder, "-o users.usr");
+            RunUpdate(folder, "-o users.usr -backup -d");
+
+            var users = (List<UserSession>)XS.DeSerialize(typeof(List<UserSession>), File.ReadAllText(Path.Combine(folder, "users.usr")));
+            Assert.Equal("disabled", users.Single(u => u.sAMAccountName == "carla").UserLvl);
+            string backup = Directory.GetFiles(Path.Combine(folder, "backup")).Single();
+            Assert.DoesNotContain("carla", File.ReadAllText(backup));
+            Assert.Contains("-t           TemplateFilePath", RunUpdate(folder, "-o"));
         }
 
         [Fact]

@@ -81,5 +81,15 @@ namespace WorkFlow.Tests
             var preview = JArray.Parse((string)RunningService.Post("ldapPreview?addDisabled=false", template, Admin)["Content"]);
             Assert.Equal("anna", (string)preview.Single()["sAMAccountName"]);
         }
+    
+
+        [Fact]
+        public void UpdateInjectsTheDirectoryUsersIntoTheRunningServer()
+        {
+            DirectoryTests.RunUpdate(Path.Combine(service.Folder, "update"), "-inject");
+            string users = File.ReadAllText(Path.Combine(service.Folder, "users/users.usr"));
+            Assert.Contains("<sAMAccountName>anna</sAMAccountName>", users);
+            Assert.Contains("<sAMAccountName>admin</sAMAccountName>", users);
+        }
     }
 }

@@ -191,14 +191,15 @@ namespace WorkFlowUserSync.wfRef
             return base.Channel.GetUserStatsAsync(userSession);
         }
 
-        public bool Inject(System.Collections.Generic.List<GalveRixLib.UserSession> users)
+        /// <summary>A directory sync unless isLDAP is false, as the server's Inject defaults it.</summary>
+        public bool Inject(System.Collections.Generic.List<GalveRixLib.UserSession> users, bool isLDAP = true)
         {
-            return base.Channel.Inject(users);
+            return base.Channel.Inject(users, isLDAP);
         }
 
-        public System.Threading.Tasks.Task<bool> InjectAsync(System.Collections.Generic.List<GalveRixLib.UserSession> users)
+        public System.Threading.Tasks.Task<bool> InjectAsync(System.Collections.Generic.List<GalveRixLib.UserSession> users, bool isLDAP = true)
         {
-            return base.Channel.InjectAsync(users);
+            return base.Channel.InjectAsync(users, isLDAP);
         }
 
         public GalveRixLib.UserInformationResponse IsInUse(System.Guid task, GalveRixLib.UserSession userSession)

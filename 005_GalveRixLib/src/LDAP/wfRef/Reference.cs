@@ -103,10 +103,10 @@ namespace WorkFlowUserSync.wfRef {
         System.Threading.Tasks.Task<GalveRixLib.UserSessionsResponse> GetUserStatsAsync(GalveRixLib.UserSession userSession);
         
         [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/IFrontEndWCF/Inject", ReplyAction="http://tempuri.org/IFrontEndWCF/InjectResponse")]
-        bool Inject(System.Collections.Generic.List<GalveRixLib.UserSession> users);
+        bool Inject(System.Collections.Generic.List<GalveRixLib.UserSession> injectUsers, bool isLDAP);
         
         [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/IFrontEndWCF/Inject", ReplyAction="http://tempuri.org/IFrontEndWCF/InjectResponse")]
-        System.Threading.Tasks.Task<bool> InjectAsync(System.Collections.Generic.List<GalveRixLib.UserSession> users);
+        System.Threading.Tasks.Task<bool> InjectAsync(System.Collections.Generic.List<GalveRixLib.UserSession> injectUsers, bool isLDAP);
         
         [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/IFrontEndWCF/IsInUse", ReplyAction="http://tempuri.org/IFrontEndWCF/IsInUseResponse")]
         UserInformationResponse IsInUse(System.Guid task, GalveRixLib.UserSession userSession);
