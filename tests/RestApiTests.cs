@@ -1,5 +1,8 @@
 using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.IO;
+using System.ServiceModel;
 using System.Linq;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -90,6 +93,36 @@ namespace WorkFlow.Tests
             string users = File.ReadAllText(Path.Combine(service.Folder, "users/users.usr"));
             Assert.Contains("<sAMAccountName>anna</sAMAccountName>", users);
             Assert.Contains("<sAMAccountName>admin</sAMAccountName>", users);
+        }
+    
+
+        class Client : WorkFlowUserSync.wfRef.IFrontEndWCFCallback
+        {
+            public readonly BlockingCollection<string> Calls = new BlockingCollection<string>();
+            public void Kick(string msg) => Calls.Add("Kick " + msg);
+            public void Message(string text) => Calls.Add("Message " + text);
+            public void ping() { }
+            public void NextTaksID(Guid ntID) { }
+            public void PushJobsToUser(List<GalveRixLib.FJob> jobs) => Calls.Add("Push");
+        }
+
+        [Fact]
+        public void DesktopClientLogsOnOverNetTcpAndReceivesTheConsolesMessageAndKick()
+        {
+            var callback = new Client();
+            var client = new WorkFlowUserSync.wfRef.FrontEndWCFClient(new InstanceContext(callback), new NetTcpBinding(SecurityMode.None), new EndpointAddress("net.tcp://localhost:4530/"));
+            GalveRixLib.EpicResponse login = client.Login("bernd", RunningService.B64("Bernd-2026"), "WF");
+            Assert.Equal("b2b2b2b2-0000-4000-8000-000000000002", login.RequestUser.userGuid.ToString());
+            client.GetUser(login.RequestUser.userGuid, login.RequestUser.RequestCode);
+
+            service.Type("list users");
+            Assert.NotNull(service.WaitFor(" - bernd  (Bernd Berger)"));
+            service.Type("msg Feierabend");
+            Assert.True(callback.Calls.TryTake(out string message, 20000));
+            Assert.Equal("Message Feierabend", message);
+            service.Type("kick bernd");
+            Assert.True(callback.Calls.TryTake(out string kick, 20000));
+            Assert.Equal("Kick disconnected by admin", kick);
         }
     }
 }

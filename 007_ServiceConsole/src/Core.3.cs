@@ -36,10 +36,9 @@ namespace ServiceConsole
             // admin shortcut and the branch of the switch below.
             if(userLvl != -1)
                 user.UpdateLvl = userLvl;
-            // Only types[0] is added to the session's tabs, so types must hold at least one
-            // element; an empty array throws here. It is compared case-insensitively to avoid
-            // duplicate tabs.
-            if (!user.CurrentTabs.Any(s => s.Equals(types[0], StringComparison.OrdinalIgnoreCase)))
+            // Only types[0] is added to the session's tabs; an empty array (the desktop client's
+            // registration) adds none. It is compared case-insensitively to avoid duplicate tabs.
+            if (types.Length > 0 && !user.CurrentTabs.Any(s => s.Equals(types[0], StringComparison.OrdinalIgnoreCase)))
             {
                 user.CurrentTabs.Add(types[0]);
             }

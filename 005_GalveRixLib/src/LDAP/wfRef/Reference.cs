@@ -127,10 +127,10 @@ namespace WorkFlowUserSync.wfRef {
         System.Threading.Tasks.Task KickMeAsync(System.Guid userID);
         
         [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/IFrontEndWCF/Login", ReplyAction="http://tempuri.org/IFrontEndWCF/LoginResponse")]
-        EpicResponse Login(string Username, string PasswordCrypted, string DomainServerName);
+        EpicResponse Login([System.ServiceModel.MessageParameterAttribute(Name="name")] string Username, [System.ServiceModel.MessageParameterAttribute(Name="password")] string PasswordCrypted, string DomainServerName);
         
         [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/IFrontEndWCF/Login", ReplyAction="http://tempuri.org/IFrontEndWCF/LoginResponse")]
-        System.Threading.Tasks.Task<GalveRixLib.EpicResponse> LoginAsync(string Username, string PasswordCrypted, string DomainServerName);
+        System.Threading.Tasks.Task<GalveRixLib.EpicResponse> LoginAsync([System.ServiceModel.MessageParameterAttribute(Name="name")] string Username, [System.ServiceModel.MessageParameterAttribute(Name="password")] string PasswordCrypted, string DomainServerName);
         
         [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/IFrontEndWCF/PerformAXLogin", ReplyAction="http://tempuri.org/IFrontEndWCF/PerformAXLoginResponse")]
         EpicResponse PerformAXLogin(string userLoginName);
