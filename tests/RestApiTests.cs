@@ -124,5 +124,25 @@ namespace WorkFlow.Tests
             Assert.True(callback.Calls.TryTake(out string kick, 20000));
             Assert.Equal("Kick disconnected by admin", kick);
         }
+    
+
+        static bool Online(string user) =>
+            (bool)((JArray)RunningService.Post("configusers", "")["Content"]).Single(u => (string)u["userGuid"] == user)["Online"];
+
+        [Fact]
+        public void PushSocketMessagesSetAUserOnlineAndOffline()
+        {
+            Assert.Equal("open", (string)RunningService.Post("socketStatus", "")["Content"]);
+            using (var socket = new WebSocketSharp.WebSocket("ws://localhost:9700/"))
+            {
+                socket.Connect();
+                socket.Send(Maria + "ADD_USER");
+                Assert.NotNull(service.WaitFor("Maria Muster trying logging IN"));
+                Assert.True(Online(Maria));
+                socket.Send(Maria + "DEL_USER");
+                Assert.NotNull(service.WaitFor("Maria Muster trying logging OUT"));
+                Assert.False(Online(Maria));
+            }
+        }
     }
 }
