@@ -144,5 +144,14 @@ namespace WorkFlow.Tests
                 Assert.False(Online(Maria));
             }
         }
+    
+
+        [Fact]
+        public void StartingAWorkflowWritesTheTriggerForTheEngine()
+        {
+            RunningService.Post("startworkflow?type=" + RunningService.B64("Rechnung") + "&wfid=" + Guid.Empty, "", Maria);
+            string trigger = File.ReadAllText(Directory.GetFiles(Path.Combine(service.Folder, "jobs/New"), "*.txt").Single());
+            Assert.Equal(new[] { "Rechnung", "maria", "Sachbearbeitung", Guid.Empty.ToString() }, trigger.TrimStart('\uFEFF').Split(new[] { Environment.NewLine }, StringSplitOptions.None));
+        }
     }
 }

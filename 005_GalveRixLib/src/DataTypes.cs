@@ -55,7 +55,8 @@ namespace GalveRixLib
 
         public static string B64Decode(string str)
         {
-             _decryted = Convert.FromBase64String(str);
+             // Mono's UriTemplate cuts a query value at "=", so the padding is put back first.
+             _decryted = Convert.FromBase64String(str.PadRight(str.Length + (4 - str.Length % 4) % 4, '='));
             s = Encoding.UTF8.GetString(_decryted, 0, _decryted.Length);
             return s;
         }
