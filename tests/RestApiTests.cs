@@ -153,5 +153,45 @@ namespace WorkFlow.Tests
             string trigger = File.ReadAllText(Directory.GetFiles(Path.Combine(service.Folder, "jobs/New"), "*.txt").Single());
             Assert.Equal(new[] { "Rechnung", "maria", "Sachbearbeitung", Guid.Empty.ToString() }, trigger.TrimStart('\uFEFF').Split(new[] { Environment.NewLine }, StringSplitOptions.None));
         }
+    
+
+        [Fact]
+        public void CaptureEngineBuildsPublishesFindsAndFinishesATaskOverDpc()
+        {
+            var factory = new ChannelFactory<ServiceConsole.IDPCWcf>(new BasicHttpBinding() { MaxReceivedMessageSize = int.MaxValue }, "http://localhost:8082/dpc");
+            ServiceConsole.IDPCWcf dpc = factory.CreateChannel();
+            var task = new GalveRixLib.Job()
+            {
+                ID = Guid.NewGuid(), Caption = "Lieferschein 17", WorkFlowType = "Lieferung", TotalTimeoutDate = DateTime.MaxValue, EscalationDate = DateTime.MaxValue,
+                Users = new List<GalveRixLib.EGUID> { new GalveRixLib.EGUID() { guid = new Guid(Maria) } },
+                Attributes = new List<GalveRixLib.WFAttribute>(), Actions = new List<GalveRixLib.ActionDef>(),
+            };
+            Guid id = dpc.AddJob(task);
+            dpc.AddAttributeToJob(id, new GalveRixLib.WFAttribute() { Caption = "Lieferant", Type = GalveRixLib.WFAttribute.AttributeType.STRING, valString = "Nord GmbH" });
+            dpc.AddActionToTask(id, new GalveRixLib.ActionDef() { Caption = "Erledigt", GroupNames = new List<GalveRixLib.EString>() });
+            dpc.PublishJob(id);
+
+            Assert.Equal("Lieferschein 17", dpc.GetTask(id).Caption);
+            var search = new GalveRixLib.SearchModel() { WorkflowType = new List<GalveRixLib.EString> { new GalveRixLib.EString() { str = "lieferung" } } };
+            Assert.Equal(new[] { id }, dpc.SearchTasksAdvanced(search));
+            Assert.Contains(dpc.SearchTasks("Nord", true), j => j.ID == id);
+
+            dpc.FinishTask(id, new Guid(Maria), "Erledigt", "geprüft");
+            Assert.Contains(Directory.GetFiles(Path.Combine(service.Folder, "jobs/done")), f => File.ReadAllText(f).Contains("<Action>Erledigt</Action>"));
+            Assert.Empty(dpc.SearchTasksAdvanced(new GalveRixLib.SearchModel() { JobStatus = 1, TaskID = new List<GalveRixLib.EGUID> { new GalveRixLib.EGUID() { guid = id } } }));
+        }
+    
+
+        [Fact]
+        public void FileServerSendsThePagesAndThePackageWithThisServersAddresses()
+        {
+            foreach (string page in new[] { "/WorkFlow.html", "/LogOff.html", "/clientaccesspolicy.xml", "/SplashScreen.xaml" })
+                Assert.NotEqual("", RunningService.Get(page, 8081));
+            Assert.Contains("cross-domain-access", RunningService.Get("/clientaccesspolicy.xml", 8082));
+            using (var web = new System.Net.WebClient())
+            using (var xap = new ICSharpCode.SharpZipLib.Zip.ZipFile(new MemoryStream(web.DownloadData("http://127.0.0.1:8081/EWorkFlow.xap"))))
+            using (var config = new StreamReader(xap.GetInputStream(xap.GetEntry("ServiceReferences.ClientConfig"))))
+                Assert.Contains("net.tcp://127.0.0.1:4530/", config.ReadToEnd());
+        }
     }
 }
