@@ -1,7 +1,8 @@
 #!/usr/bin/env bash
 # Starts, in the background and on 127.0.0.1 only, the stand-ins the server and the tests use:
 # the push-socket relay (ws://localhost:9700/) and the Active Directory stand-in
-# (ldap://127.0.0.1:3890/). Each one already running is left as it is.
+# (ldap://127.0.0.1:3890/), and Debian's MariaDB for the MySQL data source (127.0.0.1:3306, its
+# data in a temp folder, with mariadb/sample.sql). Each one already running is left as it is.
 set -euo pipefail
 cd "$(dirname "$0")"
 listening() { (exec 3<>"/dev/tcp/127.0.0.1/$1") 2>/dev/null; }
@@ -14,3 +15,10 @@ start() { # port, folder, script
 }
 start 9700 push-socket relay.js
 start 3890 ldap server.js
+if ! listening 3306; then
+  data="${TMPDIR:-/tmp}/wf-mariadb"
+  [ -d "$data/mysql" ] || mariadb-install-db --datadir="$data" --user="$(id -un)" >/dev/null 2>&1
+  (nohup mariadbd --datadir="$data" --user="$(id -un)" --bind-address=127.0.0.1 --port=3306 --socket="$data/mariadb.sock" >/dev/null 2>&1 &)
+  for _ in $(seq 100); do listening 3306 && break; sleep 0.2; done
+  mariadb --socket="$data/mariadb.sock" -u root < mariadb/sample.sql
+fi

@@ -8,7 +8,8 @@ using Xunit;
 namespace WorkFlow.Tests
 {
     /// <summary>
-    /// The Oracle and SQL Anywhere sources, through their stand-in clients on a SQLite file.
+    /// The Oracle and SQL Anywhere sources, through their stand-in clients on a SQLite file, and the
+    /// MySQL source on the MariaDB that stubs/start.sh starts.
     /// </summary>
     public class DataSourceStandInTests
     {
@@ -56,6 +57,19 @@ namespace WorkFlow.Tests
             var result = DataSourceOracle.TestOracleCon(source);
             Assert.False(result.Item1);
             Assert.Contains("not found", result.Item2);
+        }
+    
+
+        [Fact]
+        public void MySqlSourceAnswersFromMariaDbAndEscapesItsArguments()
+        {
+            DataSource.querys["mkunden.query"] = "SELECT nr, name FROM workflow.kunden WHERE name LIKE '#filter#%' ORDER BY nr";
+            var source = new DataSourceMySQL() { ID = "mysql", DataBaseServer = "127.0.0.1", Port = "3306", UserName = "wf", PW = "wf-2026" };
+            var rows = source.Query("mkunden.query", "", new Dictionary<string, string> { { "filter", "Me" } });
+            Assert.Equal(new[] { "Meyer", "Mertens" }, rows.ConvertAll(r => r.sqlResult["name"]));
+            Assert.Empty(source.Query("mkunden.query", "", new Dictionary<string, string> { { "filter", "x' OR 'a'='a" } }));
+            Assert.True(DataSourceMySQL.TestMySQLCon(source).Item1);
+            Assert.False(DataSourceMySQL.TestMySQLCon(new DataSourceMySQL() { DataBaseServer = "127.0.0.1", Port = "3306", UserName = "wf", PW = "falsch" }).Item1);
         }
     }
 }
