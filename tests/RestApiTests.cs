@@ -193,5 +193,42 @@ namespace WorkFlow.Tests
             using (var config = new StreamReader(xap.GetInputStream(xap.GetEntry("ServiceReferences.ClientConfig"))))
                 Assert.Contains("net.tcp://127.0.0.1:4530/", config.ReadToEnd());
         }
+    
+
+        [Fact]
+        public void CaptureEngineKeepsStampsAndAnnotationsPerWorkflowFile()
+        {
+            var dpc = new ChannelFactory<ServiceConsole.IDPCWcf>(new BasicHttpBinding() { MaxReceivedMessageSize = int.MaxValue }, "http://localhost:8082/dpc").CreateChannel();
+            const string pixel = "iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNkYPhfDwAChwGA60e6kgAAAABJRU5ErkJggg==";
+            Assert.False(dpc.AddStampDPC(new GalveRixLib.Models.StampFileModel() { Name = "Geprüft", FileName = "geprueft.png", FileType = "png", BinaryData = pixel }).ErrorOccurred);
+            Assert.True(dpc.AddStampDPC(new GalveRixLib.Models.StampFileModel() { Name = "Text", FileName = "text.txt", FileType = "txt", BinaryData = pixel }).ErrorOccurred);
+            GalveRixLib.Models.StampFileModel stored = dpc.GetStampsDPC().Stamps.Single(s => s.Name == "Geprüft");
+            Assert.Equal(pixel, stored.BinaryData);
+            dpc.DeleteStampDPC(stored.ID);
+            Assert.DoesNotContain(dpc.GetStampsDPC().Stamps, s => s.Name == "Geprüft");
+
+            var note = new GalveRixLib.Models.AnnotationModel()
+            {
+                Author = "maria", Content = "bitte prüfen", Position = new GalveRixLib.Models.AnnotationPositionModel() { PdfPoints = new float[] { 10, 20, 30, 40 } },
+            };
+            string workflow = Guid.NewGuid().ToString(), file = Guid.NewGuid().ToString();
+            Assert.False(dpc.AddAnnotation(note, workflow, file).ErrorOccurred);
+            Assert.Equal("bitte prüfen", dpc.GetAnnotations(workflow, file).Annotations.Single().Content);
+            Assert.True(dpc.GetAnnotations("../cfg", file).ErrorOccurred);
+            Assert.True(dpc.AddAnnotation(new GalveRixLib.Models.AnnotationModel() { Position = new GalveRixLib.Models.AnnotationPositionModel() }, workflow, file).ErrorOccurred);
+        }
+    
+
+        [Fact]
+        public void DataSourceSavedOverRestAnswersTheCaptureEnginesSearch()
+        {
+            RunningService.Post("savedatasource?type=MySQL&delete=false", new { ID = "mysql", DataBaseServer = "127.0.0.1", Port = "3306", UserName = "wf", PW = "wf-2026" }, Admin);
+            Assert.Equal("Connection OK", (string)RunningService.Post("testdatasource?type=MySQL", new { ID = "mysql" }, Admin)["Content"]);
+            RunningService.Post("savequery?delete=false", new { name = "kunden", oldName = "", content = "SELECT name FROM workflow.kunden WHERE name LIKE '#filter#%' ORDER BY nr" }, Admin);
+
+            var dpc = new ChannelFactory<ServiceConsole.IDPCWcf>(new BasicHttpBinding() { MaxReceivedMessageSize = int.MaxValue }, "http://localhost:8082/dpc").CreateChannel();
+            var found = dpc.SearchInDatasource("", new Dictionary<string, string> { { "filter", "Me" } }, "mysql.kunden.query");
+            Assert.Equal(new[] { "Meyer", "Mertens" }, found.Select(f => f.sqlResult["name"]));
+        }
     }
 }
