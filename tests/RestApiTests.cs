@@ -52,8 +52,7 @@ namespace WorkFlow.Tests
 
             RunningService.Post("task/" + task + "?action=" + RunningService.B64("Freigeben") + "&param=", RunningService.B64("{\"Betrag\":\"12,5\"}"), Maria);
 
-            string done = File.ReadAllText(Directory.GetFiles(Path.Combine(service.Folder, "jobs/done"))[0]);
-            Assert.Contains("<Action>Freigeben</Action>", done);
+            Assert.Contains(Directory.GetFiles(Path.Combine(service.Folder, "jobs/done")), f => File.ReadAllText(f).Contains("<Action>Freigeben</Action>"));
             Assert.Contains("<valDouble>12.5</valDouble>", File.ReadAllText(Path.Combine(service.Folder, "jobs", task + ".job")));
             Assert.Empty((JArray)RunningService.Post("tasks", new { types = "Rechnung", updatelvl = 0 }, Maria)["Content"]["d"]);
         }
