@@ -103,10 +103,18 @@ namespace WorkFlow.Tests
             public void ping() { }
             public void NextTaksID(Guid ntID) { }
             public void PushJobsToUser(List<GalveRixLib.FJob> jobs) => Calls.Add("Push");
+
+            /// <summary>The next call that starts with the text, within 20 seconds; null if none.</summary>
+            public string Next(string start)
+            {
+                while (Calls.TryTake(out string call, 20000))
+                    if (call.StartsWith(start)) return call;
+                return null;
+            }
         }
 
         [Fact]
-        public void DesktopClientLogsOnOverNetTcpAndReceivesTheConsolesMessageAndKick()
+        public void DesktopClientLogsOnOverNetTcpEditsATaskAndReceivesTheConsolesMessageAndKick()
         {
             var callback = new Client();
             var client = new WorkFlowUserSync.wfRef.FrontEndWCFClient(new InstanceContext(callback), new NetTcpBinding(SecurityMode.None), new EndpointAddress("net.tcp://localhost:4530/"));
@@ -114,14 +122,29 @@ namespace WorkFlow.Tests
             Assert.Equal("b2b2b2b2-0000-4000-8000-000000000002", login.RequestUser.userGuid.ToString());
             client.GetUser(login.RequestUser.userGuid, login.RequestUser.RequestCode);
 
+            var dpc = new ChannelFactory<ServiceConsole.IDPCWcf>(new BasicHttpBinding() { MaxReceivedMessageSize = int.MaxValue }, "http://localhost:8082/dpc").CreateChannel();
+            Guid id = dpc.AddJob(new GalveRixLib.Job()
+            {
+                ID = Guid.NewGuid(), Caption = "Reisekosten", WorkFlowType = "Reise", TotalTimeoutDate = DateTime.MaxValue, EscalationDate = DateTime.MaxValue,
+                Users = new List<GalveRixLib.EGUID> { new GalveRixLib.EGUID() { guid = login.RequestUser.userGuid } }, Groups = new List<GalveRixLib.EString>(), Actions = new List<GalveRixLib.ActionDef>(),
+                Attributes = new List<GalveRixLib.WFAttribute> { new GalveRixLib.WFAttribute() { Caption = "Ziel", Type = GalveRixLib.WFAttribute.AttributeType.Text, Value = "Kiel" } },
+            });
+            dpc.PublishJob(id);
+
+            GalveRixLib.Job task = client.EditTask(login.RequestUser, id).job;
+            Assert.Equal("Kiel", task.Attributes[0].Value);
+            task.Attributes[0].Value = "Husum";
+            client.SaveTask(task, login.RequestUser);
+            Assert.Equal("Husum", dpc.GetTask(id).Attributes[0].Value);
+            dpc.FinishTask(id, login.RequestUser.userGuid, "", "");
+            Assert.Equal("Push", callback.Next("Push"));
+
             service.Type("list users");
             Assert.NotNull(service.WaitFor(" - bernd  (Bernd Berger)"));
             service.Type("msg Feierabend");
-            Assert.True(callback.Calls.TryTake(out string message, 20000));
-            Assert.Equal("Message Feierabend", message);
+            Assert.Equal("Message Feierabend", callback.Next("Message"));
             service.Type("kick bernd");
-            Assert.True(callback.Calls.TryTake(out string kick, 20000));
-            Assert.Equal("Kick disconnected by admin", kick);
+            Assert.Equal("Kick disconnected by admin", callback.Next("Kick"));
         }
     
 
@@ -163,7 +186,7 @@ namespace WorkFlow.Tests
             {
                 ID = Guid.NewGuid(), Caption = "Lieferschein 17", WorkFlowType = "Lieferung", TotalTimeoutDate = DateTime.MaxValue, EscalationDate = DateTime.MaxValue,
                 Users = new List<GalveRixLib.EGUID> { new GalveRixLib.EGUID() { guid = new Guid(Maria) } },
-                Attributes = new List<GalveRixLib.WFAttribute>(), Actions = new List<GalveRixLib.ActionDef>(),
+                Groups = new List<GalveRixLib.EString>(), Attributes = new List<GalveRixLib.WFAttribute>(), Actions = new List<GalveRixLib.ActionDef>(),
             };
             Guid id = dpc.AddJob(task);
             dpc.AddAttributeToJob(id, new GalveRixLib.WFAttribute() { Caption = "Lieferant", Type = GalveRixLib.WFAttribute.AttributeType.STRING, valString = "Nord GmbH" });
@@ -178,6 +201,9 @@ namespace WorkFlow.Tests
             dpc.FinishTask(id, new Guid(Maria), "Erledigt", "geprüft");
             Assert.Contains(Directory.GetFiles(Path.Combine(service.Folder, "jobs/done")), f => File.ReadAllText(f).Contains("<Action>Erledigt</Action>"));
             Assert.Empty(dpc.SearchTasksAdvanced(new GalveRixLib.SearchModel() { JobStatus = 1, TaskID = new List<GalveRixLib.EGUID> { new GalveRixLib.EGUID() { guid = id } } }));
+            Assert.True(dpc.RemoveTask(id));
+            Assert.Empty(dpc.SearchTasksAdvanced(new GalveRixLib.SearchModel() { TaskID = new List<GalveRixLib.EGUID> { new GalveRixLib.EGUID() { guid = id } } }));
+            Assert.NotEmpty(dpc.GetUserStats());
         }
     
 

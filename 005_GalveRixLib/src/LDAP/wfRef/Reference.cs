@@ -49,10 +49,10 @@ namespace WorkFlowUserSync.wfRef {
         System.Threading.Tasks.Task<string> DebugWriteAsync(string write);
         
         [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/IFrontEndWCF/EditTask", ReplyAction="http://tempuri.org/IFrontEndWCF/EditTaskResponse")]
-        TaskResponse EditTask(GalveRixLib.UserSession userSession, System.Guid TaskID);
+        TaskResponse EditTask([System.ServiceModel.MessageParameterAttribute(Name="providedUserSession")] GalveRixLib.UserSession userSession, System.Guid TaskID);
         
         [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/IFrontEndWCF/EditTask", ReplyAction="http://tempuri.org/IFrontEndWCF/EditTaskResponse")]
-        System.Threading.Tasks.Task<GalveRixLib.TaskResponse> EditTaskAsync(GalveRixLib.UserSession userSession, System.Guid TaskID);
+        System.Threading.Tasks.Task<GalveRixLib.TaskResponse> EditTaskAsync([System.ServiceModel.MessageParameterAttribute(Name="providedUserSession")] GalveRixLib.UserSession userSession, System.Guid TaskID);
         
         [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/IFrontEndWCF/ForceSend", ReplyAction="http://tempuri.org/IFrontEndWCF/ForceSendResponse")]
         bool ForceSend(System.Guid userID);
