@@ -143,7 +143,7 @@ namespace WorkFlow.Tests
             Assert.NotNull(service.WaitFor(" - bernd  (Bernd Berger)"));
             service.Type("msg Feierabend");
             Assert.Equal("Message Feierabend", callback.Next("Message"));
-            service.Type("kick bernd");
+            service.Type("kick all");
             Assert.Equal("Kick disconnected by admin", callback.Next("Kick"));
         }
     
