@@ -2,7 +2,8 @@
 # Starts, in the background and on 127.0.0.1 only, the stand-ins the server and the tests use:
 # the push-socket relay (ws://localhost:9700/) and the Active Directory stand-in
 # (ldap://127.0.0.1:3890/), and Debian's MariaDB for the MySQL data source (127.0.0.1:3306, its
-# data in a temp folder, with mariadb/sample.sql). Each one already running is left as it is.
+# data in a temp folder, with mariadb/sample.sql), and the log service stand-in
+# (net.tcp://localhost:8010/, built here when missing). Each one already running is left as it is.
 set -euo pipefail
 cd "$(dirname "$0")"
 listening() { (exec 3<>"/dev/tcp/127.0.0.1/$1") 2>/dev/null; }
@@ -21,4 +22,9 @@ if ! listening 3306; then
   (nohup mariadbd --datadir="$data" --user="$(id -un)" --bind-address=127.0.0.1 --port=3306 --socket="$data/mariadb.sock" >/dev/null 2>&1 &)
   for _ in $(seq 100); do listening 3306 && break; sleep 0.2; done
   mariadb --socket="$data/mariadb.sock" -u root < mariadb/sample.sql
+fi
+if ! listening 8010; then
+  [ -f LogService/bin/Debug/LogService.exe ] || dotnet build LogService -v q >/dev/null
+  (cd LogService && nohup mono bin/Debug/LogService.exe >/dev/null 2>&1 &)
+  for _ in $(seq 100); do listening 8010 && break; sleep 0.2; done
 fi

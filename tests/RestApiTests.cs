@@ -255,5 +255,13 @@ namespace WorkFlow.Tests
             var found = dpc.SearchInDatasource("", new Dictionary<string, string> { { "filter", "Me" } }, "mysql.kunden.query");
             Assert.Equal(new[] { "Meyer", "Mertens" }, found.Select(f => f.sqlResult["name"]));
         }
+    
+
+        [Fact]
+        public void StartLineReachesTheLogService()
+        {
+            string[] received = File.ReadAllLines(Path.Combine(RunningService.Root, "stubs/LogService/received.log"));
+            Assert.Contains(received, line => DateTime.Parse(line.Substring(0, 19)) >= service.Started && line.Contains("Starting WorkFlow Portal v"));
+        }
     }
 }

@@ -17,6 +17,7 @@ namespace WorkFlow.Tests
     {
         public static readonly string Root = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../.."));
         public readonly string Folder = Path.Combine(Path.GetTempPath(), "wf-" + Guid.NewGuid().ToString("N"));
+        public readonly DateTime Started = DateTime.Now.AddSeconds(-1);
         readonly Process process;
         readonly BlockingCollection<string> lines = new BlockingCollection<string>();
 

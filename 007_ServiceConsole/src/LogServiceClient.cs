@@ -14,19 +14,17 @@ namespace WorkFlowService.WFLogNetTcp
 
         [OperationContract]
         void CheckConnection();
-
-        [OperationContract(Action = "http://tempuri.org/ILogService/AddNewLogInfo", ReplyAction = "http://tempuri.org/ILogService/AddNewLogInfoResponse")]
-        Task AddNewLogInfoAsync(string info);
-
-        [OperationContract(Action = "http://tempuri.org/ILogService/CheckConnection", ReplyAction = "http://tempuri.org/ILogService/CheckConnectionResponse")]
-        Task CheckConnectionAsync();
     }
 
+    /// <summary>
+    /// The asynchronous calls run the synchronous operations on the thread pool, one at a time on
+    /// the client's channel, so a slow or missing log service never holds up the caller.
+    /// </summary>
     public class LogServiceClient : ClientBase<ILogService>, ILogService
     {
-        public void AddNewLogInfo(string info) => Channel.AddNewLogInfo(info);
-        public void CheckConnection() => Channel.CheckConnection();
-        public Task AddNewLogInfoAsync(string info) => Channel.AddNewLogInfoAsync(info);
-        public Task CheckConnectionAsync() => Channel.CheckConnectionAsync();
+        public void AddNewLogInfo(string info) { lock (this) Channel.AddNewLogInfo(info); }
+        public void CheckConnection() { lock (this) Channel.CheckConnection(); }
+        public Task AddNewLogInfoAsync(string info) => Task.Run(() => AddNewLogInfo(info));
+        public Task CheckConnectionAsync() => Task.Run(() => CheckConnection());
     }
 }
