@@ -245,7 +245,7 @@ namespace WorkFlow.Tests
     
 
         [Fact]
-        public void DataSourceSavedOverRestAnswersTheCaptureEnginesSearch()
+        public void DataSourceSavedOverRestAnswersTheCaptureEnginesSearchAndAutocomplete()
         {
             RunningService.Post("savedatasource?type=MySQL&delete=false", new { ID = "mysql", DataBaseServer = "127.0.0.1", Port = "3306", UserName = "wf", PW = "wf-2026" }, Admin);
             Assert.Equal("Connection OK", (string)RunningService.Post("testdatasource?type=MySQL", new { ID = "mysql" }, Admin)["Content"]);
@@ -254,6 +254,10 @@ namespace WorkFlow.Tests
             var dpc = new ChannelFactory<ServiceConsole.IDPCWcf>(new BasicHttpBinding() { MaxReceivedMessageSize = int.MaxValue }, "http://localhost:8082/dpc").CreateChannel();
             var found = dpc.SearchInDatasource("", new Dictionary<string, string> { { "filter", "Me" } }, "mysql.kunden.query");
             Assert.Equal(new[] { "Meyer", "Mertens" }, found.Select(f => f.sqlResult["name"]));
+
+            string args = RunningService.B64("{\"" + RunningService.B64("filter").Replace("=", "_") + "\":\"Sch\"}");
+            var completion = RunningService.Post("acr?db=" + RunningService.B64("mysql.kunden.query") + "&taskid=" + Guid.Empty, args, Maria)["Content"];
+            Assert.Equal("Schulz", (string)completion.Single()["sqlResult"]["name"]);
         }
     
 
