@@ -264,7 +264,7 @@ namespace WorkFlow.Tests
         [Fact]
         public void StartLineReachesTheLogService()
         {
-            string[] received = File.ReadAllLines(Path.Combine(RunningService.Root, "stubs/LogService/received.log"));
+            string[] received = File.ReadAllLines(Path.Combine(Path.GetTempPath(), "wf-log-service.log"));
             Assert.Contains(received, line => DateTime.Parse(line.Substring(0, 19)) >= service.Started && line.Contains("Starting WorkFlow Portal v"));
         }
     }

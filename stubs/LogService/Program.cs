@@ -1,6 +1,6 @@
 // Stand-in for the log service the workflow server reports to (WFLogNetTcp.ILogService): it
 // listens on net.tcp://localhost:8010/LogService and records every line it receives, on the
-// console and in received.log in its working folder.
+// console and in wf-log-service.log in the temp folder.
 using System;
 using System.IO;
 using System.ServiceModel;
@@ -21,11 +21,12 @@ namespace LogService
     public class LogService : ILogService
     {
         static readonly object file = new object();
+        static readonly string path = Path.Combine(Path.GetTempPath(), "wf-log-service.log");
 
         public void AddNewLogInfo(string info)
         {
             Console.WriteLine(info);
-            lock (file) File.AppendAllText("received.log", DateTime.Now.ToString("s") + " " + info + Environment.NewLine);
+            lock (file) File.AppendAllText(path, DateTime.Now.ToString("s") + " " + info + Environment.NewLine);
         }
 
         public void CheckConnection() { }
