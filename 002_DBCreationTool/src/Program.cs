@@ -2,8 +2,6 @@ using System;
 using System.IO;
 using GalveRixLib;
 using GalveRixLib.DataSources;
-using GalveRixLib.Targets;
-using GalveRixLib.TaskBases;
 
 using DBManager;
 
