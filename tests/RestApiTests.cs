@@ -23,6 +23,10 @@ namespace WorkFlow.Tests
         const string Admin = "0a000000-0000-4000-8000-000000000001";
         const string Maria = "0a000000-0000-4000-8000-000000000002";
 
+        /// <summary>A client of the capture engine's service, as the engine connects.</summary>
+        static ServiceConsole.IDPCWcf Dpc() =>
+            new ChannelFactory<ServiceConsole.IDPCWcf>(new BasicHttpBinding() { MaxReceivedMessageSize = int.MaxValue }, "http://localhost:8082/dpc").CreateChannel();
+
         static JObject Login(string user, string password) =>
             RunningService.Post("auth", new { user, pw = RunningService.B64(password) });
 
@@ -122,7 +126,7 @@ namespace WorkFlow.Tests
             Assert.Equal("b2b2b2b2-0000-4000-8000-000000000002", login.RequestUser.userGuid.ToString());
             client.GetUser(login.RequestUser.userGuid, login.RequestUser.RequestCode);
 
-            var dpc = new ChannelFactory<ServiceConsole.IDPCWcf>(new BasicHttpBinding() { MaxReceivedMessageSize = int.MaxValue }, "http://localhost:8082/dpc").CreateChannel();
+            ServiceConsole.IDPCWcf dpc = Dpc();
             Guid id = dpc.AddJob(new GalveRixLib.Job()
             {
                 ID = Guid.NewGuid(), Caption = "Reisekosten", WorkFlowType = "Reise", TotalTimeoutDate = DateTime.MaxValue, EscalationDate = DateTime.MaxValue,
@@ -180,8 +184,7 @@ namespace WorkFlow.Tests
         [Fact]
         public void CaptureEngineBuildsPublishesFindsAndFinishesATaskOverDpc()
         {
-            var factory = new ChannelFactory<ServiceConsole.IDPCWcf>(new BasicHttpBinding() { MaxReceivedMessageSize = int.MaxValue }, "http://localhost:8082/dpc");
-            ServiceConsole.IDPCWcf dpc = factory.CreateChannel();
+            ServiceConsole.IDPCWcf dpc = Dpc();
             var task = new GalveRixLib.Job()
             {
                 ID = Guid.NewGuid(), Caption = "Lieferschein 17", WorkFlowType = "Lieferung", TotalTimeoutDate = DateTime.MaxValue, EscalationDate = DateTime.MaxValue,
@@ -223,7 +226,7 @@ namespace WorkFlow.Tests
         [Fact]
         public void CaptureEngineKeepsStampsAndAnnotationsPerWorkflowFile()
         {
-            var dpc = new ChannelFactory<ServiceConsole.IDPCWcf>(new BasicHttpBinding() { MaxReceivedMessageSize = int.MaxValue }, "http://localhost:8082/dpc").CreateChannel();
+            ServiceConsole.IDPCWcf dpc = Dpc();
             const string pixel = "iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNkYPhfDwAChwGA60e6kgAAAABJRU5ErkJggg==";
             Assert.False(dpc.AddStampDPC(new GalveRixLib.Models.StampFileModel() { Name = "Geprüft", FileName = "geprueft.png", FileType = "png", BinaryData = pixel }).ErrorOccurred);
             Assert.True(dpc.AddStampDPC(new GalveRixLib.Models.StampFileModel() { Name = "Text", FileName = "text.txt", FileType = "txt", BinaryData = pixel }).ErrorOccurred);
@@ -251,7 +254,7 @@ namespace WorkFlow.Tests
             Assert.Equal("Connection OK", (string)RunningService.Post("testdatasource?type=MySQL", new { ID = "mysql" }, Admin)["Content"]);
             RunningService.Post("savequery?delete=false", new { name = "kunden", oldName = "", content = "SELECT name FROM workflow.kunden WHERE name LIKE '#filter#%' ORDER BY nr" }, Admin);
 
-            var dpc = new ChannelFactory<ServiceConsole.IDPCWcf>(new BasicHttpBinding() { MaxReceivedMessageSize = int.MaxValue }, "http://localhost:8082/dpc").CreateChannel();
+            ServiceConsole.IDPCWcf dpc = Dpc();
             var found = dpc.SearchInDatasource("", new Dictionary<string, string> { { "filter", "Me" } }, "mysql.kunden.query");
             Assert.Equal(new[] { "Meyer", "Mertens" }, found.Select(f => f.sqlResult["name"]));
 

@@ -32,33 +32,24 @@ namespace System.DirectoryServices
         public string Username { get; set; }
         public string Password { get; set; }
 
-        internal string Server
+        string Rest => Regex.Replace(Path ?? "", "^LDAP://", "", RegexOptions.IgnoreCase);
+
+        /// <summary>The path names its server ("LDAP://host:port/DN"), not only a DN or &lt;GUID=...&gt;.</summary>
+        bool HasServer
         {
             get
             {
-                string rest = Regex.Replace(Path ?? "", "^LDAP://", "", RegexOptions.IgnoreCase);
-                string first = rest.Split('/')[0];
-                return rest.Contains("/") || (first != "" && !first.Contains("=") && !first.StartsWith("<"))
-                    ? first : Environment.GetEnvironmentVariable("LDAP_SERVER") ?? "127.0.0.1:3890";
+                string first = Rest.Split('/')[0];
+                return first != "" && !first.Contains("=") && !first.StartsWith("<");
             }
         }
 
-        internal string Dn
-        {
-            get
-            {
-                string rest = Regex.Replace(Path ?? "", "^LDAP://", "", RegexOptions.IgnoreCase);
-                int slash = rest.IndexOf('/');
-                if (slash >= 0) return rest.Substring(slash + 1);
-                return rest.Contains("=") || rest.StartsWith("<") ? rest : "";
-            }
-        }
+        internal string Server => HasServer ? Rest.Split('/')[0] : Environment.GetEnvironmentVariable("LDAP_SERVER") ?? "127.0.0.1:3890";
+
+        internal string Dn => !HasServer ? Rest : Rest.Contains("/") ? Rest.Substring(Rest.IndexOf('/') + 1) : "";
 
         /// <summary>The path of another entry on this entry's server.</summary>
-        internal string PathOf(string dn)
-        {
-            return Regex.IsMatch(Regex.Replace(Path ?? "", "^LDAP://", "", RegexOptions.IgnoreCase), "^[^/=<]*/") ? "LDAP://" + Server + "/" + dn : "LDAP://" + dn;
-        }
+        internal string PathOf(string dn) => HasServer ? "LDAP://" + Server + "/" + dn : "LDAP://" + dn;
 
         /// <summary>
         /// One connection per server for the whole process, bound anew with this entry's
