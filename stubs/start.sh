@@ -3,7 +3,8 @@
 # the push-socket relay (ws://localhost:9700/) and the Active Directory stand-in
 # (ldap://127.0.0.1:3890/), and Debian's MariaDB for the MySQL data source (127.0.0.1:3306, its
 # data in a temp folder, with mariadb/sample.sql), and the log service stand-in
-# (net.tcp://localhost:8010/, built here when missing). Each one already running is left as it is.
+# (net.tcp://localhost:8010/) and the SQL Server stand-in (127.0.0.1:1433, databases in a temp folder),
+# both built here when missing. Each one already running is left as it is.
 set -euo pipefail
 cd "$(dirname "$0")"
 listening() { (exec 3<>"/dev/tcp/127.0.0.1/$1") 2>/dev/null; }
@@ -27,4 +28,9 @@ if ! listening 8010; then
   [ -f LogService/bin/Debug/LogService.exe ] || dotnet build LogService -v q >/dev/null
   (cd LogService && nohup mono bin/Debug/LogService.exe >/dev/null 2>&1 &)
   for _ in $(seq 100); do listening 8010 && break; sleep 0.2; done
+fi
+if ! listening 1433; then
+  [ -f SqlServer/bin/Debug/SqlServer.exe ] || dotnet build SqlServer -v q >/dev/null
+  (cd SqlServer && nohup mono bin/Debug/SqlServer.exe >/dev/null 2>&1 &)
+  for _ in $(seq 100); do listening 1433 && break; sleep 0.2; done
 fi

@@ -8,8 +8,8 @@ using Xunit;
 namespace WorkFlow.Tests
 {
     /// <summary>
-    /// The Oracle and SQL Anywhere sources, through their stand-in clients on a SQLite file, and the
-    /// MySQL source on the MariaDB that stubs/start.sh starts.
+    /// The Oracle and SQL Anywhere sources, through their stand-in clients on a SQLite file, the
+    /// MySQL source on the MariaDB and the SQL Server source on the stand-in that stubs/start.sh starts.
     /// </summary>
     public class DataSourceStandInTests
     {
@@ -70,6 +70,19 @@ namespace WorkFlow.Tests
             Assert.Empty(source.Query("mkunden.query", "", new Dictionary<string, string> { { "filter", "x' OR 'a'='a" } }));
             Assert.True(DataSourceMySQL.TestMySQLCon(source).Item1);
             Assert.False(DataSourceMySQL.TestMySQLCon(new DataSourceMySQL() { DataBaseServer = "127.0.0.1", Port = "3306", UserName = "wf", PW = "falsch" }).Item1);
+        }
+
+        [Fact]
+        public void SqlServerSourceAnswersWithItsArgumentsAsParametersAndTestReportsAWrongPassword()
+        {
+            DataSource.querys["skunden.query"] = "USE Beispiel; SELECT nr, name FROM kunden WHERE name LIKE #filter# ORDER BY nr";
+            var source = new DataSourceSQL() { ID = "sql", DataBaseServer = "localhost", UserName = "SA", PW = "WorkFlow-2026" };
+            var rows = source.Query("skunden.query", "", new Dictionary<string, string> { { "filter", "M%" } });
+            Assert.Equal(new[] { "Meyer", "Mertens" }, rows.ConvertAll(r => r.sqlResult["name"]));
+            Assert.True(DataSourceSQL.TestSQLCon(source).Item1);
+            source.PW = "falsch";
+            Assert.Contains("Login failed", DataSourceSQL.TestSQLCon(source).Item2);
+            Assert.Empty(source.Query("skunden.query", "", new Dictionary<string, string> { { "filter", "M%" } }));
         }
     }
 }

@@ -24,7 +24,7 @@ namespace WorkFlow.Tests
         const string Maria = "0a000000-0000-4000-8000-000000000002";
 
         /// <summary>A client of the capture engine's service, as the engine connects.</summary>
-        static ServiceConsole.IDPCWcf Dpc() =>
+        internal static ServiceConsole.IDPCWcf Dpc() =>
             new ChannelFactory<ServiceConsole.IDPCWcf>(new BasicHttpBinding() { MaxReceivedMessageSize = int.MaxValue }, "http://localhost:8082/dpc").CreateChannel();
 
         static JObject Login(string user, string password) =>

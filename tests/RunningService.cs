@@ -21,7 +21,10 @@ namespace WorkFlow.Tests
         readonly Process process;
         readonly BlockingCollection<string> lines = new BlockingCollection<string>();
 
-        public RunningService()
+        public RunningService() : this(null) { }
+
+        /// <summary>Lets the test put files into the working folder before the start.</summary>
+        internal RunningService(Action<string> prepare)
         {
             string bin = Path.Combine(Root, "007_ServiceConsole/bin/Debug");
             foreach (string folder in new[] { "cfg", "querys", "web/html" })
@@ -32,6 +35,7 @@ namespace WorkFlow.Tests
             Directory.CreateDirectory(Path.Combine(Folder, "jobs"));
             foreach (string task in Directory.GetFiles(Path.Combine(bin, "jobs"), "*.job"))
                 File.Copy(task, Path.Combine(Folder, "jobs", Path.GetFileName(task)));
+            prepare?.Invoke(Folder);
             var start = new ProcessStartInfo("mono", "\"" + Path.Combine(bin, "ServiceConsole.exe") + "\" exe")
             {
                 WorkingDirectory = Folder, UseShellExecute = false,

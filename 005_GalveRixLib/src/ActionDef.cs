@@ -42,7 +42,7 @@ namespace GalveRixLib
 
             var cmd = new SqlCommand(SystemDataSource.ReplaceVars(""
             + "Use [DB_NAME]; "
-            + "SELECT ad.IsMainAction, ad.NeedsConfirmation , ad.NeedsGroup , ad.NeedsUser , ad.CheckMandatoryDocuments , ad.CheckComment , ad.WaitForFollowingTask , ad.ExecutableByCondition , ad.Description ,"
+            + "SELECT ad.IsMainAction, ad.NeedsConfirmation , ad.NeedsSignature , ad.NeedsGroup , ad.NeedsUser , ad.CheckMandatoryDocuments , ad.CheckComment , ad.WaitForFollowingTask , ad.ExecutableByCondition , ad.Description ,"
             + "cp.Caption AS Caption, "
             + "ma.ListContent AS MandatoryAttributes, "
             + "mi.ListContent AS MandatoryItemColumns, "
@@ -50,7 +50,6 @@ namespace GalveRixLib
             + "sg.ListContent AS SelectableGroups, "
             + "vu.ListContent AS ExecutableByUsers, "
             + "vg.ListContent AS ExecutableByGroups, "
-            + "ds.ListContent AS Description, "
             + "gn.ListContent AS GroupNames "
             + "FROM [DB_PREFIX]ActionDefinitions AS ad "
             + "INNER JOIN [DB_PREFIX]Captions AS cp ON ad.Caption=cp.dbID  "
@@ -60,7 +59,6 @@ namespace GalveRixLib
             + "INNER JOIN [DB_PREFIX]Lists AS sg ON ad.SelectableGroups=sg.dbID "
             + "INNER JOIN [DB_PREFIX]Lists AS vu ON ad.ExecutableByUsers=vu.dbID "
             + "INNER JOIN [DB_PREFIX]Lists AS vg ON ad.ExecutableByGroups=vg.dbID "
-            + "INNER JOIN [DB_PREFIX]Lists AS ds ON ad.Description=ds.dbID "
             + "INNER JOIN [DB_PREFIX]Lists AS gn ON ad.GroupNames=gn.dbID "
             + "WHERE ad.dbID='" + dbID + "' ;"
             ), sql);
@@ -130,6 +128,7 @@ namespace GalveRixLib
             ret += "\"GroupNames\", ";
             ret += "\"IsMainAction\", ";
             ret += "\"NeedsConfirmation\", ";
+            ret += "\"NeedsSignature\", ";
             ret += "\"NeedsGroup\", ";
             ret += "\"NeedsUser\", ";
             ret += "\"CheckMandatoryDocuments\", ";
@@ -151,6 +150,7 @@ namespace GalveRixLib
             ret += "'" + ToSQL.toSQL(GroupNames) + "', ";
             ret += "'" + ToSQL.toSQL(IsMainAction) + "', ";
             ret += "'" + ToSQL.toSQL(NeedsConfirmation) + "', ";
+            ret += "'" + ToSQL.toSQL(NeedsSignature) + "', ";
             ret += "'" + ToSQL.toSQL(NeedsGroup) + "', ";
             ret += "'" + ToSQL.toSQL(NeedsUser) + "', ";
             ret += "'" + ToSQL.toSQL(CheckMandatoryDocuments) + "', ";

@@ -1,0 +1,4 @@
+CREATE DATABASE Beispiel;
+USE Beispiel;
+CREATE TABLE kunden (nr int, name nvarchar(100));
+INSERT INTO kunden (nr, name) VALUES (1, 'Meyer'), (2, 'Mertens'), (3, 'Schulz');
