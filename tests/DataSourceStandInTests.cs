@@ -84,5 +84,31 @@ namespace WorkFlow.Tests
             Assert.Contains("Login failed", DataSourceSQL.TestSQLCon(source).Item2);
             Assert.Empty(source.Query("skunden.query", "", new Dictionary<string, string> { { "filter", "M%" } }));
         }
+
+        [Fact]
+        public void TaSourceFillsItsUrlAndMapsTheJsonFieldsToResultNames()
+        {
+            var port = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            port.Start();
+            string server = "127.0.0.1:" + ((System.Net.IPEndPoint)port.LocalEndpoint).Port, asked = null;
+            port.Stop();
+            var endpoint = new System.Net.HttpListener();
+            endpoint.Prefixes.Add("http://" + server + "/");
+            endpoint.Start();
+            endpoint.BeginGetContext(ar =>
+            {
+                var call = endpoint.EndGetContext(ar);
+                asked = call.Request.Url.PathAndQuery;
+                byte[] json = System.Text.Encoding.UTF8.GetBytes("[{\"name\":\"Hafenstraße\",\"nr\":7},{\"name\":\"Markt\",\"nr\":1}]");
+                call.Response.OutputStream.Write(json, 0, json.Length);
+                call.Response.Close();
+            }, null);
+            DataSource.querys["strassen.query"] = "http://#DS.SERVER#:#DS.PORT#/strassen?filiale=#DS.BRANCH#&q=#filter#\nname+ +nr = Strasse";
+            var source = new DataSourceTA() { ID = "ta", DataBaseServer = server.Split(':')[0], Port = server.Split(':')[1], Branch = "Nord", User = "wf" };
+            var rows = source.Query("strassen.query", "", new Dictionary<string, string> { { "filter", "Ha" } });
+            endpoint.Close();
+            Assert.Equal("/strassen?filiale=Nord&q=Ha", asked);
+            Assert.Equal(new[] { "Hafenstraße 7", "Markt 1" }, rows.ConvertAll(r => r.sqlResult["Strasse"]));
+        }
     }
 }

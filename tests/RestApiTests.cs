@@ -252,15 +252,20 @@ namespace WorkFlow.Tests
         {
             RunningService.Post("savedatasource?type=MySQL&delete=false", new { ID = "mysql", DataBaseServer = "127.0.0.1", Port = "3306", UserName = "wf", PW = "wf-2026" }, Admin);
             Assert.Equal("Connection OK", (string)RunningService.Post("testdatasource?type=MySQL", new { ID = "mysql" }, Admin)["Content"]);
-            RunningService.Post("savequery?delete=false", new { name = "kunden", oldName = "", content = "SELECT name FROM workflow.kunden WHERE name LIKE '#filter#%' ORDER BY nr" }, Admin);
+            RunningService.Post("savequery?delete=false", new { name = "kundenliste", oldName = "", content = "SELECT name FROM workflow.kunden WHERE name LIKE '#filter#%' ORDER BY nr" }, Admin);
 
             ServiceConsole.IDPCWcf dpc = Dpc();
-            var found = dpc.SearchInDatasource("", new Dictionary<string, string> { { "filter", "Me" } }, "mysql.kunden.query");
+            var found = dpc.SearchInDatasource("", new Dictionary<string, string> { { "filter", "Me" } }, "mysql.kundenliste.query");
             Assert.Equal(new[] { "Meyer", "Mertens" }, found.Select(f => f.sqlResult["name"]));
 
             string args = RunningService.B64("{\"" + RunningService.B64("filter").Replace("=", "_") + "\":\"Sch\"}");
-            var completion = RunningService.Post("acr?db=" + RunningService.B64("mysql.kunden.query") + "&taskid=" + Guid.Empty, args, Maria)["Content"];
+            var completion = RunningService.Post("acr?db=" + RunningService.B64("mysql.kundenliste.query") + "&taskid=" + Guid.Empty, args, Maria)["Content"];
             Assert.Equal("Schulz", (string)completion.Single()["sqlResult"]["name"]);
+
+            // The sample SQL Server source, read from DataSources/ at the start.
+            completion = RunningService.Post("acr?db=" + RunningService.B64("sql.sql-kunden.query") + "&taskid=" + Guid.Empty, args, Maria)["Content"];
+            Assert.Equal("Schulz", (string)completion.Single()["sqlResult"]["name"]);
+            Assert.Empty(RunningService.Post("acr?db=" + RunningService.B64("sql.nix.query") + "&taskid=" + Guid.Empty, args, Maria)["Content"]);
         }
     
 

@@ -32,9 +32,12 @@ namespace WorkFlow.Tests
             File.Copy(Path.Combine(bin, "config.ini"), Path.Combine(Folder, "config.ini"));
             Directory.CreateDirectory(Path.Combine(Folder, "users"));
             File.Copy(Path.Combine(bin, "users/users.usr"), Path.Combine(Folder, "users/users.usr"));
-            Directory.CreateDirectory(Path.Combine(Folder, "jobs"));
-            foreach (string task in Directory.GetFiles(Path.Combine(bin, "jobs"), "*.job"))
-                File.Copy(task, Path.Combine(Folder, "jobs", Path.GetFileName(task)));
+            foreach (string folder in new[] { "jobs", "DataSources", "querys" })
+            {
+                Directory.CreateDirectory(Path.Combine(Folder, folder));
+                foreach (string file in Directory.GetFiles(Path.Combine(bin, folder)))
+                    File.Copy(file, Path.Combine(Folder, folder, Path.GetFileName(file)));
+            }
             prepare?.Invoke(Folder);
             var start = new ProcessStartInfo("mono", "\"" + Path.Combine(bin, "ServiceConsole.exe") + "\" exe")
             {

@@ -392,9 +392,7 @@ namespace ServiceConsole
             DirectoryInfo di = new DirectoryInfo("querys");
             foreach (FileInfo fil in di.GetFiles("*.query"))
             {
-                // Dictionary.Add throws if a file name is already present, so Init must run only
-                // once per process.
-                DataSource.querys.Add(fil.Name, File.ReadAllText(fil.FullName));
+                DataSource.querys[fil.Name] = File.ReadAllText(fil.FullName);
             }
            
             /**
@@ -628,7 +626,7 @@ namespace ServiceConsole
 
         private static void ReadDataSources()
         {
-            string path = Path.Combine("Datasources");
+            string path = Path.Combine("DataSources");
             DataSourceSAW.ReadSources(path);
             DataSourceCSV.ReadSources(path);
             DataSourceSQL.ReadSources(path);
