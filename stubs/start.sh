@@ -4,7 +4,8 @@
 # (ldap://127.0.0.1:3890/), and Debian's MariaDB for the MySQL data source (127.0.0.1:3306, its
 # data in a temp folder, with mariadb/sample.sql), and the log service stand-in
 # (net.tcp://localhost:8010/) and the SQL Server stand-in (127.0.0.1:1433, databases in a temp folder),
-# both built here when missing. Each one already running is left as it is.
+# both built here when missing, and the Entra ID / Graph stand-in (https://localhost:9443/, its
+# certificate made here once and put into the user's Mono trust store). Each one already running is left as it is.
 set -euo pipefail
 cd "$(dirname "$0")"
 listening() { (exec 3<>"/dev/tcp/127.0.0.1/$1") 2>/dev/null; }
@@ -33,4 +34,15 @@ if ! listening 1433; then
   [ -f SqlServer/bin/Debug/SqlServer.exe ] || dotnet build SqlServer -v q >/dev/null
   (cd SqlServer && nohup mono bin/Debug/SqlServer.exe >/dev/null 2>&1 &)
   for _ in $(seq 100); do listening 1433 && break; sleep 0.2; done
+fi
+if ! listening 9443; then
+  tls="${TMPDIR:-/tmp}/wf-entra-tls"
+  if [ ! -f "$tls/cert.pem" ]; then
+    mkdir -p "$tls"
+    openssl req -x509 -newkey rsa:2048 -nodes -keyout "$tls/key.pem" -out "$tls/cert.pem" -days 3650 \
+      -subj "/CN=localhost/O=Entra stand-in $(date +%s)" -addext "subjectAltName=DNS:localhost,IP:127.0.0.1" 2>/dev/null
+  fi
+  cert-sync --user "$tls/cert.pem" >/dev/null
+  (cd entra && nohup node server.js "$tls" >/dev/null 2>&1 &)
+  for _ in $(seq 100); do listening 9443 && break; sleep 0.2; done
 fi

@@ -25,9 +25,15 @@ namespace GalveRixLib
             ReadParameter();
             if (ClientID != "" && TenantID != "" && Secret != "") {
                 var options = new ClientSecretCredentialOptions {
-                    AuthorityHost = AzureAuthorityHosts.AzurePublicCloud,
+                    AuthorityHost = new Uri(Settings.settings.EntraAuthorityHost),
+                    // Instance discovery knows only Microsoft's own authorities.
+                    DisableInstanceDiscovery = new Uri(Settings.settings.EntraAuthorityHost) != AzureAuthorityHosts.AzurePublicCloud,
                 };
-                return new GraphServiceClient(new ClientSecretCredential(TenantID, ClientID, Secret, options));
+                var credential = new ClientSecretCredential(TenantID, ClientID, Secret, options);
+                // The SDK's default handler on .NET Framework is WinHTTP, which Mono lacks.
+                return new GraphServiceClient(GraphClientFactory.Create(finalHandler: new System.Net.Http.HttpClientHandler()),
+                    new Microsoft.Graph.Authentication.AzureIdentityAuthenticationProvider(credential, new[] { new Uri(Settings.settings.GraphBaseUrl).Host }, null, true),
+                    Settings.settings.GraphBaseUrl);
             }
             Log("Error while trying to establish Entra ID connection, please check your parameters!");
             return null;

@@ -59,6 +59,8 @@ namespace GalveRixLib
         public string UserManagement;
         public string ClientID;
         public string TenantID;
+        public string EntraAuthorityHost;
+        public string GraphBaseUrl;
         public string ClientSecret;
         public string LoginRedirect;
         public string LogoutRedirect;
@@ -137,6 +139,8 @@ namespace GalveRixLib
             s.UserManagement = "LDAP";
             s.ClientID = "";
             s.TenantID = "";
+            s.EntraAuthorityHost = "https://login.microsoftonline.com/";
+            s.GraphBaseUrl = "https://graph.microsoft.com/v1.0";
             s.ClientSecret = "";
             s.LoginRedirect = "https://localhost/WorkflowPortal/login.php";
             s.LogoutRedirect = "https://localhost/WorkflowPortal";
@@ -253,6 +257,8 @@ namespace GalveRixLib
             SetDict.Add("UserManagement", "LDAP");
             SetDict.Add("ClientID", "");
             SetDict.Add("TenantID", "");
+            SetDict.Add("EntraAuthorityHost", "https://login.microsoftonline.com/");
+            SetDict.Add("GraphBaseUrl", "https://graph.microsoft.com/v1.0");
             SetDict.Add("ClientSecret", "");
             SetDict.Add("LoginRedirect", "https://localhost/WorkflowPortal/login.php");
             SetDict.Add("LogoutRedirect", "https://localhost/WorkflowPortal");
@@ -289,6 +295,8 @@ namespace GalveRixLib
             settings.UserManagement = SetDict["UserManagement"];
             settings.ClientID = SetDict["ClientID"];
             settings.TenantID = SetDict["TenantID"];
+            settings.EntraAuthorityHost = SetDict["EntraAuthorityHost"];
+            settings.GraphBaseUrl = SetDict["GraphBaseUrl"];
             settings.ClientSecret = SetDict["ClientSecret"];
             settings.LoginRedirect = SetDict["LoginRedirect"];
             settings.LogoutRedirect = SetDict["LogoutRedirect"];
