@@ -194,11 +194,7 @@ namespace LDAP
         /// </summary>
         public static void InjectToWorkFlow(List<LDAP.UserSession> sessions)
         {
-            List<GalveRixLib.UserSession> uss = new List<GalveRixLib.UserSession>();
-            foreach (LDAP.UserSession us in sessions)
-            {
-                uss.Add(Convert(us));
-            }
+            List<GalveRixLib.UserSession> uss = GalveRixLib.Helper.ConvertUserSessionList(sessions);
 
             // The client is duplex, so it needs an instance context with a callback object even
             // though no callback is handled here.
