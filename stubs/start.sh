@@ -9,11 +9,19 @@
 set -euo pipefail
 cd "$(dirname "$0")"
 listening() { (exec 3<>"/dev/tcp/127.0.0.1/$1") 2>/dev/null; }
+await() { for _ in $(seq 100); do listening "$1" && break; sleep 0.2; done; }
 
 start() { # port, folder, script
   if ! listening "$1"; then
     (cd "$2" && { [ -d node_modules ] || npm ci --silent --no-audit --no-fund; } && nohup node "$3" >/dev/null 2>&1 &)
-    for _ in $(seq 100); do listening "$1" && break; sleep 0.2; done
+    await "$1"
+  fi
+}
+start_mono() { # port, project folder named as its program
+  if ! listening "$1"; then
+    [ -f "$2/bin/Debug/$2.exe" ] || dotnet build "$2" -v q >/dev/null
+    (cd "$2" && nohup mono "bin/Debug/$2.exe" >/dev/null 2>&1 &)
+    await "$1"
   fi
 }
 start 9700 push-socket relay.js
@@ -22,19 +30,11 @@ if ! listening 3306; then
   data="${TMPDIR:-/tmp}/wf-mariadb"
   [ -d "$data/mysql" ] || mariadb-install-db --datadir="$data" --user="$(id -un)" >/dev/null 2>&1
   (nohup mariadbd --datadir="$data" --user="$(id -un)" --bind-address=127.0.0.1 --port=3306 --socket="$data/mariadb.sock" >/dev/null 2>&1 &)
-  for _ in $(seq 100); do listening 3306 && break; sleep 0.2; done
+  await 3306
   mariadb --socket="$data/mariadb.sock" -u root < mariadb/sample.sql
 fi
-if ! listening 8010; then
-  [ -f LogService/bin/Debug/LogService.exe ] || dotnet build LogService -v q >/dev/null
-  (cd LogService && nohup mono bin/Debug/LogService.exe >/dev/null 2>&1 &)
-  for _ in $(seq 100); do listening 8010 && break; sleep 0.2; done
-fi
-if ! listening 1433; then
-  [ -f SqlServer/bin/Debug/SqlServer.exe ] || dotnet build SqlServer -v q >/dev/null
-  (cd SqlServer && nohup mono bin/Debug/SqlServer.exe >/dev/null 2>&1 &)
-  for _ in $(seq 100); do listening 1433 && break; sleep 0.2; done
-fi
+start_mono 8010 LogService
+start_mono 1433 SqlServer
 if ! listening 9443; then
   tls="${TMPDIR:-/tmp}/wf-entra-tls"
   if [ ! -f "$tls/cert.pem" ]; then
@@ -44,5 +44,5 @@ if ! listening 9443; then
   fi
   cert-sync --user "$tls/cert.pem" >/dev/null
   (cd entra && nohup node server.js "$tls" >/dev/null 2>&1 &)
-  for _ in $(seq 100); do listening 9443 && break; sleep 0.2; done
+  await 9443
 fi

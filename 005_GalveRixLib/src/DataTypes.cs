@@ -53,10 +53,14 @@ namespace GalveRixLib
         private static byte[] _decryted;
         private static byte[] _encryted;
 
+        /// <summary>
+        /// Base64 text with its "=" padding put back: Mono's UriTemplate cuts a query value at "=".
+        /// </summary>
+        public static string Padded(string str) => str.PadRight(str.Length + (4 - str.Length % 4) % 4, '=');
+
         public static string B64Decode(string str)
         {
-             // Mono's UriTemplate cuts a query value at "=", so the padding is put back first.
-             _decryted = Convert.FromBase64String(str.PadRight(str.Length + (4 - str.Length % 4) % 4, '='));
+             _decryted = Convert.FromBase64String(Padded(str));
             s = Encoding.UTF8.GetString(_decryted, 0, _decryted.Length);
             return s;
         }

@@ -24,10 +24,11 @@ namespace GalveRixLib
         private static GraphServiceClient BuildServiceClient() {
             ReadParameter();
             if (ClientID != "" && TenantID != "" && Secret != "") {
+                var authority = new Uri(Settings.settings.EntraAuthorityHost);
                 var options = new ClientSecretCredentialOptions {
-                    AuthorityHost = new Uri(Settings.settings.EntraAuthorityHost),
+                    AuthorityHost = authority,
                     // Instance discovery knows only Microsoft's own authorities.
-                    DisableInstanceDiscovery = new Uri(Settings.settings.EntraAuthorityHost) != AzureAuthorityHosts.AzurePublicCloud,
+                    DisableInstanceDiscovery = authority != AzureAuthorityHosts.AzurePublicCloud,
                 };
                 var credential = new ClientSecretCredential(TenantID, ClientID, Secret, options);
                 // The SDK's default handler on .NET Framework is WinHTTP, which Mono lacks.

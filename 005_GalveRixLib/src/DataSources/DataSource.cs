@@ -21,8 +21,7 @@ namespace GalveRixLib.DataSources
 
         public static string DecodeFrom64(string encodedData)
         {
-            // Mono's UriTemplate cuts a query value at "=", so the padding is put back first.
-            byte[] encodedDataAsBytes = System.Convert.FromBase64String(encodedData.PadRight(encodedData.Length + (4 - encodedData.Length % 4) % 4, '='));
+            byte[] encodedDataAsBytes = System.Convert.FromBase64String(Encryption.Padded(encodedData));
             string returnValue = System.Text.Encoding.UTF8.GetString(encodedDataAsBytes);
             return returnValue;
         }
