@@ -70,6 +70,23 @@ namespace WorkFlow.Tests
         }
 
         [Fact]
+        public void LiveListsAndTablesAreExportedForTheChosenEntries()
+        {
+            string live = Path.Combine(service.Folder, "web/html/data/WorkFlow Configuration");
+            Directory.CreateDirectory(live);
+            File.WriteAllText(Path.Combine(live, "WorkFlowLists.json"), "{\"version\":\"3.4\",\"areas\":[{\"title\":\"Einkauf\",\"wfLists\":{\"lists\":[{\"indexOfList\":\"0\",\"visibility\":\"true\"}]}}],\"lists\":[{\"title\":\"Rechnungen\"}]}");
+            File.WriteAllText(Path.Combine(live, "WorkFlowTables.json"), "{\"Positionen\":{\"TemplateName\":\"Positionen\",\"ItemDefinitions\":[{\"Name\":\"menge\"}]}}");
+
+            Assert.Equal("Rechnungen", (string)RunningService.Post("configdecomposer?type=lists", "", Admin)["Content"][0]["listNames"][0]);
+            RunningService.Post("configexport?type=lists", "[{\"AreaName\":\"Einkauf\",\"listNames\":[\"Rechnungen\"]}]", Admin);
+            Assert.Equal("Einkauf", (string)JObject.Parse(File.ReadAllText(Path.Combine(service.Folder, "export/EXPORT_WorkflowLists.json")))["areas"][0]["title"]);
+
+            Assert.Equal("Positionen", (string)RunningService.Post("configdecomposer?type=tables", "", Admin)["Content"][0]);
+            RunningService.Post("configexport?type=tables", "[\"Positionen\"]", Admin);
+            Assert.Equal("menge", (string)JObject.Parse(File.ReadAllText(Path.Combine(service.Folder, "export/EXPORT_WorkflowTables.json")))["Positionen"]["ItemDefinitions"][0]["Name"]);
+        }
+
+        [Fact]
         public void ManualUserIsSavedAndCanLogOn()
         {
             RunningService.Post("savemanualuser?update=false", new { Login = "jonas", Password = RunningService.B64("Jonas-1"), EMail = "jonas@wf.local", FullName = "Jonas Neu", UserLvl = "user", Groups = new[] { "Sachbearbeitung" } }, Admin);
@@ -124,7 +141,6 @@ namespace WorkFlow.Tests
             var client = new WorkFlowUserSync.wfRef.FrontEndWCFClient(new InstanceContext(callback), new NetTcpBinding(SecurityMode.None), new EndpointAddress("net.tcp://localhost:4530/"));
             GalveRixLib.EpicResponse login = client.Login("bernd", RunningService.B64("Bernd-2026"), "WF");
             Assert.Equal("b2b2b2b2-0000-4000-8000-000000000002", login.RequestUser.userGuid.ToString());
-            client.GetUser(login.RequestUser.userGuid, login.RequestUser.RequestCode);
 
             ServiceConsole.IDPCWcf dpc = Dpc();
             Guid id = dpc.AddJob(new GalveRixLib.Job()
@@ -134,12 +150,15 @@ namespace WorkFlow.Tests
                 Attributes = new List<GalveRixLib.WFAttribute> { new GalveRixLib.WFAttribute() { Caption = "Ziel", Type = GalveRixLib.WFAttribute.AttributeType.Text, Value = "Kiel" } },
             });
             dpc.PublishJob(id);
+            client.GetUser(login.RequestUser.userGuid, login.RequestUser.RequestCode);
+            Assert.Contains(client.GetNext(login.RequestUser.userGuid), j => j.ID == id);
 
             GalveRixLib.Job task = client.EditTask(login.RequestUser, id).job;
             Assert.Equal("Kiel", task.Attributes[0].Value);
             task.Attributes[0].Value = "Husum";
             client.SaveTask(task, login.RequestUser);
             Assert.Equal("Husum", dpc.GetTask(id).Attributes[0].Value);
+            Assert.Contains((JArray)RunningService.Post("newtasks", "", login.RequestUser.userGuid.ToString())["Content"], j => (string)j["ID"] == id.ToString());
             dpc.FinishTask(id, login.RequestUser.userGuid, "", "");
             Assert.Equal("Push", callback.Next("Push"));
 
@@ -203,10 +222,28 @@ namespace WorkFlow.Tests
 
             dpc.FinishTask(id, new Guid(Maria), "Erledigt", "geprüft");
             Assert.Contains(Directory.GetFiles(Path.Combine(service.Folder, "jobs/done")), f => File.ReadAllText(f).Contains("<Action>Erledigt</Action>"));
+            Assert.Equal(new[] { id }, dpc.SearchTasksAdvanced(new GalveRixLib.SearchModel() { JobStatus = 2, TaskID = new List<GalveRixLib.EGUID> { new GalveRixLib.EGUID() { guid = id } } }));
             Assert.Empty(dpc.SearchTasksAdvanced(new GalveRixLib.SearchModel() { JobStatus = 1, TaskID = new List<GalveRixLib.EGUID> { new GalveRixLib.EGUID() { guid = id } } }));
             Assert.True(dpc.RemoveTask(id));
             Assert.Empty(dpc.SearchTasksAdvanced(new GalveRixLib.SearchModel() { TaskID = new List<GalveRixLib.EGUID> { new GalveRixLib.EGUID() { guid = id } } }));
             Assert.NotEmpty(dpc.GetUserStats());
+        }
+    
+
+        [Fact]
+        public void UploadedTaskFileIsHeldToItsDocumentTypesSizeLimitInKilobytes()
+        {
+            Guid id = Dpc().AddJob(new GalveRixLib.Job()
+            {
+                ID = Guid.NewGuid(), Caption = "Angebot", WorkFlowType = "Angebot", TotalTimeoutDate = DateTime.MaxValue, EscalationDate = DateTime.MaxValue,
+                Users = new List<GalveRixLib.EGUID> { new GalveRixLib.EGUID() { guid = new Guid(Maria) } }, Groups = new List<GalveRixLib.EString>(),
+                Attributes = new List<GalveRixLib.WFAttribute>(), Actions = new List<GalveRixLib.ActionDef>(), files = new List<GalveRixLib.DocumentInfo>(),
+                MandatoryDocuments = new List<GalveRixLib.MandatoryDocumentsDescription> { new GalveRixLib.MandatoryDocumentsDescription() { DocumentType = "Anlage", Max = 5, MaxFileSize = 100 } },
+            });
+            Dpc().PublishJob(id);
+            Func<string, int, JArray> upload = (name, size) => (JArray)RunningService.Post("addtaskfile?id=" + id + "&filename=" + RunningService.B64(name) + "&doctype=" + RunningService.B64("Anlage") + "&filetype=pdf&filesize=" + size, "", Maria)["Content"]["Anlage"]["Docs"];
+            Assert.Empty(upload("gross.pdf", 512000));
+            Assert.Equal(51200, (int)upload("klein.pdf", 51200).Single()["FileSize"]);
         }
     
 
@@ -232,8 +269,6 @@ namespace WorkFlow.Tests
             Assert.True(dpc.AddStampDPC(new GalveRixLib.Models.StampFileModel() { Name = "Text", FileName = "text.txt", FileType = "txt", BinaryData = pixel }).ErrorOccurred);
             GalveRixLib.Models.StampFileModel stored = dpc.GetStampsDPC().Stamps.Single(s => s.Name == "Geprüft");
             Assert.Equal(pixel, stored.BinaryData);
-            dpc.DeleteStampDPC(stored.ID);
-            Assert.DoesNotContain(dpc.GetStampsDPC().Stamps, s => s.Name == "Geprüft");
 
             var note = new GalveRixLib.Models.AnnotationModel()
             {
@@ -242,6 +277,12 @@ namespace WorkFlow.Tests
             string workflow = Guid.NewGuid().ToString(), file = Guid.NewGuid().ToString();
             Assert.False(dpc.AddAnnotation(note, workflow, file).ErrorOccurred);
             Assert.Equal("bitte prüfen", dpc.GetAnnotations(workflow, file).Annotations.Single().Content);
+            note = new GalveRixLib.Models.AnnotationModel() { Type = "Stamp", StampID = new Guid(stored.ID), StampName = stored.Name, Position = note.Position };
+            Assert.False(dpc.AddStampAsAnnotation(note, workflow, file).ErrorOccurred);
+            Assert.Equal(stored.ID, dpc.GetAnnotations(workflow, file).Annotations.Single(a => a.Type == "Stamp").StampID.ToString());
+
+            dpc.DeleteStampDPC(stored.ID);
+            Assert.DoesNotContain(dpc.GetStampsDPC().Stamps, s => s.Name == "Geprüft");
             Assert.True(dpc.GetAnnotations("../cfg", file).ErrorOccurred);
             Assert.True(dpc.AddAnnotation(new GalveRixLib.Models.AnnotationModel() { Position = new GalveRixLib.Models.AnnotationPositionModel() }, workflow, file).ErrorOccurred);
         }

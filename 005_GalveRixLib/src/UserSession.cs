@@ -107,7 +107,7 @@ namespace GalveRixLib
             }
             else if (UpdateLvl == 1)
             {
-                if (job.SelectedAction != "")
+                if (!String.IsNullOrEmpty(job.SelectedAction))
                 {
                     tUpInfo.Type = UpdateInfo.delete;
                 }
@@ -118,7 +118,7 @@ namespace GalveRixLib
             }
             else if (involvedUser.Contains(userGuid))
             {
-                if (job.SelectedAction != "")
+                if (!String.IsNullOrEmpty(job.SelectedAction))
                 {
                     tUpInfo.Type = UpdateInfo.delete;
                 }

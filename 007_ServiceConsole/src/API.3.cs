@@ -95,9 +95,6 @@ namespace ServiceConsole
 				{
 					filename = Encryption.B64Decode(filename);
 					Console.WriteLine("Trying to upload: " + filename);
-					// Converts bytes to whole kilobytes by integer division. For example, 1500
-					// becomes 1, and anything under 1024 becomes 0.
-					filesize = filesize / 1024;
 					Guid jId = Guid.Parse(id);
 					var job = Core.OpenJobs[jId];
 					var history = FrontEndWCF.GetHistory(job.WorkFlowID);

@@ -267,7 +267,7 @@ namespace ServiceConsole
             return s;
         }
 
-        public Stream ImportConfig(Stream post, string type, string mergeAreas, string replace, string newWFLKeep, string pathKeep)
+        public Stream ImportConfig(Stream post, string type, string mergeAreas, string replace, string pathKeep, string newWFLKeep)
         {
             // Convert the keep flags into bool, defaulting to false if the string is empty
             bool newWFLKeepBool = !string.IsNullOrEmpty(newWFLKeep) && Convert.ToBoolean(newWFLKeep);

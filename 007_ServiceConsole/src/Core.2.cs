@@ -198,12 +198,9 @@ namespace ServiceConsole
                             }
                             if (mandatoryDocument.MaxFileSize != 0)
                             {
-                                // MaxFileSize is compared in kilobytes, so the size is divided by
-                                // 1024 first. Integer division truncates: 2047 bytes gives 1. This
-                                // changes the caller's DocumentInfo, so the stored size is in
-                                // kilobytes too.
-                                file.FileSize /= 1024;
-                                if (mandatoryDocument.MaxFileSize < file.FileSize)
+                                // MaxFileSize is in kilobytes and the file's size in bytes, so the
+                                // size is divided by 1024 for the comparison (2047 bytes gives 1).
+                                if (mandatoryDocument.MaxFileSize < file.FileSize / 1024)
                                 {
                                     return false;
                                 }
@@ -292,9 +289,9 @@ namespace ServiceConsole
         /// </summary>
         public static List<FJob> FilterJobsForUser(Dictionary<string, int> countResult, Guid user, Guid jg)
         {
-            // Only the user is used here: countResult and jg are not passed on, and an empty
-            // filter list with -1 is used instead.
-            return FilterJobsForUser(countResult, UserManagement.Users[user], new List<string>().ToArray(), -1);
+            // The user's open jobs of every workflow type (an empty type list); with a job given
+            // (jg), only that job's view.
+            return FilterJobsForUser(countResult, UserManagement.Users[user], new List<string>().ToArray(), -1).FindAll(j => jg == Guid.Empty || j.ID == jg);
         }
     }
 }

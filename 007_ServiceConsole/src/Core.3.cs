@@ -42,6 +42,9 @@ namespace ServiceConsole
             {
                 user.CurrentTabs.Add(types[0]);
             }
+            // An empty list stands for every workflow type of the open jobs.
+            if (types.Length == 0)
+                types = OpenJobs.Values.Select(x => x.WorkFlowType.ToLower()).Distinct().ToArray();
             if (user.UserLvl == "" || user.UserLvl == null)
             {
                 user.UserLvl = "user";

@@ -520,10 +520,8 @@ namespace ServiceConsole
         public static void HostService()
         {
 
-            // NetTcpListenPort is joined to a string before the 1 is added, so the second address
-            // appends the digit 1 rather than adding one to the port. For example, 8000 becomes
-            // "80001", not "8001".
-            Uri[] myAddresses2 = { new Uri("net.tcp://" + Core.CurrentMachineUrl + Settings.settings.NetTcpListenPort), new Uri("http://" + CurrentMachineUrl + Settings.settings.NetTcpListenPort + 1) };
+            // The second address is the http one on the port after NetTcpListenPort.
+            Uri[] myAddresses2 = { new Uri("net.tcp://" + Core.CurrentMachineUrl + Settings.settings.NetTcpListenPort), new Uri("http://" + CurrentMachineUrl + (Settings.settings.NetTcpListenPort + 1)) };
             Uri[] myAddressesHTTP = { new Uri("http://" + Core.CurrentMachineUrl + Settings.settings.DPCListenPort) };
 
             ServiceHost wcfHost = new ServiceHost(typeof(FrontEndWCF), myAddresses2);

@@ -407,7 +407,7 @@ namespace ServiceConsole
 
         public List<Guid> SearchTasksAdvanced(SearchModel search)
         {
-            return Core.SearchTasksAdvanced(search, true).Select(j => j.ID).ToList();
+            return Core.SearchTasksAdvanced(search, false).Select(j => j.ID).ToList();
         }
 
         public List<Job> GetWorkFlowTasks(Guid WorkFlowID)
@@ -877,6 +877,8 @@ namespace ServiceConsole
                 {
                     newAnnotation.Type = annotation.Type;
                 }
+                newAnnotation.StampID = annotation.StampID.ToString();
+                newAnnotation.StampName = annotation.StampName;
 
                 if (annotation.Position.PdfPoints != null)
                 {
@@ -1055,7 +1057,8 @@ namespace ServiceConsole
             {
                 return response;
             }
-            if (File.Exists(stampFolderPath + stamp.FileName))
+            // An SVG has no size that System.Drawing reads; it keeps the 100x100 default below.
+            if (File.Exists(stampFolderPath + stamp.FileName) && !stamp.FileType.ToLower().Contains("svg"))
             {
                 System.Drawing.Image img = System.Drawing.Image.FromFile(stampFolderPath + stamp.FileName);
                 width = img.Width;

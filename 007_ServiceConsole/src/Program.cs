@@ -48,7 +48,7 @@ namespace ServiceConsole
                     if (at.ToLower() == "list users")
                     {
                         foreach (Guid g in Core.onlineUsers.Keys)
-                            Console.WriteLine(" - " + UserManagement.GetWFUserByGuid(g).sAMAccountName + "  (" + UserManagement.GetUser(g).UserFullName + ")");
+                            Console.WriteLine(" - " + UserManagement.GetWFUserByGuid(g).sAMAccountName + "  (" + UserManagement.GetWFUserByGuid(g).UserFullName + ")");
                     }
                     else if (at.ToLower().StartsWith("kick"))
                     {
