@@ -1,3 +1,7 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using Xunit;
 
 namespace WorkFlow.Tests
@@ -24,14 +28,44 @@ namespace WorkFlow.Tests
                 service.Type("hepl");
                 Assert.NotNull(service.WaitFor("syntax error - typ help"));
 
+                // Saved item templates are what the front end gets, at once and after the restart.
+                const string admin = "0a000000-0000-4000-8000-000000000001";
+                RunningService.Post("updateItemTemplate", "{\"a\":{\"TemplateName\":\"Rechnungspositionen\",\"ItemDefinitions\":[]}}", admin);
+                Func<IEnumerable<string>> templates = () => RunningService.Post("tasks/meta", "", admin)["Content"]["VisiblePositions"].Select(t => (string)t["TemplateName"]);
+                Assert.Equal(new[] { "Rechnungspositionen" }, templates());
+
                 service.Type("restart");
                 Assert.NotNull(service.WaitFor("Starting WorkFlow Portal"));
                 Assert.NotNull(service.WaitFor("max file l"));
                 Assert.Contains("Running", RunningService.Get("/api/status"));
+                Assert.Equal(new[] { "Rechnungspositionen" }, templates());
 
                 service.Type("shutdown");
                 Assert.True(service.Exited(30));
             }
+        }
+
+        [Fact]
+        public void NightlyBackupCopiesTheLiveConfigurationAndRemovesBackupsOlderThanThirtyDays()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "wf-" + Guid.NewGuid().ToString("N")), current = Directory.GetCurrentDirectory();
+            string live = Path.Combine(folder, "web/html/data/WorkFlow Configuration"), backup = Path.Combine(live, "backup");
+            Directory.CreateDirectory(backup);
+            foreach (string name in new[] { "WorkFlowLists.json", "DisplayNames.json", "WorkFlowTables.json", "WorkFlowSettings.json" })
+                File.WriteAllText(Path.Combine(live, name), "{\"name\":\"" + name + "\"}");
+            string old = Path.Combine(backup, DateTime.Now.AddDays(-31).ToString("yyyyMMdd") + "_WorkFlowLists.json");
+            File.WriteAllText(old, "{}");
+            try
+            {
+                // The backup works on the live folder below the working folder; the service
+                // collection runs alone, so changing it here touches no other test.
+                Directory.SetCurrentDirectory(folder);
+                GalveRixLib.Settings.CheckBackup(null);
+            }
+            finally { Directory.SetCurrentDirectory(current); }
+            Assert.Equal("{\"name\":\"WorkFlowTables.json\"}", File.ReadAllText(Path.Combine(backup, DateTime.Now.ToString("yyyyMMdd") + "_WorkFlowTables.json")));
+            Assert.Equal(4, Directory.GetFiles(backup).Length);
+            Directory.Delete(folder, true);
         }
     }
 }

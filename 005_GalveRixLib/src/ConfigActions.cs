@@ -26,7 +26,7 @@ namespace GalveRixLib
             switch (type)
             {
                 case "lists":
-                    if (File.Exists(LIVEPath + "\\WorkFlowLists.json"))
+                    if (File.Exists(Path.Combine(LIVEPath, "WorkFlowLists.json")))
                     {
                         ListConfig = JsonConvert.DeserializeObject<wfListConfigModel>(File.ReadAllText(LIVEPath + "\\WorkFlowLists.json"));
                         var areasWithAssignedLists = new List<ConfigNameModel>();
@@ -55,7 +55,7 @@ namespace GalveRixLib
                     }
                     break;
                 case "tables":
-                    if (File.Exists(LIVEPath + "\\WorkFlowTables.json"))
+                    if (File.Exists(Path.Combine(LIVEPath, "WorkFlowTables.json")))
                     {
                         // The tables file is a JSON object keyed by table name; it is turned into
                         // a list of name/items pairs so entries can be found by name with
@@ -282,7 +282,7 @@ namespace GalveRixLib
                         // Reads the import file relative to the current directory, not from the
                         // upload; the posted body only names the areas and lists to take.
                         NewConfig = JsonConvert.DeserializeObject<wfListConfigModel>(File.ReadAllText("import\\IMPORT_WorkFlowLists.json"));
-                        if (File.Exists(LIVEPath + "\\WorkFlowLists.json"))
+                        if (File.Exists(Path.Combine(LIVEPath, "WorkFlowLists.json")))
                         {
                             ListConfig = JsonConvert.DeserializeObject<wfListConfigModel>(File.ReadAllText(LIVEPath + "\\WorkFlowLists.json"));
                         }
@@ -545,7 +545,7 @@ namespace GalveRixLib
                         }
                         // This file name differs in case from "WorkFlowTables.json" used on
                         // export, which matters only on a case-sensitive file system.
-                        if (File.Exists(LIVEPath + "\\WorkflowTables.json"))
+                        if (File.Exists(Path.Combine(LIVEPath, "WorkFlowTables.json")))
                         {
                             try
                             {
@@ -709,7 +709,7 @@ namespace GalveRixLib
             return ReturnName;
         }
         public static readonly string DEBUGPath = @"C:\Code\Frontend\Workflow\data\WorkFlow Configuration";
-        public static readonly string LIVEPath = @"web\html\data\WorkFlow Configuration";
+        public static readonly string LIVEPath = Path.Combine("web", "html", "data", "WorkFlow Configuration");
 
         public static wfListConfigModel ListConfig = new wfListConfigModel();
         public static wfListConfigModel ImportListConfig = new wfListConfigModel();

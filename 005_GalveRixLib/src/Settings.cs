@@ -75,7 +75,7 @@ namespace GalveRixLib
         public static readonly string DEBUGPath = @"C:\Code\Frontend\Workflow\data\WorkFlow Configuration";
 
         [XmlIgnore]
-        public static readonly string LIVEPath = @"web\html\data\WorkFlow Configuration";
+        public static readonly string LIVEPath = Path.Combine("web", "html", "data", "WorkFlow Configuration");
 
         /// <summary>
         /// Only one backup timer exists at a time; CheckSchedule disposes the previous one before
@@ -152,7 +152,7 @@ namespace GalveRixLib
             // RootFolder is empty here, so each folder is relative to the working directory, for
             // example "jobs\new\".
             s.jobFolder = s.RootFolder + @"jobs\";
-            s.cfgFolder = s.RootFolder + @"cfg\";
+            s.cfgFolder = s.RootFolder + "cfg" + Path.DirectorySeparatorChar;
             s.newFolder = s.RootFolder + @"jobs\new\";
             s.doneFolder = s.RootFolder + @"jobs\done\";
             s.fileFolder = s.RootFolder + @"Files\";
@@ -192,7 +192,7 @@ namespace GalveRixLib
             def.ItemDefinitions.Add(new ItemDefinition() { DecPlaces = 5, isVisible = "true", MinVal = 0, Name = "doub", MaxVal = 1000, Type = ItemDefinition.ItemType.Int, DisplayName = "kommaZahl", resultSuggestion = "" });
             def.ItemDefinitions.Add(new ItemDefinition() { DecPlaces = 1, isVisible = "true", MinVal = 0, Name = "string", MaxVal = 100, Type = ItemDefinition.ItemType.Int, DisplayName = "text"});
 
-            // With RootFolder "" and cfgFolder "cfg\" this resolves to "cfg\VisiblePositions.xml".
+            // With RootFolder "" this resolves to "cfg\VisiblePositions.xml" ("cfg/…" off Windows).
             var path = Path.Combine(settings.RootFolder, settings.cfgFolder, "VisiblePositions.xml");
             // An existing positions file replaces the built-in default template entirely; def is
             // then discarded.
@@ -389,7 +389,7 @@ namespace GalveRixLib
                     pair[0] = split[0].Trim();
                     pair[1] = split[1].Trim();
 
-                    // check to add "\" at the end of the string, unless it ends with "/" already
+                    // check to add the platform's separator at the end of the string, unless it ends with "\" or "/" already
                     if (pair[0].Contains("Folder") || pair[0].Contains("Path"))
                     {
                         if (!pair[0].Contains("Ldap"))
@@ -398,7 +398,7 @@ namespace GalveRixLib
                             // yields an empty string.
                             if (pair[1].Substring(pair[1].Length - 1) != "\\" && pair[1].Substring(pair[1].Length - 1) != "/")
                             {
-                                pair[1] += "\\";
+                                pair[1] += Path.DirectorySeparatorChar;
                             }
                         }
                     }
@@ -578,7 +578,7 @@ namespace GalveRixLib
         public static void GenerateBackup()
         {
             string folder = LIVEPath;
-            string backupDirectory = folder + @"\backup";
+            string backupDirectory = Path.Combine(folder, "backup");
             Directory.CreateDirectory(backupDirectory);
 
             // The yyyyMMdd_ prefix is what ClearOldBackups parses to decide a file's age.

@@ -298,7 +298,7 @@ namespace ServiceConsole {
                         string last = value.Substring(value.Length - 1);
 
                         if (last != @"\" && last != "/") {
-                            value += @"\";
+                            value += Path.DirectorySeparatorChar;
                         }
                     }
 

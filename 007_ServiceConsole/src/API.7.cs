@@ -81,6 +81,7 @@ namespace ServiceConsole
                     // The in-memory templates are replaced before the file is written. If the
                     // write fails, memory and file disagree until the next save.
                     ItemTemplates.Templates = oldTemplates;
+                    Settings.settings.VisiblePositions = oldTemplates;
                     string fileString = XSerializer.Serialize(typeof(List<GalveRixLib.ItemTemplate>), ItemTemplates.Templates);
                     File.WriteAllText(path, fileString);
                     result = ApiResp.Post(
