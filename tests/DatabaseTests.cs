@@ -99,12 +99,12 @@ namespace WorkFlow.Tests
         }
 
         [Fact]
-        public void ServerWritesSavedTasksThroughDBManagerKeepsFailedFilesAndMarksRemovedTasksDeleted()
+        public void ServerWritesSavedTasksThroughDBManagerRetriesHalfWrittenOnesKeepsFailedFilesAndMarksRemovedTasksDeleted()
         {
-            var settings = new SystemDataSource() { ServerAddress = "localhost", DataBaseName = NewName(), TablePrefix = "", UserID = "SA", Password = DataSource.EncodeTo64("WorkFlow-2026") };
+            var settings = new SystemDataSource() { ServerAddress = "localhost", DataBaseName = NewName(), TablePrefix = "e_", UserID = "SA", Password = DataSource.EncodeTo64("WorkFlow-2026") };
             SystemDataSource.UseSQL = false;
             System.Transactions.Transaction.Current = null;
-            SystemDataSource.CreateDB(File.ReadAllText(Path.Combine(Bin, "cfg/workFlowDB.sql")).Replace("[DB_PREFIX]", ""));
+            SystemDataSource.CreateDB(File.ReadAllText(Path.Combine(Bin, "cfg/workFlowDB.sql")).Replace("[DB_PREFIX]", "e_"));
             string config = XSerializer.Serialize(typeof(SystemDataSource), settings), configFile = Path.Combine(Path.GetTempPath(), settings.DataBaseName + ".config");
             File.WriteAllText(configFile, config);
             using (var service = new RunningService(folder => File.WriteAllText(Path.Combine(folder, "cfg/sql.config"), config)))
@@ -115,6 +115,18 @@ namespace WorkFlow.Tests
                 File.WriteAllText(Path.Combine(service.Folder, "dbcache/kaputt.job"), "kein Task");
                 Assert.True(Eventually(() => File.Exists(Path.Combine(service.Folder, "dbcache/failed/kaputt.job"))));
                 Assert.True(File.Exists(Path.Combine(service.Folder, "dbcache/errors.txt")));
+
+                // A task file that is still being written when DBManager first reads it.
+                Guid id = Guid.NewGuid();
+                string task = File.ReadAllText(Path.Combine(Bin, "jobs", Sample + ".job")).Replace(Sample.ToString(), id.ToString());
+                using (var file = new StreamWriter(Path.Combine(service.Folder, "dbcache", id + ".job")))
+                {
+                    file.Write(task.Substring(0, task.Length / 2));
+                    file.Flush();
+                    Thread.Sleep(500);
+                    file.Write(task.Substring(task.Length / 2));
+                }
+                Assert.True(Eventually(() => ReadBack(configFile).ContainsKey(id)));
 
                 Assert.True(RestApiTests.Dpc().RemoveTask(Sample));
                 Assert.True(Eventually(() => !ReadBack(configFile).ContainsKey(Sample)));

@@ -71,8 +71,10 @@ namespace WorkFlow.Tests
             RunUpdate(folder, "-o users.usr");
             RunUpdate(folder, "-o users.usr -backup -d");
 
-            var users = (List<UserSession>)XS.DeSerialize(typeof(List<UserSession>), File.ReadAllText(Path.Combine(folder, "users.usr")));
+            // Read back as the server reads users/users.usr.
+            var users = (List<GalveRixLib.UserSession>)GalveRixLib.XSerializer.DeSerialize(typeof(List<GalveRixLib.UserSession>), File.ReadAllText(Path.Combine(folder, "users.usr")));
             Assert.Equal("disabled", users.Single(u => u.sAMAccountName == "carla").UserLvl);
+            Assert.Equal(new[] { "Sachbearbeitung", "Verwaltung" }, users.Single(u => u.sAMAccountName == "anna").Groups.OrderBy(g => g));
             string backup = Directory.GetFiles(Path.Combine(folder, "backup")).Single();
             Assert.DoesNotContain("carla", File.ReadAllText(backup));
             Assert.Contains("-t           TemplateFilePath", RunUpdate(folder, "-o"));

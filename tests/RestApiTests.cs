@@ -307,6 +307,12 @@ namespace WorkFlow.Tests
             completion = RunningService.Post("acr?db=" + RunningService.B64("sql.sql-kunden.query") + "&taskid=" + Guid.Empty, args, Maria)["Content"];
             Assert.Equal("Schulz", (string)completion.Single()["sqlResult"]["name"]);
             Assert.Empty(RunningService.Post("acr?db=" + RunningService.B64("sql.nix.query") + "&taskid=" + Guid.Empty, args, Maria)["Content"]);
+
+            // The sample CSV source: the rows whose value column starts with the value.
+            completion = RunningService.Post("acr?db=" + RunningService.B64("csv.kunden.query") + "&taskid=" + Guid.Empty, args, Maria)["Content"];
+            Assert.Equal("3", (string)completion.Single()["sqlResult"]["nr"]);
+            string unknown = RunningService.B64("{\"" + RunningService.B64("filter").Replace("=", "_") + "\":\"Zander\"}");
+            Assert.Empty(RunningService.Post("acr?db=" + RunningService.B64("csv.kunden.query") + "&taskid=" + Guid.Empty, unknown, Maria)["Content"]);
         }
     
 

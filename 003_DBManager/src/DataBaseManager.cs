@@ -190,7 +190,9 @@ namespace DBManager
 
                             }
                         }
-                        catch (IOException exIO)
+                        // A file read while FileWorker still writes it (an XML error here, a
+                        // sharing violation on Windows) is retried like a locked one.
+                        catch (Exception exIO) when (exIO is IOException || exIO.InnerException is System.Xml.XmlException)
                         {
                             Thread.Sleep(100);
                             if (failedFinaly(que[0].FullName))

@@ -209,7 +209,8 @@ namespace update
                         Log(prefix + us.UserFullName);
                     }
                     Log("Users: " + userCount + " (A:" + superUsers + " | S:" + watchUsers + ")");
-                    string serialzedusers = XS.Serialize(typeof(List<UserSession>), users);
+                    // Written as the server keeps its users (groups and domain included), as -inject sends them.
+                    string serialzedusers = XS.Serialize(typeof(List<GalveRixLib.UserSession>), GalveRixLib.Helper.ConvertUserSessionList(users));
 
                     // Moving the old file away before writing leaves the output path free for the
                     // new file.

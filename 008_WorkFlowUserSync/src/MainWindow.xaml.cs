@@ -139,7 +139,7 @@ namespace WorkFlowUserSync
             SaveFileDialog dlg = new SaveFileDialog() { Filter = "Benutzer (*.usr)|*.usr", FileName = "users.usr" };
             if (dlg.ShowDialog() == true)
             {
-                File.WriteAllText(dlg.FileName, XS.Serialize(typeof(List<UserSession>), finalUsers));
+                File.WriteAllText(dlg.FileName, XS.Serialize(typeof(List<GalveRixLib.UserSession>), GalveRixLib.Helper.ConvertUserSessionList(finalUsers)));
             }
         }
 

@@ -1,6 +1,8 @@
 using GalveRixLib.Models;
+using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Xml.Serialization;
 
 namespace GalveRixLib.DataSources
@@ -35,9 +37,42 @@ namespace GalveRixLib.DataSources
             }
         }
 
+        /// <summary>
+        /// The rows of the file whose value column starts with the value the call passes (the
+        /// argument named like the value column, else the first one), ignoring case; each with its
+        /// view columns. The header line names the columns, separated by ';' or ','.
+        /// </summary>
         public override List<AutoCompleteItem> Query(string queryName, string connection, Dictionary<string, string> args, Job task = null)
         {
-            return new List<AutoCompleteItem>();
+            List<AutoCompleteItem> output = new List<AutoCompleteItem>();
+            string value = args.ContainsKey(ValueColumn) ? args[ValueColumn] : args.Values.FirstOrDefault() ?? "";
+            try
+            {
+                string[] lines = File.ReadAllLines(FilePath);
+                char separator = lines[0].Contains(";") ? ';' : ',';
+                List<string> header = lines[0].Split(separator).Select(h => h.Trim()).ToList();
+                foreach (string line in lines.Skip(1))
+                {
+                    string[] cells = line.Split(separator).Select(c => c.Trim()).ToArray();
+                    int valueIndex = header.IndexOf(ValueColumn);
+                    if (valueIndex < 0 || valueIndex >= cells.Length || !cells[valueIndex].StartsWith(value, StringComparison.OrdinalIgnoreCase))
+                    {
+                        continue;
+                    }
+                    AutoCompleteItem item = new AutoCompleteItem();
+                    foreach (string column in ViewColumns)
+                    {
+                        int i = header.IndexOf(column);
+                        item.sqlResult[column] = i >= 0 && i < cells.Length ? cells[i] : "";
+                    }
+                    output.Add(item);
+                }
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine(e.Message);
+            }
+            return output;
         }
 
         public override string ToString()

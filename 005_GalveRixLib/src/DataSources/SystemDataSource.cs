@@ -409,7 +409,7 @@ namespace GalveRixLib.DataSources
 
                 SqlCommand delete = new SqlCommand(
                     "" +
-                    "UPDATE Tasks SET Deleted = 1 WHERE TaskID = '" + jq.ID.ToString() + "'; "
+                    ReplaceVars("UPDATE [DB_PREFIX]Tasks SET Deleted = 1 WHERE TaskID = '" + jq.ID.ToString() + "'; ")
                     , sql);
                 delete.ExecuteNonQuery();
 
