@@ -65,6 +65,13 @@ namespace WorkFlow.Tests
         }
 
         [Fact]
+        public void PathWithoutServerOrEntryReachesTheUsersBelowTheDirectoryRoot()
+        {
+            List<UserSession> users = LdapReader.GenerateFinalUseres(new List<GroupMapping> { new GroupMapping("Alle", "LDAP://") }, false);
+            Assert.Equal(new[] { "anna", "bernd", "wfsync" }, users.Select(u => u.sAMAccountName).OrderBy(n => n));
+        }
+
+        [Fact]
         public void UpdateWritesTheUsersFileAndKeepsTheOldOneAsBackup()
         {
             string folder = Path.Combine(Path.GetTempPath(), "wf-update-" + Guid.NewGuid().ToString("N"));

@@ -59,6 +59,9 @@ namespace WorkFlowUserSync
         /// </summary>
         public void updateUserLVL()
         {
+            // Detached while the choices are rebuilt, so clearing them writes nothing into the
+            // mapping.
+            cbxUserLvl.SelectionChanged -= cbxUserLvl_SelectionChanged;
             cbxUserLvl.Items.Clear();
             foreach (var kvp in UserLevel.AllUserLvl)
             {
@@ -69,7 +72,7 @@ namespace WorkFlowUserSync
                 userlvl = "user";
 
             cbxUserLvl.SelectedItem = userlvl;
-            
+            cbxUserLvl.SelectionChanged += cbxUserLvl_SelectionChanged;
         }
 
         #region Events

@@ -133,7 +133,10 @@ namespace System.DirectoryServices
         {
             get
             {
-                return Search(Dn, LdapConnection.SCOPE_ONE, "(objectClass=*)").Select(found => FromResult(this, found)).ToList();
+                // A path without a DN lists the children of the directory's root, as a bind to it
+                // does; the entry with the empty DN (the root DSE) is never its own child.
+                string dn = Dn != "" ? Dn : Search("", LdapConnection.SCOPE_BASE, "(objectClass=*)")[0].getAttribute("defaultNamingContext").StringValue;
+                return Search(dn, LdapConnection.SCOPE_ONE, "(objectClass=*)").Select(found => FromResult(this, found)).ToList();
             }
         }
 
