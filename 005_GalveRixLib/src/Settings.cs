@@ -389,7 +389,8 @@ namespace GalveRixLib
                     pair[0] = split[0].Trim();
                     pair[1] = split[1].Trim();
 
-                    // check to add the platform's separator at the end of the string, unless it ends with "\" or "/" already
+                    // check to add the platform's separator at the end of the string, unless it
+                    // ends with "\" or "/" already
                     if (pair[0].Contains("Folder") || pair[0].Contains("Path"))
                     {
                         if (!pair[0].Contains("Ldap"))
