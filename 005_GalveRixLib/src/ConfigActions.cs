@@ -709,7 +709,7 @@ namespace GalveRixLib
             return ReturnName;
         }
         public static readonly string DEBUGPath = @"C:\Code\Frontend\Workflow\data\WorkFlow Configuration";
-        public static readonly string LIVEPath = Path.Combine("web", "html", "data", "WorkFlow Configuration");
+        public static readonly string LIVEPath = Settings.LIVEPath;
 
         public static wfListConfigModel ListConfig = new wfListConfigModel();
         public static wfListConfigModel ImportListConfig = new wfListConfigModel();

@@ -51,10 +51,10 @@ namespace GalveRixLib.DataSources
                 string[] lines = File.ReadAllLines(FilePath);
                 char separator = lines[0].Contains(";") ? ';' : ',';
                 List<string> header = lines[0].Split(separator).Select(h => h.Trim()).ToList();
+                int valueIndex = header.IndexOf(ValueColumn);
                 foreach (string line in lines.Skip(1))
                 {
                     string[] cells = line.Split(separator).Select(c => c.Trim()).ToArray();
-                    int valueIndex = header.IndexOf(ValueColumn);
                     if (valueIndex < 0 || valueIndex >= cells.Length || !cells[valueIndex].StartsWith(value, StringComparison.OrdinalIgnoreCase))
                     {
                         continue;
