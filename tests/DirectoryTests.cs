@@ -12,6 +12,7 @@ namespace WorkFlow.Tests
     /// The directory sync that update and WorkFlowUserSync share, against the Active Directory
     /// stand-in of stubs/ldap (started by stubs/start.sh).
     /// </summary>
+    [Collection("service")]
     public class DirectoryTests
     {
         const string Groups = "LDAP://127.0.0.1:3890/OU=Gruppen,DC=wf,DC=local";
@@ -78,10 +79,13 @@ namespace WorkFlow.Tests
             RunUpdate(folder, "-o users.usr");
             RunUpdate(folder, "-o users.usr -backup -d");
 
-            // Read back as the server reads users/users.usr.
-            var users = (List<GalveRixLib.UserSession>)GalveRixLib.XSerializer.DeSerialize(typeof(List<GalveRixLib.UserSession>), File.ReadAllText(Path.Combine(folder, "users.usr")));
+            // Read by the server's own start path, as users/users.usr; users without a deputy carry none.
+            GalveRixLib.Settings.settings = new GalveRixLib.Settings() { RootFolder = folder + Path.DirectorySeparatorChar, userManagers = "" };
+            GalveRixLib.UserManagement.ReadWFUser();
+            List<GalveRixLib.UserSession> users = GalveRixLib.UserManagement.WFUser;
             Assert.Equal("disabled", users.Single(u => u.sAMAccountName == "carla").UserLvl);
             Assert.Equal(new[] { "Sachbearbeitung", "Verwaltung" }, users.Single(u => u.sAMAccountName == "anna").Groups.OrderBy(g => g));
+            Assert.Empty(users.Single(u => u.sAMAccountName == "anna").AssignedDeputyUsers);
             string backup = Directory.GetFiles(Path.Combine(folder, "backup")).Single();
             Assert.DoesNotContain("carla", File.ReadAllText(backup));
             Assert.Contains("-t           TemplateFilePath", RunUpdate(folder, "-o"));

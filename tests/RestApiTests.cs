@@ -87,6 +87,21 @@ namespace WorkFlow.Tests
         }
 
         [Fact]
+        public void NewAreaImportedWithATakenListNameGetsItsRenamedCopy()
+        {
+            string live = Path.Combine(service.Folder, "web/html/data/WorkFlow Configuration"), import = Path.Combine(service.Folder, "import");
+            Directory.CreateDirectory(live);
+            Directory.CreateDirectory(import);
+            Func<string, string> list = title => "{\"title\":\"" + title + "\",\"allowNewWorkflow\":{},\"userVisibility\":{}}";
+            File.WriteAllText(Path.Combine(live, "WorkFlowLists.json"), "{\"areas\":[{\"title\":\"Einkauf\",\"wfLists\":{\"lists\":[{\"indexOfList\":\"0\",\"visibility\":\"true\"}]}}],\"lists\":[" + list("Rechnungen") + "," + list("Bestellungen") + "," + list("Lieferscheine") + "]}");
+            File.WriteAllText(Path.Combine(import, "IMPORT_WorkFlowLists.json"), "{\"areas\":[{\"title\":\"Vertrieb\",\"wfLists\":{\"lists\":[{\"indexOfList\":\"0\"},{\"indexOfList\":\"1\"}]}}],\"lists\":[" + list("Angebote") + "," + list("Rechnungen") + "]}");
+
+            JToken merged = RunningService.Post("configimport?type=lists&mergeareas=false&replacelists=false&pathkeep=true&newwflkeep=false", "[{\"AreaName\":\"Vertrieb\",\"listNames\":[\"Angebote\",\"Rechnungen\"]}]", Admin)["Content"];
+            Assert.Equal("Rechnungen(1)", (string)merged["lists"][4]["title"]);
+            Assert.Equal(new[] { "3", "4" }, merged["areas"].Single(a => (string)a["title"] == "Vertrieb")["wfLists"]["lists"].Select(l => (string)l["indexOfList"]));
+        }
+
+        [Fact]
         public void ManualUserIsSavedAndCanLogOn()
         {
             RunningService.Post("savemanualuser?update=false", new { Login = "jonas", Password = RunningService.B64("Jonas-1"), EMail = "jonas@wf.local", FullName = "Jonas Neu", UserLvl = "user", Groups = new[] { "Sachbearbeitung" } }, Admin);
@@ -273,10 +288,12 @@ namespace WorkFlow.Tests
             var note = new GalveRixLib.Models.AnnotationModel()
             {
                 Author = "maria", Content = "bitte prüfen", Position = new GalveRixLib.Models.AnnotationPositionModel() { PdfPoints = new float[] { 10, 20, 30, 40 } },
+                DateTime = new DateTime(2026, 7, 1, 15, 30, 0),
             };
             string workflow = Guid.NewGuid().ToString(), file = Guid.NewGuid().ToString();
             Assert.False(dpc.AddAnnotation(note, workflow, file).ErrorOccurred);
             Assert.Equal("bitte prüfen", dpc.GetAnnotations(workflow, file).Annotations.Single().Content);
+            Assert.Equal(new DateTime(2026, 7, 1, 15, 30, 0), dpc.GetAnnotations(workflow, file).Annotations.Single().DateTime);
             note = new GalveRixLib.Models.AnnotationModel() { Type = "Stamp", StampID = new Guid(stored.ID), StampName = stored.Name, Position = note.Position };
             Assert.False(dpc.AddStampAsAnnotation(note, workflow, file).ErrorOccurred);
             Assert.Equal(stored.ID, dpc.GetAnnotations(workflow, file).Annotations.Single(a => a.Type == "Stamp").StampID.ToString());

@@ -471,7 +471,7 @@ namespace GalveRixLib
                                 else
                                 {
                                     List<ListIndex> existingArealist = new List<ListIndex>();
-                                    foreach (var ListName in Area.listNames)
+                                    foreach (var ListName in newAreaLists)
                                     {
                                         var existingIndex = ListConfig.lists.FindIndex(entry => entry.title == ListName);
                                         existingArealist.Add(new ListIndex()

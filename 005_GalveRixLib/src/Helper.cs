@@ -34,9 +34,10 @@ namespace GalveRixLib
                     us.LDAPDomain = u.Domain.ToLower();
                 } 
                 
-                // Every record gets exactly one deputy entry, taken from deputySid even when it
-                // holds no real deputy.
-                us.AssignedDeputyUsers.Add(u.deputySid.ToString());
+                // The deputy entry is taken from deputySid; none when it holds no real deputy.
+                if (u.deputySid != Guid.Empty && u.deputySid != Guid.Parse("00000000-1337-0000-0000-000000000000")) {
+                    us.AssignedDeputyUsers.Add(u.deputySid.ToString());
+                }
 
                 lRet.Add(us);
             }

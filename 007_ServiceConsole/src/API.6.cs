@@ -217,7 +217,7 @@ namespace ServiceConsole
                 return json;
             }
 
-            json = ApiResp.Post(Core.LDAPPaths, UserInfo, ApiResult.Denied);
+            json = ApiResp.Post(Core.LDAPPaths, UserInfo);
 
             return json;
         }

@@ -665,11 +665,11 @@ namespace ServiceConsole
 
                 if (annotation.DateTime == null || annotation.DateTime == DateTime.MinValue)
                 {
-                    newAnnotation.DateTime = DateTime.Now.ToString("dd-MM-yyyy hh:mm:ss");
+                    newAnnotation.DateTime = DateTime.Now.ToString("dd-MM-yyyy HH:mm:ss");
                 }
                 else
                 {
-                    newAnnotation.DateTime = annotation.DateTime.ToString("dd-MM-yyyy hh:mm:ss");
+                    newAnnotation.DateTime = annotation.DateTime.ToString("dd-MM-yyyy HH:mm:ss");
                 }
                 if (annotation.ID == Guid.Empty)
                 {
@@ -839,11 +839,11 @@ namespace ServiceConsole
 
                 if (annotation.DateTime == null || annotation.DateTime == DateTime.MinValue)
                 {
-                    newAnnotation.DateTime = DateTime.Now.ToString("dd-MM-yyyy hh:mm:ss");
+                    newAnnotation.DateTime = DateTime.Now.ToString("dd-MM-yyyy HH:mm:ss");
                 }
                 else
                 {
-                    newAnnotation.DateTime = annotation.DateTime.ToString("dd-MM-yyyy hh:mm:ss");
+                    newAnnotation.DateTime = annotation.DateTime.ToString("dd-MM-yyyy HH:mm:ss");
                 }
                 if (annotation.ID == Guid.Empty)
                 {
@@ -1424,7 +1424,7 @@ namespace ServiceConsole
         public static DateTime ParseAnnotationDateTime(string dateTime)
         {
             DateTime retVal;
-            System.DateTime.TryParseExact(dateTime, "dd-MM-yyyy hh:mm:ss", System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out retVal);
+            System.DateTime.TryParseExact(dateTime, "dd-MM-yyyy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out retVal);
             return retVal;
         }
     }
