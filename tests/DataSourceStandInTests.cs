@@ -75,8 +75,9 @@ namespace WorkFlow.Tests
         [Fact]
         public void SqlServerSourceAnswersWithItsArgumentsAsParametersAndTestReportsAWrongPassword()
         {
-            DataSource.querys["skunden.query"] = "USE Beispiel; SELECT nr, name FROM kunden WHERE name LIKE #filter# ORDER BY nr";
-            var source = new DataSourceSQL() { ID = "sql", DataBaseServer = "localhost", UserName = "SA", PW = "WorkFlow-2026" };
+            // The source's database is the one the query runs in.
+            DataSource.querys["skunden.query"] = "SELECT nr, name FROM kunden WHERE name LIKE #filter# ORDER BY nr";
+            var source = new DataSourceSQL() { ID = "sql", DataBaseServer = "localhost", DataBaseName = "Beispiel", UserName = "SA", PW = "WorkFlow-2026" };
             var rows = source.Query("skunden.query", "", new Dictionary<string, string> { { "filter", "M%" } });
             Assert.Equal(new[] { "Meyer", "Mertens" }, rows.ConvertAll(r => r.sqlResult["name"]));
             Assert.True(DataSourceSQL.TestSQLCon(source).Item1);
@@ -105,9 +106,9 @@ namespace WorkFlow.Tests
             }, null);
             DataSource.querys["strassen.query"] = "http://#DS.SERVER#:#DS.PORT#/strassen?filiale=#DS.BRANCH#&q=#filter#\nname+ +nr = Strasse";
             var source = new DataSourceTA() { ID = "ta", DataBaseServer = server.Split(':')[0], Port = server.Split(':')[1], Branch = "Nord", User = "wf" };
-            var rows = source.Query("strassen.query", "", new Dictionary<string, string> { { "filter", "Ha" } });
+            var rows = source.Query("strassen.query", "", new Dictionary<string, string> { { "filter", "Ha&B" } });
             endpoint.Close();
-            Assert.Equal("/strassen?filiale=Nord&q=Ha", asked);
+            Assert.Equal("/strassen?filiale=Nord&q=Ha%26B", asked);
             Assert.Equal(new[] { "Hafenstraße 7", "Markt 1" }, rows.ConvertAll(r => r.sqlResult["Strasse"]));
         }
     }

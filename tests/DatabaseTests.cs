@@ -55,7 +55,13 @@ namespace WorkFlow.Tests
                 TotalTimeoutDate = new DateTime(2027, 1, 1), EscalationDate = new DateTime(2027, 1, 1),
                 Users = new List<EGUID>(), Groups = new List<EString> { new EString("Team Nord") },
                 Actions = new List<ActionDef> { new ActionDef() { Caption = "Buchen", NeedsSignature = true, Description = "bucht die Reise" } },
-                Attributes = new List<WFAttribute> { new WFAttribute() { Caption = "Ziel", Type = WFAttribute.AttributeType.Text, Value = "Kiel" } },
+                // "N_1" after "Nr1": a caption is looked up as it is, not as a LIKE pattern.
+                Attributes = new List<WFAttribute>
+                {
+                    new WFAttribute() { Caption = "Ziel", Type = WFAttribute.AttributeType.Text, Value = "Kiel", QueryName = "orte" },
+                    new WFAttribute() { Caption = "Nr1", Type = WFAttribute.AttributeType.Text, Value = "1" },
+                    new WFAttribute() { Caption = "N_1", Type = WFAttribute.AttributeType.Text, Value = "2" },
+                },
                 Positions = new List<ItemSet> { new ItemSet() { Values = new List<KeyValue<string, string>> { new KeyValue<string, string>() { Key = "Betrag", Value = "12,50" } } } },
                 files = new List<DocumentInfo> { new DocumentInfo("beleg.pdf", true) { FileTime = new DateTime(2026, 12, 2), DocumentType = "Beleg", FileSize = 2048 } },
                 MandatoryDocuments = new List<MandatoryDocumentsDescription> { new MandatoryDocumentsDescription() { DocumentType = "Beleg", Min = 1, Max = 3 } },
@@ -91,7 +97,9 @@ namespace WorkFlow.Tests
                 new object[] { back.Caption, back.WorkFlowType, back.Groups.Single().str, back.LastAction });
             ActionDef action = back.Actions.Single();
             Assert.Equal(new object[] { "Buchen", true, "bucht die Reise" }, new object[] { action.Caption, action.NeedsSignature, action.Description });
-            Assert.Equal("Kiel", back.Attributes.Single().Value);
+            WFAttribute destination = back.Attributes.Single(a => a.Caption == "Ziel");
+            Assert.Equal(new[] { "Kiel", "orte" }, new[] { destination.Value, destination.QueryName });
+            Assert.Equal("2", back.Attributes.Single(a => a.Caption == "N_1").Value);
             Assert.Equal("12,50", back.Positions.Single().Values.Single().Value);
             Assert.Equal(new object[] { "beleg.pdf", "Beleg", 2048, true }, new object[] { back.files[0].FileName, back.files[0].DocumentType, back.files[0].FileSize, back.files[0].ForceOpen });
             Assert.Equal(new[] { 1, 3 }, new[] { back.MandatoryDocuments[0].Min, back.MandatoryDocuments[0].Max });
@@ -105,6 +113,7 @@ namespace WorkFlow.Tests
             SystemDataSource.UseSQL = false;
             System.Transactions.Transaction.Current = null;
             SystemDataSource.CreateDB(File.ReadAllText(Path.Combine(Bin, "cfg/workFlowDB.sql")).Replace("[DB_PREFIX]", "e_"));
+            SystemDataSource.UpdateUserInDB(new List<UserSession> { new UserSession() { userGuid = Guid.NewGuid(), sAMAccountName = "maria", UserFullName = "Maria Muster", UserLvl = "user" } });
             string config = XSerializer.Serialize(typeof(SystemDataSource), settings), configFile = Path.Combine(Path.GetTempPath(), settings.DataBaseName + ".config");
             File.WriteAllText(configFile, config);
             using (var service = new RunningService(folder => File.WriteAllText(Path.Combine(folder, "cfg/sql.config"), config)))
@@ -115,6 +124,9 @@ namespace WorkFlow.Tests
                 File.WriteAllText(Path.Combine(service.Folder, "dbcache/kaputt.job"), "kein Task");
                 Assert.True(Eventually(() => File.Exists(Path.Combine(service.Folder, "dbcache/failed/kaputt.job"))));
                 Assert.True(File.Exists(Path.Combine(service.Folder, "dbcache/errors.txt")));
+                // A second broken file of that name replaces the first in failed/.
+                File.WriteAllText(Path.Combine(service.Folder, "dbcache/kaputt.job"), "wieder kein Task");
+                Assert.True(Eventually(() => File.ReadAllText(Path.Combine(service.Folder, "dbcache/failed/kaputt.job")) == "wieder kein Task"));
 
                 // A task file that is still being written when DBManager first reads it.
                 Guid id = Guid.NewGuid();

@@ -86,6 +86,11 @@ namespace WorkFlow.Tests
             Assert.Equal("disabled", users.Single(u => u.sAMAccountName == "carla").UserLvl);
             Assert.Equal(new[] { "Sachbearbeitung", "Verwaltung" }, users.Single(u => u.sAMAccountName == "anna").Groups.OrderBy(g => g));
             Assert.Empty(users.Single(u => u.sAMAccountName == "anna").AssignedDeputyUsers);
+            // A deputy who is no longer among the users is passed over.
+            users.Single(u => u.sAMAccountName == "anna").AssignedDeputyUsers.Add(Guid.NewGuid().ToString());
+            File.WriteAllText(Path.Combine(folder, "users.usr"), GalveRixLib.XSerializer.Serialize(typeof(List<GalveRixLib.UserSession>), users));
+            GalveRixLib.UserManagement.ReadWFUser();
+            Assert.Empty(GalveRixLib.UserInfo.GetAllUserInfo.Last(i => i.LoginName == "anna").DeputyUsers);
             string backup = Directory.GetFiles(Path.Combine(folder, "backup")).Single();
             Assert.DoesNotContain("carla", File.ReadAllText(backup));
             Assert.Contains("-t           TemplateFilePath", RunUpdate(folder, "-o"));

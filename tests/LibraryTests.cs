@@ -66,6 +66,31 @@ namespace WorkFlow.Tests
         }
 
         [Fact]
+        public void UserGroupsFilterPassesOverAUserWhoHasBeenRemoved()
+        {
+            Job job = TaskWithFields();
+            job.Users = new List<EGUID> { new EGUID() { guid = Guid.NewGuid() } };
+            var filter = new TaskFilter() { PropertyType = TaskFilter.PropertyTypes.Task, PropertyName = "User.Groups", Value = "Einkauf" };
+            Assert.False(job.MatchFilter(filter, new UserSession()));
+        }
+
+        [Fact]
+        public void SystemConditionWithoutAValueIsReplacedByNothing()
+        {
+            var conditions = new GalveRixLib.Models.SystemConditions(null, "Rechnung", "R 1", "de");
+            Assert.Equal("SELECT 1 WHERE typ = '' AND wf = 'Rechnung'", GalveRixLib.DataSources.DataSource.ReplaceSystemCondition("SELECT 1 WHERE typ = '#tasktype#' AND wf = '#wftype#'", conditions));
+        }
+
+        [Fact]
+        public void LanguageExportKeepsTheLoadedTextsAndDeletePromptsSayDelete()
+        {
+            LNG.Init(LNG.lng.GER);
+            Assert.Contains("_delete;delete;Löschen", LNG.ToCSV());
+            Assert.Equal("Objekte gelöscht werden", LNG.TL["_delObj"]);
+            Assert.Equal("Objekte gelöst werden", LNG.TL["_unlObj"]);
+        }
+
+        [Fact]
         public void GroupInfoXmlRoundTrips()
         {
             var group = new ActiveDirectoryGroupInfo("Einkauf", "CN=Einkauf,DC=corp", "0b6c", true);

@@ -22,6 +22,7 @@ namespace WorkFlow.Tests
 
         const string Admin = "0a000000-0000-4000-8000-000000000001";
         const string Maria = "0a000000-0000-4000-8000-000000000002";
+        const string Bernd = "b2b2b2b2-0000-4000-8000-000000000002";
 
         /// <summary>A client of the capture engine's service, as the engine connects.</summary>
         internal static ServiceConsole.IDPCWcf Dpc() =>
@@ -67,6 +68,35 @@ namespace WorkFlow.Tests
             Assert.Equal("invalidData", (string)RunningService.Post("setcfg", new { name = "SessionTimeOut", value = "30" }, Maria)["Result"]);
             RunningService.Post("setcfg", new { name = "SessionTimeOut", value = "45" }, Admin);
             Assert.Contains("\"45\"", File.ReadAllText(Path.Combine(service.Folder, "config.ini")));
+
+            Assert.Equal("Denied", (string)RunningService.Post("updateItemTemplate", "{}", Maria)["Result"]);
+            Assert.Equal("Error", (string)RunningService.Post("updateItemTemplate", "keine Vorlage", Admin)["Result"]);
+            Assert.Equal("Denied", (string)RunningService.Post("setmaintanance", new { Message = "Wartung" }, Maria)["Result"]);
+            Assert.Equal("Denied", (string)RunningService.Post("savemanualuser?update=true", new { Login = "maria", Password = RunningService.B64("neu"), UserLvl = "admin" }, Maria)["Result"]);
+        }
+
+        [Fact]
+        public void DirectoryDeputyAndStampChangesNeedTheRightSession()
+        {
+            // The directory's stored credentials, its import template and the Entra secret are an admin's.
+            Assert.Equal("invalidData", (string)RunningService.Post("ldap?path=", "Default", Maria)["Result"]);
+            Assert.Equal("internalERR", (string)RunningService.Post("ldapTemplate?inject=false&addDisabled=false", "[]", Maria)["Result"]);
+            Assert.Equal("", (string)RunningService.Post("entraparams", "")["Content"]["ClientSecret"]);
+            Assert.NotEqual("", (string)RunningService.Post("entraparams", "", Admin)["Content"]["ClientSecret"]);
+
+            // A user changes their own deputy period and activation, not another's.
+            Assert.Equal("Denied", (string)RunningService.Post("deputyduration?deputyid=" + Maria, new { from = "2026-12-01", to = "2026-12-24" }, Bernd)["Result"]);
+            Assert.Equal("Denied", (string)RunningService.Post("activatedeputy?deputyid=" + Maria, "true", Bernd)["Result"]);
+            Assert.Equal("Success", (string)RunningService.Post("deputyduration?deputyid=" + Maria, new { from = "", to = "" }, Maria)["Result"]);
+
+            Assert.Equal("NoLogin", (string)RunningService.Post("addStamp", new { Name = "Eingang", FileName = "eingang.png", FileType = "png", BinaryData = "" })["Result"]);
+        }
+
+        [Fact]
+        public void UserConfigValueThatDoesNotParseIsRefusedAndLaterValuesAreSaved()
+        {
+            Assert.Equal("InvalidContent", (string)RunningService.Post("setuserconfig?userid=" + Bernd, new { type = "latestrestriction", value = "viele" }, Bernd)["Result"]);
+            Assert.Equal(7, (int)RunningService.Post("setuserconfig?userid=" + Bernd, new { type = "latestrestriction", value = "7" }, Bernd)["Content"]["latestRestriction"]);
         }
 
         [Fact]
@@ -107,6 +137,8 @@ namespace WorkFlow.Tests
             RunningService.Post("savemanualuser?update=false", new { Login = "jonas", Password = RunningService.B64("Jonas-1"), EMail = "jonas@wf.local", FullName = "Jonas Neu", UserLvl = "user", Groups = new[] { "Sachbearbeitung" } }, Admin);
             Assert.Equal("Jonas Neu", (string)Login("jonas", "Jonas-1")["UserInfo"]["UserFullName"]);
             Assert.Contains("<sAMAccountName>jonas</sAMAccountName>", File.ReadAllText(Path.Combine(service.Folder, "users/users.usr")));
+            Assert.Equal("Success", (string)RunningService.Post("changepassword", new { Login = "Jonas", CurrentPassword = RunningService.B64("Jonas-1"), Password = RunningService.B64("Jonas-2") }, Admin)["Result"]);
+            Assert.Equal("Success", (string)Login("jonas", "Jonas-2")["Result"]);
         }
 
         [Fact]
@@ -173,6 +205,9 @@ namespace WorkFlow.Tests
             task.Attributes[0].Value = "Husum";
             client.SaveTask(task, login.RequestUser);
             Assert.Equal("Husum", dpc.GetTask(id).Attributes[0].Value);
+            RunningService.Post("task/" + id + "?action=&param=", RunningService.B64("{}"), Bernd);
+            Assert.Equal("Bernd Berger", client.IsInUse(id, login.RequestUser).userSession.UserFullName);
+            Assert.Equal("Invalid userrequest", client.GetUser(Guid.NewGuid(), Guid.Empty).ErrorMsg);
             Assert.Contains((JArray)RunningService.Post("newtasks", "", login.RequestUser.userGuid.ToString())["Content"], j => (string)j["ID"] == id.ToString());
             dpc.FinishTask(id, login.RequestUser.userGuid, "", "");
             Assert.Equal("Push", callback.Next("Push"));
@@ -227,10 +262,12 @@ namespace WorkFlow.Tests
             };
             Guid id = dpc.AddJob(task);
             dpc.AddAttributeToJob(id, new GalveRixLib.WFAttribute() { Caption = "Lieferant", Type = GalveRixLib.WFAttribute.AttributeType.STRING, valString = "Nord GmbH" });
+            dpc.AddAttributeToJob(id, new GalveRixLib.WFAttribute() { Caption = "Lager", Type = GalveRixLib.WFAttribute.AttributeType.STRINGLIST, valString = "Nord", valListString = "Nord#Süd" });
             dpc.AddActionToTask(id, new GalveRixLib.ActionDef() { Caption = "Erledigt", GroupNames = new List<GalveRixLib.EString>() });
             dpc.PublishJob(id);
 
             Assert.Equal("Lieferschein 17", dpc.GetTask(id).Caption);
+            Assert.Equal("Nord#Süd", dpc.GetTask(id).Attributes.Single(a => a.Caption == "Lager").valListString);
             var search = new GalveRixLib.SearchModel() { WorkflowType = new List<GalveRixLib.EString> { new GalveRixLib.EString() { str = "lieferung" } } };
             Assert.Equal(new[] { id }, dpc.SearchTasksAdvanced(search));
             Assert.Contains(dpc.SearchTasks("Nord", true), j => j.ID == id);
@@ -241,7 +278,19 @@ namespace WorkFlow.Tests
             Assert.Empty(dpc.SearchTasksAdvanced(new GalveRixLib.SearchModel() { JobStatus = 1, TaskID = new List<GalveRixLib.EGUID> { new GalveRixLib.EGUID() { guid = id } } }));
             Assert.True(dpc.RemoveTask(id));
             Assert.Empty(dpc.SearchTasksAdvanced(new GalveRixLib.SearchModel() { TaskID = new List<GalveRixLib.EGUID> { new GalveRixLib.EGUID() { guid = id } } }));
-            Assert.NotEmpty(dpc.GetUserStats());
+            List<GalveRixLib.UserSession> users = dpc.GetUserStats();
+            Assert.NotEmpty(users);
+            Assert.All(users, u => Assert.Null(u.PasswordHash));
+
+            // A task the engine sends without relations gets its first one; still unpublished, it is removed.
+            Guid position = Guid.NewGuid(), file = Guid.NewGuid();
+            task.ID = Guid.NewGuid();
+            task.Positions = new List<GalveRixLib.ItemSet> { new GalveRixLib.ItemSet() { ID = position } };
+            task.files = new List<GalveRixLib.DocumentInfo> { new GalveRixLib.DocumentInfo("lieferschein.pdf") { FileID = file } };
+            task.FilePositionRelations = null;
+            Guid draft = dpc.AddJob(task);
+            Assert.True(dpc.AddFilePositionRelation(draft, file, position));
+            Assert.True(dpc.RemoveTask(draft));
         }
     
 
@@ -252,13 +301,20 @@ namespace WorkFlow.Tests
             {
                 ID = Guid.NewGuid(), Caption = "Angebot", WorkFlowType = "Angebot", TotalTimeoutDate = DateTime.MaxValue, EscalationDate = DateTime.MaxValue,
                 Users = new List<GalveRixLib.EGUID> { new GalveRixLib.EGUID() { guid = new Guid(Maria) } }, Groups = new List<GalveRixLib.EString>(),
-                Attributes = new List<GalveRixLib.WFAttribute>(), Actions = new List<GalveRixLib.ActionDef>(), files = new List<GalveRixLib.DocumentInfo>(),
+                Attributes = new List<GalveRixLib.WFAttribute>(), Actions = new List<GalveRixLib.ActionDef>(), files = new List<GalveRixLib.DocumentInfo>(), DeleteUserFiles = true,
                 MandatoryDocuments = new List<GalveRixLib.MandatoryDocumentsDescription> { new GalveRixLib.MandatoryDocumentsDescription() { DocumentType = "Anlage", Max = 5, MaxFileSize = 100 } },
             });
             Dpc().PublishJob(id);
             Func<string, int, JArray> upload = (name, size) => (JArray)RunningService.Post("addtaskfile?id=" + id + "&filename=" + RunningService.B64(name) + "&doctype=" + RunningService.B64("Anlage") + "&filetype=pdf&filesize=" + size, "", Maria)["Content"]["Anlage"]["Docs"];
             Assert.Empty(upload("gross.pdf", 512000));
-            Assert.Equal(51200, (int)upload("klein.pdf", 51200).Single()["FileSize"]);
+            JToken small = upload("klein.pdf", 51200).Single();
+            Assert.Equal(51200, (int)small["FileSize"]);
+
+            Func<string, JObject> delete = file => RunningService.Post("deltaskfile?id=" + id + "&fileid=" + file, "", Maria);
+            Assert.Equal("EA_DBO_FILE_NOT_EXIST", (string)delete(Guid.NewGuid().ToString())["Result"]);
+            JObject deleted = delete((string)small["FileID"]);
+            Assert.Equal("EA_SUCCESS", (string)deleted["Result"]);
+            Assert.Empty((JArray)deleted["Content"]["Anlage"]["Docs"]);
         }
     
 
@@ -284,16 +340,19 @@ namespace WorkFlow.Tests
             Assert.True(dpc.AddStampDPC(new GalveRixLib.Models.StampFileModel() { Name = "Text", FileName = "text.txt", FileType = "txt", BinaryData = pixel }).ErrorOccurred);
             GalveRixLib.Models.StampFileModel stored = dpc.GetStampsDPC().Stamps.Single(s => s.Name == "Geprüft");
             Assert.Equal(pixel, stored.BinaryData);
+            Assert.True(dpc.DeleteStampDPC("").ErrorOccurred);
+            Assert.Contains(dpc.GetStampsDPC().Stamps, s => s.ID == stored.ID);
 
             var note = new GalveRixLib.Models.AnnotationModel()
             {
                 Author = "maria", Content = "bitte prüfen", Position = new GalveRixLib.Models.AnnotationPositionModel() { PdfPoints = new float[] { 10, 20, 30, 40 } },
-                DateTime = new DateTime(2026, 7, 1, 15, 30, 0),
+                DateTime = new DateTime(2026, 7, 1, 15, 30, 0), PageIndex = 3, zIndex = 150, LastScale = "1.5",
             };
             string workflow = Guid.NewGuid().ToString(), file = Guid.NewGuid().ToString();
             Assert.False(dpc.AddAnnotation(note, workflow, file).ErrorOccurred);
             Assert.Equal("bitte prüfen", dpc.GetAnnotations(workflow, file).Annotations.Single().Content);
-            Assert.Equal(new DateTime(2026, 7, 1, 15, 30, 0), dpc.GetAnnotations(workflow, file).Annotations.Single().DateTime);
+            GalveRixLib.Models.AnnotationModel read = dpc.GetAnnotations(workflow, file).Annotations.Single();
+            Assert.Equal(new object[] { new DateTime(2026, 7, 1, 15, 30, 0), 3, 150, "1.5" }, new object[] { read.DateTime, read.PageIndex, read.zIndex, read.LastScale });
             note = new GalveRixLib.Models.AnnotationModel() { Type = "Stamp", StampID = new Guid(stored.ID), StampName = stored.Name, Position = note.Position };
             Assert.False(dpc.AddStampAsAnnotation(note, workflow, file).ErrorOccurred);
             Assert.Equal(stored.ID, dpc.GetAnnotations(workflow, file).Annotations.Single(a => a.Type == "Stamp").StampID.ToString());
@@ -330,6 +389,10 @@ namespace WorkFlow.Tests
             Assert.Equal("3", (string)completion.Single()["sqlResult"]["nr"]);
             string unknown = RunningService.B64("{\"" + RunningService.B64("filter").Replace("=", "_") + "\":\"Zander\"}");
             Assert.Empty(RunningService.Post("acr?db=" + RunningService.B64("csv.kunden.query") + "&taskid=" + Guid.Empty, unknown, Maria)["Content"]);
+
+            // Deleting the only SQL Anywhere source empties its file.
+            RunningService.Post("savedatasource?type=SQLAnywhere&delete=true", new { ID = "saw" }, Admin);
+            Assert.DoesNotContain("<ID>saw</ID>", File.ReadAllText(Path.Combine(service.Folder, "DataSources/DataSourcesSAW.xml")));
         }
     
 

@@ -67,5 +67,39 @@ namespace WorkFlow.Tests
             Assert.Equal(4, Directory.GetFiles(backup).Length);
             Directory.Delete(folder, true);
         }
+
+        [Fact]
+        public void AdminModesAreReadFromTheirFileWhenNoneAreToBeCreated()
+        {
+            string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "wf-" + Guid.NewGuid().ToString("N"))).FullName, current = Directory.GetCurrentDirectory();
+            var modes = new List<GalveRixLib.AdminModeOptions> { new GalveRixLib.AdminModeOptions() { Name = "Prüfung", Users = { "maria" } } };
+            File.WriteAllText(Path.Combine(folder, "AdminMode.xml"), GalveRixLib.XSerializer.Serialize(modes.GetType(), modes));
+            GalveRixLib.Settings.SetDict["CreateAdminMode"] = "false";
+            try
+            {
+                Directory.SetCurrentDirectory(folder);
+                GalveRixLib.AdminModeOptions.ReadFromFiles("AdminMode.xml");
+            }
+            finally { Directory.SetCurrentDirectory(current); GalveRixLib.Settings.SetDict.Remove("CreateAdminMode"); }
+            Assert.Equal("Prüfung", GalveRixLib.AdminModeOptions.GetModes(new GalveRixLib.UserSession() { sAMAccountName = "maria" }).Single().Name);
+            Directory.Delete(folder, true);
+        }
+
+        [Fact]
+        public void DeletedTasksAndDoneFilesAreBelowTheRootFolder()
+        {
+            string root = Path.Combine(Path.GetTempPath(), "wf-" + Guid.NewGuid().ToString("N")) + Path.DirectorySeparatorChar;
+            Guid id = Guid.NewGuid();
+            Directory.CreateDirectory(root + "jobs");
+            File.WriteAllText(root + "jobs/" + id + ".job", "");
+            GalveRixLib.Settings.settings = new GalveRixLib.Settings() { RootFolder = root, jobFolder = "jobs/" };
+            GalveRixLib.DataSources.SystemDataSource.UseSQL = false;
+
+            GalveRixLib.FileWorker.DeletJob(id);
+            Assert.False(File.Exists(root + "jobs/" + id + ".job"));
+            GalveRixLib.FileWorker.SaveFile("", "<Action>Ok</Action>", GalveRixLib.FileWorker.FileType.JobDone, "sonder/");
+            Assert.Single(Directory.GetFiles(root + "sonder"));
+            Directory.Delete(root, true);
+        }
     }
 }

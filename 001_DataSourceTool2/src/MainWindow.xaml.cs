@@ -21,8 +21,8 @@ namespace DataSourceTool2
         public MainWindow()
         {
             InitializeComponent();
-            // Any exception while reading or sorting is swallowed, so the lists may stay empty or
-            // hold only the entries sorted before the failure.
+            // An exception while reading or sorting is shown, and Save stays off: the lists may
+            // be empty or hold only the entries sorted before the failure.
             try
             {
                 readDataSources();
@@ -56,7 +56,11 @@ namespace DataSourceTool2
                     }
                 }
             }
-            catch { }
+            catch (Exception ex)
+            {
+                btnSaveCSV.IsEnabled = false;
+                MessageBox.Show("Error reading the data sources: " + ex.Message);
+            }
 
             // Bound after the try so the lists are attached even when loading failed; later adds
             // to these collections show up in the list boxes.

@@ -19,4 +19,4 @@ CREATE TABLE [DB_PREFIX]Files (dbID int, FileID nvarchar(50), FileOwner nvarchar
   FileName nvarchar(max), DocumentURL nvarchar(max), DocumentType int, ForceOpen bit);
 CREATE TABLE [DB_PREFIX]MandatoryDocumentsDescription (dbID int, DocumentType int, [Max] int, [Min] int);
 CREATE TABLE [DB_PREFIX]WfUsers (userGuid varchar(50) NOT NULL PRIMARY KEY, sAMAccountName varchar(500) NOT NULL,
-  UserFullName varchar(500) NOT NULL, UserLvl varchar(100));
+  UserFullName varchar(500) NOT NULL, UserLvl varchar(100), deputySid varchar(50) NOT NULL);

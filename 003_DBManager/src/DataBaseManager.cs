@@ -16,6 +16,9 @@ namespace DBManager
         private static FileSystemWatcher fsw = new FileSystemWatcher();
         private static Thread updater;
         private static Dictionary<string, int> failedCounter = new Dictionary<string, int>();
+        // The queue entry whose task is already in the database, so a failed delete or move of
+        // its file retries the file operation only.
+        private static FileInfo written;
 
         /// <summary>
         /// Counts failures per full path and returns true once a file has failed more than 20
@@ -59,7 +62,7 @@ namespace DBManager
 
         public static void DeleteJob(jobQuery query)
         {
-            waitForDelete.Add(query);
+            lock (waitForDelete) waitForDelete.Add(query);
             startQue();
         }
 
@@ -82,6 +85,7 @@ namespace DBManager
                 // Only *.job files are picked up, so errors.txt and the failed subfolder never
                 // enter the queue.
                 var temp = new DirectoryInfo("dbcache").GetFiles("*.job");
+                lock (que)
                 foreach (var file in temp)
                 {
                     bool insight = false;
@@ -134,7 +138,11 @@ namespace DBManager
                         try
                         {
                             Job job = (Job)XSerializer.DeSerialize(typeof(Job), File.ReadAllText(que[0].FullName));
-                            SystemDataSource.StartTransaction(job.toQuery());
+                            if (written != que[0])
+                            {
+                                SystemDataSource.StartTransaction(job.toQuery());
+                                written = que[0];
+                            }
                             //delete/move file
 
                             if (File.Exists(que[0].FullName))
@@ -164,7 +172,7 @@ namespace DBManager
                                   
                                 }
                             }
-                            que.RemoveAt(0);
+                            lock (que) que.RemoveAt(0);
                             Console.WriteLine("dbmanager: added to DB");
 
                         }
@@ -181,12 +189,11 @@ namespace DBManager
                                 logError(ex.ToString());
                                 if (File.Exists(que[0].FullName))
                                 {
-                                    // The file goes to dbcache/failed under its own name, and the
-                                    // move can throw if that folder is missing.
-                                    File.Move(que[0].FullName, Path.Combine("dbcache", "failed", que[0].Name));
+                                    // The file goes to dbcache/failed under its own name.
+                                    moveToFailed(que[0]);
                                   
                                 }
-                                que.RemoveAt(0);
+                                lock (que) que.RemoveAt(0);
 
                             }
                         }
@@ -202,10 +209,10 @@ namespace DBManager
                                 logError(exIO.ToString());
                                 if (File.Exists(que[0].FullName))
                                 {
-                                    File.Move(que[0].FullName, Path.Combine("dbcache", "failed", que[0].Name));
+                                    moveToFailed(que[0]);
                                    
                                 }
-                                que.RemoveAt(0);
+                                lock (que) que.RemoveAt(0);
 
                             }
                         }
@@ -214,10 +221,10 @@ namespace DBManager
                             logError(ex.ToString());
                             if (File.Exists(que[0].FullName))
                             {
-                                File.Move(que[0].FullName, Path.Combine("dbcache", "failed",que[0].Name));
+                                moveToFailed(que[0]);
                                 
                             }
-                            que.RemoveAt(0);
+                            lock (que) que.RemoveAt(0);
                             Console.WriteLine("dbmanager: failed - view error.txt");
                         }
 
@@ -239,7 +246,7 @@ namespace DBManager
                         {
                             // Each delete query is tried once and dropped whether or not it
                             // succeeded.
-                            waitForDelete.RemoveAt(0);
+                            lock (waitForDelete) waitForDelete.RemoveAt(0);
                         }
                     }
                
@@ -260,6 +267,18 @@ namespace DBManager
                 Console.WriteLine("dbmanager: que still running");
             }
 
+        }
+
+        /// <summary>
+        /// Moves a file to dbcache/failed, creating the folder and replacing an earlier failed
+        /// file of that name.
+        /// </summary>
+        private static void moveToFailed(FileInfo file)
+        {
+            string failed = Path.Combine("dbcache", "failed");
+            Directory.CreateDirectory(failed);
+            File.Delete(Path.Combine(failed, file.Name));
+            File.Move(file.FullName, Path.Combine(failed, file.Name));
         }
 
         private static void logError(string error)

@@ -48,24 +48,24 @@ namespace GalveRixLib
         }
         public static void ReadFromFiles(string filePath)
         {
-            if (Settings.SetDict.ContainsKey("CreateAdminMode"))
+            if (Settings.SetDict.ContainsKey("CreateAdminMode") && GalveRixLib.Parse.Bool(Settings.SetDict["CreateAdminMode"]))
             {
-                if (GalveRixLib.Parse.Bool(Settings.SetDict["CreateAdminMode"]))
-                {
-                    var ad = new AdminModeOptions();
-                    ad.Name = "God";
-                    ad.PIN = "1337";
-                    ad.Users.Add("wfadmin");
-                    ad.Groups.Add("admins");
-                    ad.WfTypes.Add("ER");
-                    ad.TaskTypes.Add("ER");
-                    ad.Attributes = true;
-                    ad.Files = true;
-                    ad.Items = true;
-                    Modes.Add(ad);
-                    var xmlAD = XSerializer.Serialize(typeof(List<AdminModeOptions>), Modes);
-                    File.WriteAllText("AdminMode.xml", xmlAD);
-                }
+                var ad = new AdminModeOptions();
+                ad.Name = "God";
+                // A random PIN, which the admin reads from the written AdminMode.xml.
+                var pin = new byte[2];
+                new System.Security.Cryptography.RNGCryptoServiceProvider().GetBytes(pin);
+                ad.PIN = (BitConverter.ToUInt16(pin, 0) % 10000).ToString("0000");
+                ad.Users.Add("wfadmin");
+                ad.Groups.Add("admins");
+                ad.WfTypes.Add("ER");
+                ad.TaskTypes.Add("ER");
+                ad.Attributes = true;
+                ad.Files = true;
+                ad.Items = true;
+                Modes.Add(ad);
+                var xmlAD = XSerializer.Serialize(typeof(List<AdminModeOptions>), Modes);
+                File.WriteAllText("AdminMode.xml", xmlAD);
             }
             else
             {

@@ -10,7 +10,7 @@ namespace GalveRixLib
         public object Content;
         public UserSession UserInfo;
         public string deviatingFolder;
-        public bool HasContent { get { return !String.IsNullOrEmpty(Content.ToString()); } }
+        public bool HasContent { get { return !String.IsNullOrEmpty(Content?.ToString()); } }
 
         public static ApiCall Get(Stream json)
         {

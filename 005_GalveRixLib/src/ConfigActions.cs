@@ -309,7 +309,7 @@ namespace GalveRixLib
                             var newAreaLists = new List<string>();
                             foreach (var ListName in Area.listNames)
                             {
-                                if (ListConfig.lists != null)
+                                if (ListConfig.lists != null && ListConfig.lists != NewConfig.lists)
                                 {
                                     var OldListsIndex = ListConfig.lists.FindIndex(entry => entry.title == ListName);
                                     // If the list name is not in the import file this is -1 and
@@ -369,11 +369,18 @@ namespace GalveRixLib
                                 {
                                     // With no lists in the live config, all imported lists are
                                     // taken at once, so their positions match indexOfList values
-                                    // in the import file.
-                                    ListConfig.lists = NewConfig.lists;
-                                    foreach (var list in NewConfig.lists)
+                                    // in the import file; a later chosen name is one of them.
+                                    if (ListConfig.lists == null)
                                     {
-                                        newAreaLists.Add(list.title);
+                                        ListConfig.lists = NewConfig.lists;
+                                        foreach (var list in NewConfig.lists)
+                                        {
+                                            newAreaLists.Add(list.title);
+                                        }
+                                    }
+                                    else if (!newAreaLists.Contains(ListName))
+                                    {
+                                        newAreaLists.Add(ListName);
                                     }
                                 }
                             }
@@ -492,9 +499,10 @@ namespace GalveRixLib
                             }
                             else
                             {
-                                // With no areas in the live config, all imported areas are taken
-                                // unchanged, along with their original indexOfList values.
-                                ListConfig.areas = NewConfig.areas;
+                                // With no areas in the live config, the chosen imported area is
+                                // taken unchanged, along with its original indexOfList values;
+                                // later chosen areas are added to it as new ones.
+                                ListConfig.areas = NewConfig.areas.FindAll(entry => entry.title == Area.AreaName);
                             }
                         }
                     }

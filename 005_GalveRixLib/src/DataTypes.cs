@@ -49,9 +49,10 @@ namespace GalveRixLib
     public class Encryption
     {
 
-        private static string s;
-        private static byte[] _decryted;
-        private static byte[] _encryted;
+        // One copy per thread, so concurrent calls do not return each other's results.
+        [ThreadStatic] private static string s;
+        [ThreadStatic] private static byte[] _decryted;
+        [ThreadStatic] private static byte[] _encryted;
 
         /// <summary>
         /// Base64 text with its "=" padding put back: Mono's UriTemplate cuts a query value at "=".

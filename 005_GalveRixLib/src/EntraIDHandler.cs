@@ -40,6 +40,16 @@ namespace GalveRixLib
             return null;
         }
 
+        /// <summary>
+        /// The items of a Graph result together with those of the further pages its next link leads to.
+        /// </summary>
+        private async static Task<List<T>> AllPages<T, TPage>(GraphServiceClient graphService, TPage page)
+            where TPage : Microsoft.Kiota.Abstractions.Serialization.IParsable, Microsoft.Kiota.Abstractions.Serialization.IAdditionalDataHolder, new() {
+            List<T> items = new List<T>();
+            await PageIterator<T, TPage>.CreatePageIterator(graphService, page, item => { items.Add(item); return true; }).IterateAsync();
+            return items;
+        }
+
         public async static Task<Dictionary<Guid, UserSession>> GetAllEntraUsers() {
             var graphService = BuildServiceClient();
             if (graphService == null) {
@@ -47,11 +57,11 @@ namespace GalveRixLib
             }
             Dictionary<Guid, UserSession> entraUsers = new Dictionary<Guid, UserSession>();
             var users = await graphService.Users.GetAsync(requestConfiguration => { requestConfiguration.QueryParameters.Select = new string[] { "displayName", "accountEnabled", "memberOf", "id", "mail", "userPrincipalName" }; });
-            foreach (var l in users.Value) {
+            foreach (var l in await AllPages<User, UserCollectionResponse>(graphService, users)) {
                 if ((bool)l.AccountEnabled) {
                     UserSession currentUser = new UserSession{userGuid = Guid.Parse(l.Id),  sAMAccountName = l.UserPrincipalName, Mail = l.Mail, UserFullName = l.DisplayName };
                     var memberOfUsers = await graphService.Users[l.Id.ToString()].MemberOf.GetAsync();
-                    foreach (dynamic member in memberOfUsers.Value) {
+                    foreach (dynamic member in await AllPages<DirectoryObject, DirectoryObjectCollectionResponse>(graphService, memberOfUsers)) {
                         currentUser.Groups.Add(member.DisplayName);
                     }
                     entraUsers.Add(currentUser.userGuid, currentUser);
@@ -70,14 +80,14 @@ namespace GalveRixLib
             {
                 requestConfiguration.QueryParameters.Select = new string[] { "groupTypes", "displayName", "id" };
             });
-            foreach (var item in groups.Value) {
+            foreach (var item in await AllPages<Group, GroupCollectionResponse>(graphService, groups)) {
                 EntraGroups Group = new EntraGroups { GroupName = item.DisplayName, GroupID = Guid.Parse(item.Id) };
                 List<EntraUser> Users = new List<EntraUser>();
                 var groupMembers = await graphService.Groups[item.Id].Members.GraphUser.GetAsync((requestConfiguration) =>
                 {
                     requestConfiguration.QueryParameters.Select = new string[] { "displayName", "accountEnabled", "id", "userPrincipalName" };
                 });
-                foreach (var user in groupMembers.Value) {
+                foreach (var user in await AllPages<User, UserCollectionResponse>(graphService, groupMembers)) {
                     Users.Add(new EntraUser { UserID = Guid.Parse(user.Id), SAMAccountName = user.UserPrincipalName, FullName = user.DisplayName, Enabled = (bool)user.AccountEnabled });
                 }
                 Group.Users = Users;
@@ -108,7 +118,7 @@ namespace GalveRixLib
                     {
                         requestConfiguration.QueryParameters.Select = new string[] { "displayName", "id", "mail", "userPrincipalName" };
                     });
-                    foreach (User member in groupMembers.Value) {
+                    foreach (User member in await AllPages<User, UserCollectionResponse>(graphService, groupMembers)) {
                         Users.Add(new LDAP.UserSession { userGuid = Guid.Parse(member.Id), sAMAccountName = member.UserPrincipalName, UserFullName = member.DisplayName, Mail = member.Mail });
                     }
                 break;

@@ -30,12 +30,14 @@ namespace GalveRixLib
 
         public static void Add(FileAction fa)
         {
+            // The worker's check of an empty queue and its end are under the same lock, so an action
+            // added meanwhile starts a new worker, and only one at a time.
             lock (queue)
             {
                 queue.Add(fa);
+                if (!isWorking)
+                    startThread();
             }
-            if (!isWorking)
-                startThread();
         }
 
         public static FileAction CreateFileDelete(string source)
@@ -66,11 +68,11 @@ namespace GalveRixLib
                 {
                     pending.AddRange(queue);
                     queue.Clear();
-                }
-                if (pending.Count == 0)
-                {
-                    isWorking = false;
-                    continue;
+                    if (pending.Count == 0)
+                    {
+                        isWorking = false;
+                        continue;
+                    }
                 }
                 foreach (var fa in pending)
                 {

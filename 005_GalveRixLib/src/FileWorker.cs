@@ -50,7 +50,7 @@ namespace GalveRixLib
             if (!SystemDataSource.UseSQL || SystemDataSource.UseFileBackup)
             {
                 string fileName = "";
-                fileName = Settings.settings.jobFolder  + "/" + JobID.ToString() + ".job";
+                fileName = Settings.settings.RootFolder + Settings.settings.jobFolder  + "/" + JobID.ToString() + ".job";
                 if (File.Exists(fileName))
                 {
                     System.Threading.Thread.Sleep(50);
@@ -135,7 +135,7 @@ namespace GalveRixLib
             DirectoryInfo di = new DirectoryInfo(path);
             FileInfo[] files = di.GetFiles();
 
-            List<string> corruptedJobs = new List<string>();
+            ConcurrentBag<string> corruptedJobs = new ConcurrentBag<string>();
             ConcurrentBag<Job> tempJobs = new ConcurrentBag<Job>();
             int counter = 1;
 
@@ -226,9 +226,9 @@ namespace GalveRixLib
             {
                 if (DoneFolder != "")
                 {
-                    if (!Directory.Exists(DoneFolder))
+                    if (!Directory.Exists(ExtendFolder + DoneFolder))
                     {
-                        Directory.CreateDirectory(DoneFolder);
+                        Directory.CreateDirectory(ExtendFolder + DoneFolder);
                     }
                     ExtendFolder += DoneFolder + DateTime.Now.Ticks.ToString() + "_" + doneCounter.ToString().PadLeft(6, '0') + ".txt";
 

@@ -374,7 +374,8 @@ namespace GalveRixLib
                         }
                         foreach (EGUID g in Users)
                         {
-                            foreach (string g2 in UserManagement.GetWFUserByGuid(g.guid).Groups)
+                            // A user who has been removed has no groups.
+                            foreach (string g2 in UserManagement.GetWFUserByGuid(g.guid)?.Groups ?? new List<string>())
                             {
                                 if (tf.Value == "User.Groups")
                                 {

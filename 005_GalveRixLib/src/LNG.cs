@@ -43,9 +43,9 @@ namespace GalveRixLib
         {
 
             Dictionary<string, string> csv = new Dictionary<string, string>();
+            LNG.lng before = slng;
 
-            // Init only appends to the shared dictionary, so it must be cleared between languages,
-            // or the second Init throws on duplicate keys.
+            // Init replaces the shared dictionary with one language's texts.
             LNG.Init(LNG.lng.ENG);
             foreach (var l in lngs)
             {
@@ -60,9 +60,8 @@ namespace GalveRixLib
             {
                 csv[l.Key] = csv[l.Key] + ";" + l.Value;
             }
-            // The dictionary is left empty after export, so the texts must be loaded again with
-            // Init before the indexer is used.
-            lngs.Clear();
+            // The language set before the export is loaded again for the indexer.
+            LNG.Init(before);
 
             // Header order matches the fill order: English first, then German.
             string txt = "lngString;ENG;GER" + Environment.NewLine;
@@ -75,8 +74,7 @@ namespace GalveRixLib
         }
 
         /// <summary>
-        /// Adds the texts for one language; calling it again without clearing throws on the first
-        /// duplicate key, so switching language needs lngs.Clear first.
+        /// Replaces the texts with those of one language.
         /// </summary>
         public static void Init(LNG.lng l)
         {
@@ -187,8 +185,8 @@ namespace GalveRixLib
                 lngs.Add("_shouldThisDel", "Soll dieses Objekt gelöscht werden");
 
                 lngs.Add("_delete", "Löschen");
-                lngs.Add("_delObj", "Objekte gelöst werden");
-                lngs.Add("_unlObj", "Objekte gelöscht werden");
+                lngs.Add("_delObj", "Objekte gelöscht werden");
+                lngs.Add("_unlObj", "Objekte gelöst werden");
                 lngs.Add("_shortFileNames", "Eine oder mehrere Dateinamen sind zu lang, und werden ggf. gekürzt");
                 lngs.Add("_uncompleteValues", "Nicht alle benötigten Werte wurden korrekt gesetzt");
                 lngs.Add("_undChanges", "Änderungen an der aktuellen Mappe verwerfen");
@@ -313,8 +311,8 @@ namespace GalveRixLib
                 lngs.Add("_shouldThisDel", "Soll dieses Objekt gelöscht werden");
 
                 lngs.Add("_delete", "delete");
-                lngs.Add("_delObj", "Objekte gelöst werden");
-                lngs.Add("_unlObj", "Objekte gelöscht werden");
+                lngs.Add("_delObj", "Objekte gelöscht werden");
+                lngs.Add("_unlObj", "Objekte gelöst werden");
                 lngs.Add("_shortFileNames", "Eine oder mehrere Dateinamen sind zu lang, und werden ggf. gekürzt");
                 lngs.Add("_uncompleteValues", "Not all values has been set");
                 lngs.Add("_undChanges", "Änderungen an der aktuellen Mappe verwerfen");

@@ -139,14 +139,16 @@ namespace GalveRixLib
                 CreateBasicLayouts();
             }
 
-            // Spins until the file can be opened exclusively, so a file still being written by the
-            // creation step is not read half-finished; this loop does not end while the file stays
-            // open elsewhere or cannot be opened.
+            // Waits until the file can be opened exclusively, so a file still being written by the
+            // creation step is not read half-finished; after ten seconds the read below is tried
+            // anyway and reports a file that stays open elsewhere or cannot be opened.
+            DateTime end = DateTime.Now.AddSeconds(10);
             while (true)
             {
                 bool isLocked = Layout.IsFileLocked(layoutPath);
-                if (!isLocked)
+                if (!isLocked || DateTime.Now > end)
                     break;
+                System.Threading.Thread.Sleep(50);
             };
 
             // The empty list passed in is replaced by the deserialized one; a result that is not a

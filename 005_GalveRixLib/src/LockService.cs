@@ -1,12 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.CompilerServices;
 
 namespace GalveRixLib
 {
     /// <summary>
     /// Keeps in memory, per process, which user is editing which task; each user holds at most one
-    /// lock and every lock carries an expiry time (TOD).
+    /// lock and every lock carries an expiry time (TOD). The public methods run one at a time, as
+    /// request threads call them together.
     /// </summary>
     public class LockService
     {
@@ -31,6 +33,7 @@ namespace GalveRixLib
             return LockedObjects.Find(l => l.TaskId == Task_ID && l.UserId == User_ID);
         }
 
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public static bool SetObjectLock(Guid User_ID, Guid Task_ID)
         {
             // Drops every lock the user holds first, so opening a task releases that user's
@@ -44,6 +47,7 @@ namespace GalveRixLib
             return false;
         }
 
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public static bool RefreshLock(Guid User_ID, Guid Task_ID)
         {
             if (IsOwnedByUser(User_ID, Task_ID))
@@ -56,6 +60,7 @@ namespace GalveRixLib
             return false;
         }
 
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public static bool FreeLock(Guid User_ID, Guid Task_ID)
         {
             if (IsOwnedByUser(User_ID, Task_ID))
@@ -70,6 +75,7 @@ namespace GalveRixLib
         /// Removes expired locks and returns their task ids; it walks a copy because FreeLock
         /// changes the list during the loop.
         /// </summary>
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public static List<Guid> FreeDeadObjectLocks()
         {
             List<Guid> list = new List<Guid>();
@@ -87,11 +93,13 @@ namespace GalveRixLib
         /// <summary>
         /// Finds the lock by task, including an expired one not yet removed.
         /// </summary>
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public static ObjectLock GetObjectLockUserID(Guid Task_ID)
         {
             return LockedObjects.Find(l => l.TaskId == Task_ID);
         }
 
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public static ObjectLock GetObjectLockTaskID(Guid User_ID)
         {
             return LockedObjects.Find(l => l.UserId == User_ID);

@@ -25,11 +25,11 @@ namespace GalveRixLib
                 {
                     return;
                 }
-                // The message is Base64-encoded; me is added to the form data as it stands.
+                // The message is Base64-encoded; both values are escaped for the form data.
                 msg = Encryption.B64Encode(msg);
-                string Params = "me=" + me +
+                string Params = "me=" + Uri.EscapeDataString(me) +
                     "&msg=" +
-                    msg +
+                    Uri.EscapeDataString(msg) +
                     "&time=" +
                     DateTime.Now.ToString("HH:mm:ss.fff");
 

@@ -392,9 +392,9 @@ namespace GalveRixLib
                     List<string> DeputyUsers = new List<string>();
                     foreach (string userID in tmpSM.AssignedDeputyUsers)
                     {
-                        // Find returns null for an unknown guid, and the .sAMAccountName access
-                        // then throws.
-                        DeputyUsers.Add(WFUser.Find(key => key.userGuid.ToString() == userID).sAMAccountName);
+                        // Find returns null for an unknown guid, which is left out as in ReadDeputies.
+                        UserSession deputy = WFUser.Find(key => key.userGuid.ToString() == userID);
+                        if (deputy != null) DeputyUsers.Add(deputy.sAMAccountName);
                     }
                     UserInfo uI = new UserInfo()
                     {

@@ -119,6 +119,7 @@ namespace GalveRixLib
                 att.Description = RDR["Description"].ToString();
                 att.RegEx = RDR["RegEx"].ToString();
                 att.RegExExample = RDR["RegExExample"].ToString();
+                att.QueryName = RDR["QueryName"].ToString();
                 att.valString = RDR["valString"].ToString();
                 att.valListString = RDR["valListString"].ToString();
                 att.valList = ToSQL.ToListString(att.valListString);

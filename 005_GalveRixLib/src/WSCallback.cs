@@ -134,8 +134,9 @@ namespace GalveRixLib
 
         private static void Ws_OnClose(object sender, EventArgs e)
         {
-            // Every close reconnects at once with no delay. If the server is down this can loop.
-            StartSocket();
+            // Every close reconnects a second later on the thread pool, so a server that is down
+            // is retried without spinning or nesting each try in the one before.
+            System.Threading.Tasks.Task.Delay(1000).ContinueWith(t => StartSocket());
         }
 
         public static string GetSocketStatus()

@@ -58,7 +58,7 @@ namespace GalveRixLib
         /// <summary>
         /// Rebuilds the XAP archive with the placeholders in ServiceReferences.ClientConfig
         /// replaced by addresses for this host. If anything fails, the error is printed and
-        /// whatever has reached the output so far is returned.
+        /// thrown on to the caller.
         /// </summary>
         public static byte[] SetHostToXAP(Stream hostFile, string hostAddress, int FEPort, int NetTcpPort)
         {
@@ -93,8 +93,7 @@ namespace GalveRixLib
 
                 Console.WriteLine("  Z  set host: " + hostAddress);
 
-                // Throws if the archive has no config entry; the catch then returns the partial
-                // output.
+                // Throws if the archive has no config entry.
                 var sr = new System.IO.StreamReader(UpdateEntryZip.GetInputStream(ConfigEntry));
                 SetOriginalCFG(sr.ReadToEnd());
                 sr.Close();
@@ -123,6 +122,7 @@ namespace GalveRixLib
             catch (Exception e)
             {
                 Console.WriteLine("error on zf:" + e.ToString());
+                throw;
             }
             Console.WriteLine("  Z  return stream. lenght : " + output.Length.ToString());
             return output.ToArray();

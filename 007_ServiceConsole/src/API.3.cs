@@ -51,28 +51,27 @@ namespace ServiceConsole
 					// A level of 20 or higher is required to change the task's files.
 					if (perm.PermissionLvl >= 20)
 					{
+						resp = ApiResp.Post("", null, ApiResult.EA_DBO_FILE_NOT_EXIST);
 						foreach (KeyValuePair<string, DocumentFolder> vFolder in job.GetVFolders(info.UserInfo))
                         {
 							foreach(DocumentInfo docInfo in vFolder.Value.Docs)
                             {
-								// The break only leaves the inner loop, so later folders are still
-								// scanned and can replace the success response with
-								// EA_DBO_FILE_NOT_EXIST.
+								// A deleted file answers the folder listing; a file that is not
+								// found or not deletable answers EA_DBO_FILE_NOT_EXIST.
 								if(docInfo.isDeletable && docInfo.FileID == fileID)
                                 {
 									Core.RemoveFileToJob(job.ID, docInfo.FileName);
 									job.Save("");
-									resp = ApiResp.Post("", null, ApiResult.EA_SUCCESS);
+									resp = ApiResp.Post(job.GetVFolders(info.UserInfo), info.UserInfo, ApiResult.EA_SUCCESS);
 									break;
 								}
-								resp = ApiResp.Post("", null, ApiResult.EA_DBO_FILE_NOT_EXIST);
 							}
                         }						
 					}
-					// This overwrites every response set above, so the caller gets the folder
-					// listing with EA_SUCCESS whether the file was found, deleted or the
-					// permission check failed.
-					resp = ApiResp.Post(job.GetVFolders(info.UserInfo), info.UserInfo, ApiResult.EA_SUCCESS);
+					else
+					{
+						resp = ApiResp.Post("", null, ApiResult.EA_PERM_ACCESS_DENIED);
+					}
 				}
 				catch (Exception e)
 				{

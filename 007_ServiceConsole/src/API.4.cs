@@ -30,8 +30,7 @@ namespace ServiceConsole
             };
             if(System.IO.File.Exists(file)) {
                 waitHandle.WaitOne();
-                UCM = JsonConvert.DeserializeObject<UserConfigModel>(System.IO.File.ReadAllText(file));
-                waitHandle.Set();
+                try { UCM = JsonConvert.DeserializeObject<UserConfigModel>(System.IO.File.ReadAllText(file)); } finally { waitHandle.Set(); }
             }
             if (!Directory.Exists(cfg + "/UserConfig"))
             {
@@ -163,14 +162,13 @@ namespace ServiceConsole
             {
                 Console.WriteLine(e.ToString());
                 System.Diagnostics.EventLog.WriteEntry("WorkFlowPortal", e.ToString(), System.Diagnostics.EventLogEntryType.Error, 1000);
-                waitHandle.WaitOne();
-                UCM = JsonConvert.DeserializeObject<UserConfigModel>(System.IO.File.ReadAllText(file));
-                waitHandle.Set();
+                // The saved config stays as it is, and the caller learns that the value was not taken.
+                WebOperationContext.Current.OutgoingResponse.ContentType = "application/json; charset=UTF-8";
+                return new MemoryStream(Encoding.UTF8.GetBytes(ApiResp.Post(e.Message, user, ApiResult.InvalidContent)));
             }
             string json = JsonConvert.SerializeObject(UCM);
             waitHandle.WaitOne();
-            System.IO.File.WriteAllText(file, json);
-            waitHandle.Set();
+            try { System.IO.File.WriteAllText(file, json); } finally { waitHandle.Set(); }
             string res = ApiResp.Post(UCM, user, ApiResult.Success);
             WebOperationContext.Current.OutgoingResponse.ContentType = "application/json; charset=UTF-8";
             Stream strm = new MemoryStream(Encoding.UTF8.GetBytes(res));

@@ -96,6 +96,12 @@ namespace ServiceConsole {
             string result = ApiResp.Post();
             UserSession uz;
 
+            // Only an admin creates users or sets their passwords here.
+            if (co.UserInfo == null || co.UserInfo.UserLvl != "admin") {
+                result = ApiResp.Post("", null, ApiResult.Denied);
+                WebOperationContext.Current.OutgoingResponse.ContentType = "application/json; charset=UTF-8";
+                return new MemoryStream(Encoding.UTF8.GetBytes(result));
+            }
 
             try {
                 string Login = data.Login.ToLower();
@@ -140,9 +146,11 @@ namespace ServiceConsole {
             string result = ApiResp.Post();
 
             try {
-                string pwHash = Encryption.CreateSHAHash(Encryption.Create_SHA1_String(data.Login, Encryption.B64Decode(data.CurrentPassword)));
+                // Logins are stored and hashed in lower case.
+                string Login = data.Login.ToLower();
+                string pwHash = Encryption.CreateSHAHash(Encryption.Create_SHA1_String(Login, Encryption.B64Decode(data.CurrentPassword)));
 
-                UserSession uz = UserManagement.WFUser.Find(x => x.sAMAccountName.ToLower() == data.Login);
+                UserSession uz = UserManagement.WFUser.Find(x => x.sAMAccountName.ToLower() == Login);
 
                 if (uz == null) {
                     result = ApiResp.Post("Error User not found", null, ApiResult.internalERR);
@@ -154,7 +162,7 @@ namespace ServiceConsole {
 
                         return new MemoryStream(Encoding.UTF8.GetBytes(result));
                     } else {
-                        uz.PasswordHash = Encryption.CreateSHAHash(Encryption.Create_SHA1_String( data.Login, Encryption.B64Decode( data.Password )));
+                        uz.PasswordHash = Encryption.CreateSHAHash(Encryption.Create_SHA1_String( Login, Encryption.B64Decode( data.Password )));
                     }
                 }
 
@@ -174,8 +182,7 @@ namespace ServiceConsole {
             string save = JsonConvert.SerializeObject( userConfig );
 
             waitHandle.WaitOne();
-            File.WriteAllText( UserCFGPath, save );
-            waitHandle.Set();
+            try { File.WriteAllText( UserCFGPath, save ); } finally { waitHandle.Set(); }
         }
 
         public Stream SetTemplate(Stream post) {
@@ -191,8 +198,7 @@ namespace ServiceConsole {
                 if ( !Directory.Exists( cfgFolder + "/FilterTemplates" ) ) { Directory.CreateDirectory( cfgFolder + "/FilterTemplates" ); }
 
                 waitHandle.WaitOne();
-                File.WriteAllText( UserFltrPath, co.Content.ToString() );
-                waitHandle.Set();
+                try { File.WriteAllText( UserFltrPath, co.Content.ToString() ); } finally { waitHandle.Set(); }
 
                 result = ApiResp.Post( null, session );
             }
@@ -271,8 +277,7 @@ namespace ServiceConsole {
                 }
 
                 waitHandle.WaitOne();
-                File.WriteAllText( DeviatingPath, JsonConvert.SerializeObject( deviatingFolder, Formatting.Indented ) );
-                waitHandle.Set();
+                try { File.WriteAllText( DeviatingPath, JsonConvert.SerializeObject( deviatingFolder, Formatting.Indented ) ); } finally { waitHandle.Set(); }
 
 
                 result = ApiResp.Post( null, session );
@@ -357,7 +362,8 @@ namespace ServiceConsole {
             string result = ApiResp.Post("", (UserSession)null, ApiResult.invalidData);
             string Name;
 
-            if (co.UserInfo != null) {
+            // The stored directory credentials are used with the path given, so only an admin browses.
+            if (co.UserInfo != null && co.UserInfo.UserLvl == "admin") {
                 Name = co.Content.ToString();
 
                 LDAPPaths ldapUser = new LDAPPaths();
@@ -405,7 +411,8 @@ namespace ServiceConsole {
 
             string path = Path.Combine(Settings.settings.userManagers, "LdapImportTemplate.xml");
 
-            if (co.UserInfo != null) {
+            // Saving the template and injecting its users is an admin's task.
+            if (co.UserInfo != null && co.UserInfo.UserLvl == "admin") {
                 try {
                     if (co.HasContent) {
                         if (File.Exists(path)) {

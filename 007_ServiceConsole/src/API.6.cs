@@ -294,7 +294,8 @@ namespace ServiceConsole
                 var EntraSettings = new Dictionary<string, string>
                 {
                     { "ClientID", Settings.settings.ClientID },
-                    { "ClientSecret", GalveRixLib.EntraIDHandler.DecryptSecret(Settings.settings.ClientSecret) },
+                    // The sign-in page reads these before a logon; the secret goes to an admin only.
+                    { "ClientSecret", apicall.UserInfo?.UserLvl == "admin" ? GalveRixLib.EntraIDHandler.DecryptSecret(Settings.settings.ClientSecret) : "" },
                     { "TenantID", Settings.settings.TenantID },
                     { "LoginRedirect", Settings.settings.LoginRedirect },
                     { "LogoutRedirect", Settings.settings.LogoutRedirect }

@@ -52,12 +52,12 @@ namespace ServiceConsole
             
             GalveRixLib.ApiCall apiCall = GalveRixLib.ApiCall.Get(post);
 
-            // Success is returned even when the caller is not an admin, or when parsing or saving
-            // fails. In those cases nothing is changed and the error only goes to the console.
+            // A caller who is not an admin is denied, and a failed parse or save answers the error;
+            // in those cases nothing is changed.
             string result = GalveRixLib.ApiResp.Post(
                 "", 
                 apiCall.UserInfo, 
-                ApiResult.Success);
+                ApiResult.Denied);
             // The XML file is replaced whole with the new list.
             string path = Path.Combine(Settings.settings.cfgFolder, @"VisiblePositions.xml");
             if(apiCall.UserInfo != null && apiCall.UserInfo.UserLvl == "admin")
@@ -92,6 +92,7 @@ namespace ServiceConsole
                 catch (Exception e)
                 {
                     Console.WriteLine(e);
+                    result = ApiResp.Post(e.Message, apiCall.UserInfo, ApiResult.Error);
                 }
             }
             WebOperationContext.Current.OutgoingResponse.ContentType = "application/json; charset=UTF-8";

@@ -122,7 +122,8 @@ namespace ServiceConsole
                                     GalveRixLib.DataSources.DataSource.Sources.Add(dataSourceSQL.ID, dataSourceSQL);
                                 }
                             }
-                            if (dataSourcesSQL.Count != 0)
+                            // Written after a delete too, so removing the last source of a kind empties its file.
+                            if (dataSourcesSQL.Count != 0 || delete == "true")
                             {
                                 var cloneSQL = new List<DataSourceSQL>();
 
@@ -190,7 +191,8 @@ namespace ServiceConsole
                                     GalveRixLib.DataSources.DataSource.Sources.Add(dataSourceSQLAnywhere.ID, dataSourceSQLAnywhere);
                                 }
                             }
-                            if (dataSourcesSQLAnywhere.Count != 0)
+                            // Written after a delete too, so removing the last source of a kind empties its file.
+                            if (dataSourcesSQLAnywhere.Count != 0 || delete == "true")
                             {
                                 var cloneSAW = new List<DataSourceSAW>();
 
@@ -258,7 +260,8 @@ namespace ServiceConsole
                                     GalveRixLib.DataSources.DataSource.Sources.Add(dataSourceOracle.ID, dataSourceOracle);
                                 }
                             }
-                            if (dataSourcesOracle.Count != 0)
+                            // Written after a delete too, so removing the last source of a kind empties its file.
+                            if (dataSourcesOracle.Count != 0 || delete == "true")
                             {
                                 var cloneOracle = new List<DataSourceOracle>();
 
@@ -326,7 +329,8 @@ namespace ServiceConsole
                                     GalveRixLib.DataSources.DataSource.Sources.Add(dataSourceMySQL.ID, dataSourceMySQL);
                                 }
                             }
-                            if (dataSourcesMySQL.Count != 0)
+                            // Written after a delete too, so removing the last source of a kind empties its file.
+                            if (dataSourcesMySQL.Count != 0 || delete == "true")
                             {
                                 var cloneMySQL = new List<DataSourceMySQL>();
 

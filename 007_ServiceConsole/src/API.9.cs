@@ -179,6 +179,12 @@ namespace ServiceConsole
                 }
 
                 GalveRixLib.Models.QueryModel qm = JsonConvert.DeserializeObject<GalveRixLib.Models.QueryModel>(call.Content.ToString());
+                // A query name names a file in querys/; one that holds a folder is refused.
+                if ((qm.name + qm.oldName).IndexOfAny(new[] { '/', '\\', ':' }) != -1)
+                {
+                    WebOperationContext.Current.OutgoingResponse.ContentType = "application/json; charset=UTF-8";
+                    return new MemoryStream(Encoding.UTF8.GetBytes(Result));
+                }
                 //delete or save (query may not exist)
                 if (delete)
                 {
@@ -308,8 +314,10 @@ namespace ServiceConsole
         {
             ApiCall call = ApiCall.Get(post);
             GalveRixLib.Models.StampFileModel stampInfo = JsonConvert.DeserializeObject<GalveRixLib.Models.StampFileModel>(call.Content.ToString());
-            StampAsFile save = DPCWcf.AddNewStamp(stampInfo);
-            string response = ApiResp.Post(save, call.UserInfo);
+            // Stamps are changed by a logged-on user only.
+            string response = ApiResp.Post("", null, ApiResult.NoLogin);
+            if (call.UserInfo != null)
+                response = ApiResp.Post(DPCWcf.AddNewStamp(stampInfo), call.UserInfo);
 
             WebOperationContext.Current.OutgoingResponse.ContentType = "application/json; charset=UTF-8";
             Stream s = new MemoryStream(Encoding.UTF8.GetBytes(response));
@@ -323,8 +331,9 @@ namespace ServiceConsole
             GalveRixLib.Models.StampFileModel stampInfo = JsonConvert.DeserializeObject<GalveRixLib.Models.StampFileModel>(call.Content.ToString());
 
 
-            StampAsFile save = DPCWcf.UpdateStamp(stampInfo);
-            string response = ApiResp.Post(save, call.UserInfo);
+            string response = ApiResp.Post("", null, ApiResult.NoLogin);
+            if (call.UserInfo != null)
+                response = ApiResp.Post(DPCWcf.UpdateStamp(stampInfo), call.UserInfo);
 
             WebOperationContext.Current.OutgoingResponse.ContentType = "application/json; charset=UTF-8";
             Stream s = new MemoryStream(Encoding.UTF8.GetBytes(response));
@@ -335,8 +344,9 @@ namespace ServiceConsole
         public Stream DeleteStamp(Stream post, String stampID)
         {
             ApiCall call = ApiCall.Get(post);
-            StampAsFile result = DPCWcf.DeleteStampFile(stampID);
-            string response = ApiResp.Post(result, call.UserInfo);
+            string response = ApiResp.Post("", null, ApiResult.NoLogin);
+            if (call.UserInfo != null)
+                response = ApiResp.Post(DPCWcf.DeleteStampFile(stampID), call.UserInfo);
 
             WebOperationContext.Current.OutgoingResponse.ContentType = "application/json; charset=UTF-8";
             Stream s = new MemoryStream(Encoding.UTF8.GetBytes(response));
@@ -363,6 +373,9 @@ namespace ServiceConsole
             ApiCall call = ApiCall.Get(post);
 
             WebOperationContext.Current.OutgoingResponse.ContentType = "application/json; charset=UTF-8";
+            // The maintenance message is set by an admin only.
+            if (call.UserInfo == null || call.UserInfo.UserLvl != "admin")
+                return new MemoryStream(Encoding.UTF8.GetBytes(ApiResp.Post("", null, ApiResult.Denied)));
 
             String maintanancefile = "cfg/maintanance.json";
             GalveRixLib.Models.Maintanance maintanancemessage = JsonConvert.DeserializeObject<GalveRixLib.Models.Maintanance>(call.Content.ToString());

@@ -212,6 +212,7 @@ namespace ServiceConsole
         {
             ApiCall apicall = ApiCall.Get(post);
             UserSession requestingUser = UserManagement.GetWFUserByGuid(Guid.Parse(deputy));
+            if (!MayEditDeputy(apicall.UserInfo, requestingUser)) return Denied();
 
             dynamic parts = JsonConvert.DeserializeObject<dynamic>(apicall.Content.ToString());
             string startPeriod = parts.from.ToString();         
@@ -265,6 +266,7 @@ namespace ServiceConsole
         {
             ApiCall apicall = ApiCall.Get(post);
             UserSession requestingUser = UserManagement.GetWFUserByGuid(Guid.Parse(deputy));
+            if (!MayEditDeputy(apicall.UserInfo, requestingUser)) return Denied();
 
             dynamic parts = JsonConvert.DeserializeObject<dynamic>(apicall.Content.ToString());
             bool setActive = parts;
@@ -283,6 +285,19 @@ namespace ServiceConsole
             string respond = ApiResp.Post("", null, ApiResult.Success);
             System.ServiceModel.Web.WebOperationContext.Current.OutgoingResponse.ContentType = "application/json; charset=UTF-8";            
             return new MemoryStream(Encoding.UTF8.GetBytes(respond));
+        }
+
+        /// <summary>
+        /// A user changes their own deputy settings; an admin, or a superuser where
+        /// SuperUserEditDeputy is set, those of any user.
+        /// </summary>
+        static bool MayEditDeputy(UserSession caller, UserSession user) =>
+            caller != null && user != null && (caller.userGuid == user.userGuid || caller.UserLvl == "admin" || (caller.UserLvl == "superuser" && Settings.settings.superUserEditDeputy));
+
+        static Stream Denied()
+        {
+            System.ServiceModel.Web.WebOperationContext.Current.OutgoingResponse.ContentType = "application/json; charset=UTF-8";
+            return new MemoryStream(Encoding.UTF8.GetBytes(ApiResp.Post("", null, ApiResult.Denied)));
         }
 
         // Function to get the deputy Settings for a requesting user
@@ -318,17 +333,19 @@ namespace ServiceConsole
             if (user.DeputyEnd != null && user.DeputyEnd != "") 
             {
                 string endDate = user.DeputyEnd;
-                if (DateTime.Now >= DateTime.ParseExact(endDate, "yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture)) 
+                // Read as HandleDeputyDuration reads the dates it stores.
+                if (DateTime.Now >= DateTime.Parse(endDate)) 
                 {                   
                     user.DeputyEnd = null;
                     user.DeputyStart = null;
                     user.DeputyActivated = false;
                     string xfile = XSerializer.Serialize(typeof(List<UserSession>), UserManagement.WFUser);
+                    // The old file is copied aside, over a backup of the same second, so the new one is always written.
                     if (File.Exists(System.IO.Path.Combine(Settings.settings.RootFolder, Settings.settings.userManagers, "users.usr")))
                     {
-                        File.Move(System.IO.Path.Combine(Settings.settings.RootFolder, Settings.settings.userManagers, "users.usr"), System.IO.Path.Combine(Settings.settings.RootFolder, Settings.settings.userManagers, "users["+ DateTime.Now.ToString("yyyyMMddHHmmss")+ "].usr"));
+                        File.Copy(System.IO.Path.Combine(Settings.settings.RootFolder, Settings.settings.userManagers, "users.usr"), System.IO.Path.Combine(Settings.settings.RootFolder, Settings.settings.userManagers, "users["+ DateTime.Now.ToString("yyyyMMddHHmmss")+ "].usr"), true);
                     }
-                    File.WriteAllText(Settings.settings.RootFolder + Settings.settings.userManagers + "users.usr", xfile);
+                    File.WriteAllText(System.IO.Path.Combine(Settings.settings.RootFolder, Settings.settings.userManagers, "users.usr"), xfile);
                 }
             } 
         }

@@ -36,9 +36,9 @@ namespace ServiceConsole
                     break;
                 case ("Int"):
                     // The value may arrive as a string or as a number. TryParse handles strings;
-                    // other values fall back to a direct cast, which throws if the value cannot be
+                    // other values fall back to a conversion, which throws if the value cannot be
                     // converted.
-                    result = int.TryParse(value, out retIntSuccess);
+                    result = value is string && int.TryParse(value, out retIntSuccess);
                     if (result)
                     {
                         job.Attributes[index].valInt = retIntSuccess;
@@ -46,14 +46,14 @@ namespace ServiceConsole
                     }
                     else
                     {
-                        job.Attributes[index].valInt = value;
-                        job.Attributes[index].Value = (int)value;
+                        job.Attributes[index].valInt = Convert.ToInt32(value);
+                        job.Attributes[index].Value = job.Attributes[index].valInt;
                     }
                     break;
                 case ("Double"):
-                    // "Double" attributes are stored as decimal, not double, so the fallback casts
+                    // "Double" attributes are stored as decimal, not double, so the fallback converts
                     // to decimal.
-                    result = decimal.TryParse(value, out retSuccess);
+                    result = value is string && decimal.TryParse(value, out retSuccess);
                     if (result)
                     {
                         job.Attributes[index].valDouble = retSuccess;
@@ -61,8 +61,8 @@ namespace ServiceConsole
                     }
                     else
                     {
-                        job.Attributes[index].valDouble = value;
-                        job.Attributes[index].Value = (decimal)value;
+                        job.Attributes[index].valDouble = Convert.ToDecimal(value);
+                        job.Attributes[index].Value = job.Attributes[index].valDouble;
                     }
                     break;
                 case ("DateTime"):

@@ -258,11 +258,14 @@ namespace ServiceConsole
             bool seccussfullydeleted = true;
             try
             {
-                // LockOpenJobs is a flag shared with PublishJob and waited on by polling. A
-                // failure here still reaches the reset after the catch, so the flag does not stay
-                // set.
-                while (LockOpenJobs) { Thread.Sleep(100); }
-                LockOpenJobs = true;
+                // LockOpenJobs is a flag shared with PublishJob and waited on by polling; the wait
+                // and the claim are one step under openJobsGuard. A failure here still reaches the
+                // reset after the catch, so the flag does not stay set.
+                lock (openJobsGuard)
+                {
+                    while (LockOpenJobs) { Thread.Sleep(100); }
+                    LockOpenJobs = true;
+                }
                 lock (OpenJobs)
                 {
                     DataSources.jobQuery Dquery = FileWorker.DeletJob(JobID);
@@ -275,11 +278,15 @@ namespace ServiceConsole
                     }
                     Thread.Sleep(2);
                     // The job is flagged deleted and pushed to the socket before it is removed, so
-                    // clients get the deletion while the object is still reachable. An ID that is
-                    // not loaded throws here, and the method returns false.
-                    OpenJobs[JobID].IsDeleted = true;
-                    OpenJobs[JobID].UpdateToSocket(false, true);
-                    OpenJobs.Remove(JobID);
+                    // clients get the deletion while the object is still reachable. A job not yet
+                    // published is only dropped from the unpublished ones. An ID that is not
+                    // loaded throws here, and the method returns false.
+                    if (!UnpublishedJobs.Remove(JobID))
+                    {
+                        OpenJobs[JobID].IsDeleted = true;
+                        OpenJobs[JobID].UpdateToSocket(false, true);
+                        OpenJobs.Remove(JobID);
+                    }
 
                 }
             }
@@ -361,15 +368,18 @@ namespace ServiceConsole
         {
             try
             {
-                while (LockOpenJobs) { Thread.Sleep(100); }
-                LockOpenJobs = true;
+                lock (openJobsGuard)
+                {
+                    while (LockOpenJobs) { Thread.Sleep(100); }
+                    LockOpenJobs = true;
+                }
                 if (UnpublishedJobs.ContainsKey(jobId))
                 {
                     var job = UnpublishedJobs[jobId];
                     // The job is added to OpenJobs before it is removed from UnpublishedJobs, so
                     // it is never missing from both. If OpenJobs already holds the ID, Add throws
                     // and the job stays unpublished.
-                    OpenJobs.Add(jobId, job);
+                    lock (OpenJobs) OpenJobs.Add(jobId, job);
                     UnpublishedJobs.Remove(jobId);
                     // IsPublished is set before Save and the socket update, so both see the
                     // published state.

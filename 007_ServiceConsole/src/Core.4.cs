@@ -300,7 +300,10 @@ namespace ServiceConsole {
         /// Statistiken zu einem User abfragen
         /// </summary>
         public static List<GalveRixLib.UserSession> GetUserStats() {
-            return GalveRixLib.UserManagement.WFUser;
+            // Copies of the users without their password hash, user hash and request code.
+            var users = Newtonsoft.Json.JsonConvert.DeserializeObject<List<GalveRixLib.UserSession>>(Newtonsoft.Json.JsonConvert.SerializeObject(GalveRixLib.UserManagement.WFUser));
+            users.ForEach(u => { u.PasswordHash = null; u.UserHash = null; u.RequestCode = Guid.Empty; });
+            return users;
         }
 
         /// <summary>

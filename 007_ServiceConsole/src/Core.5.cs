@@ -56,6 +56,8 @@ namespace ServiceConsole
 
         static long lastLock = DateTime.Now.Ticks;
         static bool jobsLocked = false;
+        // Held while a thread waits for LockOpenJobs and claims it, so two cannot claim it at once.
+        static readonly object openJobsGuard = new object();
 
         static Dictionary<Guid, Dictionary<Guid, FJob>> changes = new Dictionary<Guid, Dictionary<Guid, FJob>>();
         /// <summary>
@@ -247,9 +249,12 @@ namespace ServiceConsole
                     {
                         // LockOpenJobs is a flag shared with other code touching OpenJobs; this
                         // waits for it to clear before claiming it, polling every 100 ms.
-                        while (LockOpenJobs)
-                            Thread.Sleep(100);
-                        LockOpenJobs = true;
+                        lock (openJobsGuard)
+                        {
+                            while (LockOpenJobs)
+                                Thread.Sleep(100);
+                            LockOpenJobs = true;
+                        }
                         List<Guid> usersToUpdate = new List<Guid>();
                         List<Job> escJobs = new List<Job>();
                         foreach (Job job in Core.OpenJobs.Values)
@@ -398,7 +403,7 @@ namespace ServiceConsole
                         }
                         catch
                         {
-                            string username = UserManagement.GetWFUserByGuid(g).UserFullName;
+                            string username = UserManagement.GetWFUserByGuid(g)?.UserFullName;
                             if (onlineUsers.ContainsKey(g))
                             { // nur wenn sich der user noch nicht neu angemeldet hat löschen
                                 onlineUsers.TryRemove(g, out oo);

@@ -682,15 +682,11 @@ namespace ServiceConsole
             int index = 0;
             foreach (var user in UserManagement.WFUser)
             {
-                // Users that lack either date keep their current DeputyActivated value. They are
-                // not switched off.
-                if (user.DeputyStart != null  && user.DeputyEnd != null )
+                // Users that lack either date, or whose dates the current culture cannot parse
+                // (such as the empty ones of a cleared period), keep their current DeputyActivated
+                // value. They are not switched off. This runs on a timer thread with no catch.
+                if (DateTime.TryParse(user.DeputyStart, out DateTime depStart) && DateTime.TryParse(user.DeputyEnd, out DateTime depEnd))
                 {
-
-                   // DateTime.Parse uses the current culture and throws on text it cannot parse.
-                   // This runs on a timer thread with no catch around it.
-                   DateTime depStart = DateTime.Parse(user.DeputyStart);
-                   DateTime depEnd = DateTime.Parse(user.DeputyEnd);
                         // The deputy is active when start <= now <= end, and both bounds are
                         // inclusive. A deputy with start and end both set to 13:12 is active only
                         // if the check runs exactly at that tick.

@@ -284,6 +284,8 @@ namespace ServiceConsole
                     Key = FileID,
                     Value = PositionID
                 };
+                // A task sent without relations has none yet.
+                task.FilePositionRelations = task.FilePositionRelations ?? new List<KeyValue<Guid, Guid>>();
                 task.FilePositionRelations.Add(newKeyValue);
                 task.Save("", false);
                 return true;
@@ -359,11 +361,9 @@ namespace ServiceConsole
                         }
                         break;
                     case WFAttribute.AttributeType.STRINGLIST:
-                        attribute.valListString = "";
-                        foreach (string item in attribute.valList)
-                        {
-                            attribute.valListString = attribute.valListString + item + "#";
-                        }
+                        // Joined as Job.SaveAttributes joins them, without a trailing separator that
+                        // would read back as one more, empty entry.
+                        attribute.valListString = String.Join("#", attribute.valList);
                         attribute.Value = attribute.valString;
                         break;
                 }
@@ -431,6 +431,11 @@ namespace ServiceConsole
         }
         public string DPCRestCall(string url, string content)
         {
+            // A REST call goes over http or https; another scheme (file:) would write a local file.
+            if (!Uri.TryCreate(url, UriKind.Absolute, out Uri target) || (target.Scheme != Uri.UriSchemeHttp && target.Scheme != Uri.UriSchemeHttps))
+            {
+                return "Invalid URL: " + url;
+            }
             var httpWebRequest = new WebClient();
             httpWebRequest.Headers.Add(HttpRequestHeader.ContentType, "application/json");
             httpWebRequest.Headers.Add(HttpRequestHeader.Accept, "application/json");
@@ -658,10 +663,19 @@ namespace ServiceConsole
                 {
                     newAnnotation.LastScale = null;
                 }
+                else
+                {
+                    newAnnotation.LastScale = annotation.LastScale;
+                }
                 if (annotation.zIndex < 100)
                 {
                     newAnnotation.zIndex = 100;
                 }
+                else
+                {
+                    newAnnotation.zIndex = annotation.zIndex;
+                }
+                newAnnotation.PageIndex = annotation.PageIndex;
 
                 if (annotation.DateTime == null || annotation.DateTime == DateTime.MinValue)
                 {
@@ -832,10 +846,19 @@ namespace ServiceConsole
                 {
                     newAnnotation.LastScale = null;
                 }
+                else
+                {
+                    newAnnotation.LastScale = annotation.LastScale;
+                }
                 if (annotation.zIndex < 100)
                 {
                     newAnnotation.zIndex = 100;
                 }
+                else
+                {
+                    newAnnotation.zIndex = annotation.zIndex;
+                }
+                newAnnotation.PageIndex = annotation.PageIndex;
 
                 if (annotation.DateTime == null || annotation.DateTime == DateTime.MinValue)
                 {
@@ -1209,7 +1232,7 @@ namespace ServiceConsole
                     }
                     stampJSONCollection = JsonConvert.DeserializeObject<List<StampFileModelJSON>>(json);
                 }
-                int index = stampJSONCollection.FindIndex(stampItem => stampItem.ID.Contains(stampID));
+                int index = stampJSONCollection.FindIndex(stampItem => stampItem.ID == stampID);
                 string fileName = stampJSONCollection[index].FileName;
                 stampJSONCollection.RemoveAt(index);
                 jsonNew = JsonConvert.SerializeObject(stampJSONCollection, Newtonsoft.Json.Formatting.Indented);

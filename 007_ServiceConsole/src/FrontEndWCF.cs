@@ -168,26 +168,27 @@ namespace ServiceConsole
 
                     toRet.ErrorMsg = "";
 
-                    if (providedUserSession.MaxLVL == "superuserReadOnly" || (providedUserSession.MaxLVL == "superuser" && Settings.settings.superUserReadOnly))
+                    if (trueUserSession.MaxLVL == "superuserReadOnly" || (trueUserSession.MaxLVL == "superuser" && Settings.settings.superUserReadOnly))
                     {
                         //Attempted superuserRead only access, need to check if user has access to read job
                         foreach (var user in job.Users)
                         {
-                            if (user.guid == providedUserSession.userGuid)
+                            if (user.guid == trueUserSession.userGuid)
                             {
                                 accessPrivilages = true;
                                 break;
                             }
-                            if (providedUserSession.AssignedDeputyUsers.Contains(user.guid.ToString()))
+                            if (trueUserSession.AssignedDeputyUsers.Contains(user.guid.ToString()))
                             {
                                 accessPrivilages = true;
                                 break;
                             }
 
+                            // A user who has been removed has no groups.
                             UserSession Holder = UserManagement.GetWFUserByGuid(user.guid);
-                            foreach (string x in Holder.Groups)
+                            foreach (string x in Holder?.Groups ?? new List<string>())
                             {
-                                if (providedUserSession.AssignedDeputyGroups.Contains(x))
+                                if (trueUserSession.AssignedDeputyGroups.Contains(x))
                                 {
                                     accessPrivilages = true;
                                     break;
@@ -198,7 +199,7 @@ namespace ServiceConsole
                         {
                             foreach (EString x in job.Groups)
                             {
-                                foreach (var y in providedUserSession.Groups)
+                                foreach (var y in trueUserSession.Groups)
                                 {
                                     if (y.ToLower() == x.str.ToLower())
                                     {
@@ -219,12 +220,12 @@ namespace ServiceConsole
                                 var assignedUser = UserManagement.GetWFUserByGuid(x.guid);
                                 if (assignedUser != null)
                                 {
-                                    if (assignedUser.AssignedDeputyUsers.Contains(providedUserSession.userGuid.ToString()))
+                                    if (assignedUser.AssignedDeputyUsers.Contains(trueUserSession.userGuid.ToString()))
                                     {
                                         accessPrivilages = true;
                                         break;
                                     }
-                                    foreach (var y in providedUserSession.Groups)
+                                    foreach (var y in trueUserSession.Groups)
                                     {
                                         if (assignedUser.AssignedDeputyGroups.Contains(y))
                                         {
@@ -237,7 +238,7 @@ namespace ServiceConsole
                         }
                     }
                     toRet.job = job;
-                    if (!accessPrivilages && ((Settings.settings.superUserReadOnly && providedUserSession.MaxLVL == "superuser") || (providedUserSession.MaxLVL == "superuserReadOnly")))
+                    if (!accessPrivilages && ((Settings.settings.superUserReadOnly && trueUserSession.MaxLVL == "superuser") || (trueUserSession.MaxLVL == "superuserReadOnly")))
                         toRet.ErrorMsg = "READONLY";
 
                     return toRet;
@@ -438,6 +439,11 @@ namespace ServiceConsole
 
             UserSession us = new UserSession() { userGuid = userGuid, RequestCode = Request };
             toRet.RequestUser = UserManagement.ValidtateUser(us);
+            if (toRet.RequestUser == null)
+            {
+                toRet.ErrorMsg = "Invalid userrequest";
+                return toRet;
+            }
             toRet.RequestUser.lastFUpdate = 0;
             us.dtLastUpdate = DateTime.MinValue;
 
@@ -546,7 +552,7 @@ namespace ServiceConsole
             if (trueUserSession != null)
             {
                 toRet.RequestUser = trueUserSession;
-                toRet.Users = UserManagement.WFUser;
+                toRet.Users = Core.GetUserStats();
             }
             else
             {
@@ -671,8 +677,9 @@ namespace ServiceConsole
             UserManagement.ReadDeputies();
 
             var serializedFile = XSerializer.Serialize(typeof(List<UserSession>), UserManagement.WFUser);
+            // The old file is copied aside, over a backup of the same second, so the new one is always written.
             if (File.Exists(Path.Combine(Settings.settings.RootFolder, Settings.settings.userManagers, "users.usr")))
-                File.Move(Path.Combine(Settings.settings.RootFolder, Settings.settings.userManagers, "users.usr"), Path.Combine(Settings.settings.RootFolder, Settings.settings.userManagers, "users[" + DateTime.Now.ToString("yyyyMMddHHmmss") + "].usr"));
+                File.Copy(Path.Combine(Settings.settings.RootFolder, Settings.settings.userManagers, "users.usr"), Path.Combine(Settings.settings.RootFolder, Settings.settings.userManagers, "users[" + DateTime.Now.ToString("yyyyMMddHHmmss") + "].usr"), true);
 
             File.WriteAllText(Settings.settings.RootFolder + Settings.settings.userManagers + "users.usr", serializedFile);
 
@@ -748,7 +755,8 @@ namespace ServiceConsole
                     if (job.EditingBy != null)
                     {
                         toRet.RequestUser = trueUserSession;
-                        toRet.userSession = UserManagement.GetUser(task);
+                        // The user who holds the task's lock, if anyone does.
+                        toRet.userSession = UserManagement.GetWFUserByGuid(LockService.GetObjectLockUserID(task)?.UserId ?? Guid.Empty);
                     }
                 }
             }

@@ -176,6 +176,8 @@ namespace WorkFlowUserSync
             if ((UserLevel)lbUserLevels.SelectedItem != null)
             { ul = (UserLevel)lbUserLevels.SelectedItem;}
             loadUi();
+            // A filter of the level shown before is no longer the one the editors change.
+            if (tf != null && !ul.OFilters.Contains(tf)) { tf = null; resetFilter(); }
         }
 
         private void cbxFtype_SelectionChanged(object sender, SelectionChangedEventArgs e)

@@ -2,7 +2,8 @@
 // an HTTPS server on 127.0.0.1:9443 that answers, from entra.json, an app's client-credentials
 // token request (tenant, client id and secret must match) and, with a token it issued, the Graph
 // reads the code makes: /v1.0/users, /users/{id}, /users/{id}/memberOf, /groups and
-// /groups/{id}/members/microsoft.graph.user.
+// /groups/{id}/members/microsoft.graph.user. Lists come in pages of two, each with the
+// @odata.nextLink of the next, as Graph pages its lists.
 // Start: node server.js <folder holding key.pem and cert.pem>; stubs/start.sh makes the
 // certificate for localhost and adds it to Mono's trust store.
 const https = require('https'), fs = require('fs'), path = require('path'), crypto = require('crypto');
@@ -27,7 +28,7 @@ https.createServer({ key: fs.readFileSync(path.join(tls, 'key.pem')), cert: fs.r
   let body = '';
   req.on('data', d => { body += d; });
   req.on('end', () => {
-    const url = new URL(req.url, 'https://localhost');
+    const url = new URL(req.url, 'https://localhost:9443');
     const token = url.pathname.match(/^\/([^/]+)\/oauth2\/v2\.0\/token$/);
     if (req.method === 'POST' && token) {
       const form = new URLSearchParams(body);
@@ -47,7 +48,13 @@ https.createServer({ key: fs.readFileSync(path.join(tls, 'key.pem')), cert: fs.r
     const parts = url.pathname.replace(/^\/v1\.0\//, '').split('/');
     const user = id => data.users.find(u => u.id === id || u.userPrincipalName === id);
     const group = id => data.groups.find(g => g.id === id);
-    const list = (items, type) => send(res, 200, { value: items.map(i => pick(i, select, type)) });
+    const list = (items, type) => {
+      const skip = Number(url.searchParams.get('$skiptoken') || 0), next = new URL(url);
+      const page = { value: items.slice(skip, skip + 2).map(i => pick(i, select, type)) };
+      next.searchParams.set('$skiptoken', skip + 2);
+      if (skip + 2 < items.length) page['@odata.nextLink'] = next.href;
+      send(res, 200, page);
+    };
     if (req.method === 'GET' && parts[0] === 'users' && parts.length === 1) return list(data.users, 'user');
     if (req.method === 'GET' && parts[0] === 'users' && user(parts[1])) {
       const u = user(parts[1]);

@@ -94,7 +94,7 @@ namespace GalveRixLib.DataSources
             string result = Regex.Replace(
                 input,
                 Regex.Escape(search),
-                replacement.Replace("$", "$$"),
+                (replacement ?? "").Replace("$", "$$"),
                 RegexOptions.IgnoreCase
             );
             return result;

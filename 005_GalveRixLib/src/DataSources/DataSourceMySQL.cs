@@ -72,7 +72,7 @@ namespace GalveRixLib.DataSources
 
                
 
-                MySqlConnection Oraconnection = new MySqlConnection(conString);
+                using MySqlConnection Oraconnection = new MySqlConnection(conString);
 
 
  
@@ -115,9 +115,9 @@ namespace GalveRixLib.DataSources
                         System.Console.WriteLine(query);
                         System.Console.WriteLine("query template -----------");
                     }
-                    MySqlCommand sqlCommand = new MySqlCommand(query, Oraconnection);
+                    using MySqlCommand sqlCommand = new MySqlCommand(query, Oraconnection);
                     sqlCommand.CommandTimeout = 10;
-                    MySqlDataReader sqlReader = sqlCommand.ExecuteReader();
+                    using MySqlDataReader sqlReader = sqlCommand.ExecuteReader();
                     while (sqlReader.Read())
                     {
                         AutoCompleteItem item = new AutoCompleteItem();

@@ -45,12 +45,12 @@ namespace GalveRixLib.DataSources
         public override List<AutoCompleteItem> Query(String queryName, String connection, Dictionary<string, string> args, Job task = null)
         {
             List<AutoCompleteItem> Result = new List<AutoCompleteItem>();
-            string connectionString = $"Server={this.DataBaseServer};User ID={this.UserName};Password=\"{this.DecPW}\"";
+            string connectionString = $"Server={this.DataBaseServer};Database={this.DataBaseName};User ID={this.UserName};Password=\"{this.DecPW}\"";
             if (querys.ContainsKey(queryName))
             {
                 try
                 {
-                    SqlConnection SQLConnection = new SqlConnection(connectionString);
+                    using SqlConnection SQLConnection = new SqlConnection(connectionString);
                     SQLConnection.Open();
                     string query = querys[queryName]; string language = "";
                     List<SqlParameter> parameters = new List<SqlParameter>();
@@ -73,16 +73,16 @@ namespace GalveRixLib.DataSources
                         System.Console.WriteLine("open ---------------------");
                         // The password is masked here, while the connection string above carries
                         // the decoded one.
-                        System.Console.WriteLine($"Server={this.DataBaseServer};User ID={this.UserName};Password=***");
+                        System.Console.WriteLine($"Server={this.DataBaseServer};Database={this.DataBaseName};User ID={this.UserName};Password=***");
                         System.Console.WriteLine("query template -----------");
                         System.Console.WriteLine(query);
                         System.Console.WriteLine("query template -----------");
                     }
-                    SqlCommand sqlCommand = new SqlCommand(query, SQLConnection);
+                    using SqlCommand sqlCommand = new SqlCommand(query, SQLConnection);
                     sqlCommand.Parameters.AddRange(parameters.ToArray());
                     // Ten seconds, well below the ADO.NET default of thirty.
                     sqlCommand.CommandTimeout= 10;
-                    SqlDataReader sqlDataReader = sqlCommand.ExecuteReader();
+                    using SqlDataReader sqlDataReader = sqlCommand.ExecuteReader();
                     while (sqlDataReader.Read())
                     {
                         AutoCompleteItem autoCompleteItem = new AutoCompleteItem();
@@ -100,7 +100,7 @@ namespace GalveRixLib.DataSources
                 {
                     Console.WriteLine(e.Message);
                     // Any failure, including connect or timeout, yields the rows collected so far
-                    // rather than an exception.
+                    // rather than an exception; the connection is closed on leaving the try.
                     return Result;
                 }
             }
@@ -238,7 +238,8 @@ namespace GalveRixLib.DataSources
                 args.Add("DS.USER", User);
                 foreach (KeyValuePair<string, string> arg in args)
                 {
-                    string value = arg.Value;
+                    // The caller's values are escaped for the URL; the source's own settings are not.
+                    string value = arg.Key.StartsWith("DS.") ? arg.Value : Uri.EscapeDataString(arg.Value ?? "");
                     query = query.Replace($"#{arg.Key}#", value);
                     if (arg.Key == "UserLanguage") { language = arg.Value; }
                 }

@@ -82,13 +82,19 @@ namespace GalveRixLib.DataSources
         private static void RunInsert()
         {
             InsertRunning = true;
-            ConnectToCoreDB();
-            while(qs.Count != 0)
+            try
             {
-                WriteJob(qs.Pop());
+                ConnectToCoreDB();
+                while(qs.Count != 0)
+                {
+                    WriteJob(qs.Pop());
+                }
             }
-            InsertRunning = false;
-            sql.Close();
+            finally
+            {
+                InsertRunning = false;
+                sql?.Close();
+            }
         }
         /// <summary>
         /// Immediately executes a job query.
@@ -108,11 +114,12 @@ namespace GalveRixLib.DataSources
 
         }
         /// <summary>
-        /// Connects to the core database.
+        /// Connects to the core database, unless the connection is open already.
         /// </summary>
         private static void ConnectToCoreDB()
         {
-            ConnectToCoreDB(false);
+            if (sql == null || sql.State != System.Data.ConnectionState.Open)
+                ConnectToCoreDB(false);
         }
 
         /// <summary>
@@ -129,7 +136,7 @@ namespace GalveRixLib.DataSources
             else
             {
                 ConnectToCoreDB();
-                string itemStringFix = item.Replace("[", "[[]");
+                string itemStringFix = item.Replace("[", "[[]").Replace("%", "[%]").Replace("_", "[_]");
                 SqlCommand comm = new SqlCommand(
                     ReplaceVars(
                         "USE " + sdc.DataBaseName + "; "+
@@ -161,7 +168,7 @@ namespace GalveRixLib.DataSources
             else
             {
                 ConnectToCoreDB();
-                string itemStringFix = item.Replace("[", "[[]");
+                string itemStringFix = item.Replace("[", "[[]").Replace("%", "[%]").Replace("_", "[_]");
                 SqlCommand comm = new SqlCommand(
                     ReplaceVars(
                         "USE " + sdc.DataBaseName + "; " +
@@ -194,7 +201,7 @@ namespace GalveRixLib.DataSources
             else
             {
                 ConnectToCoreDB();
-                string itemStringFix = item.Replace("[", "[[]");
+                string itemStringFix = item.Replace("[", "[[]").Replace("%", "[%]").Replace("_", "[_]");
                 SqlCommand comm = new SqlCommand(
                     ReplaceVars(
                         "USE " + sdc.DataBaseName + "; " +
@@ -227,7 +234,7 @@ namespace GalveRixLib.DataSources
             {
                 ConnectToCoreDB();
                 string buildString = "USE " + sdc.DataBaseName + "; ";
-                string itemStringFix = item.Replace("[", "[[]");
+                string itemStringFix = item.Replace("[", "[[]").Replace("%", "[%]").Replace("_", "[_]");
                 SqlCommand comm = new SqlCommand(
                     ReplaceVars(
                     buildString + "IF NOT EXISTS(SELECT dbID FROM [DB_PREFIX]Strings WHERE StringValue LIKE @pattern)" +
@@ -254,7 +261,7 @@ namespace GalveRixLib.DataSources
         /// The user table is defined by a table with the prefix "[DB_PREFIX]WfUsers".
         /// If the table does not exist, it will be created.
         /// The method deletes all existing records in the table and then inserts new records based on the provided UserSession objects.
-        /// The userGuid, sAMAccountName, UserFullName, and UserLvl properties of each UserSession object are used to populate the corresponding columns in the table
+        /// The userGuid, sAMAccountName, UserFullName and UserLvl properties of each UserSession object, and its first assigned deputy as deputySid, are used to populate the corresponding columns in the table
         /// </remarks>
         public static void UpdateUserInDB(List<UserSession> usrs)
         {
@@ -274,12 +281,13 @@ namespace GalveRixLib.DataSources
             {
                 SqlCommand insert = new SqlCommand(
                     ReplaceVars(
-                        "INSERT INTO [DB_PREFIX]WfUsers (userGuid, sAMAccountName, UserFullName, UserLvl) VALUES (@userGuid, @sAMAccountName, @UserFullName, @UserLvl);"
+                        "INSERT INTO [DB_PREFIX]WfUsers (userGuid, sAMAccountName, UserFullName, UserLvl, deputySid) VALUES (@userGuid, @sAMAccountName, @UserFullName, @UserLvl, @deputySid);"
                         ), sql);
                 insert.Parameters.AddWithValue("@userGuid", usr.userGuid.ToString());
                 insert.Parameters.AddWithValue("@sAMAccountName", "" + usr.sAMAccountName);
                 insert.Parameters.AddWithValue("@UserFullName", "" + usr.UserFullName);
                 insert.Parameters.AddWithValue("@UserLvl", "" + usr.UserLvl);
+                insert.Parameters.AddWithValue("@deputySid", "" + usr.AssignedDeputyUsers.FirstOrDefault());
                 insert.ExecuteNonQuery();
             }
         }
@@ -298,7 +306,7 @@ namespace GalveRixLib.DataSources
             else
             {
                 ConnectToCoreDB();
-                string itemStringFix = item.Replace("[", "[[]");
+                string itemStringFix = item.Replace("[", "[[]").Replace("%", "[%]").Replace("_", "[_]");
                 SqlCommand comm = new SqlCommand(
                     ReplaceVars(
                         "USE " + sdc.DataBaseName + "; " +
