@@ -193,6 +193,7 @@ namespace WorkFlow.Tests
             Guid id = dpc.AddJob(new GalveRixLib.Job()
             {
                 ID = Guid.NewGuid(), Caption = "Reisekosten", WorkFlowType = "Reise", TotalTimeoutDate = DateTime.MaxValue, EscalationDate = DateTime.MaxValue,
+                WorkFlowID = Guid.NewGuid(),
                 Users = new List<GalveRixLib.EGUID> { new GalveRixLib.EGUID() { guid = login.RequestUser.userGuid } }, Groups = new List<GalveRixLib.EString>(), Actions = new List<GalveRixLib.ActionDef>(),
                 Attributes = new List<GalveRixLib.WFAttribute> { new GalveRixLib.WFAttribute() { Caption = "Ziel", Type = GalveRixLib.WFAttribute.AttributeType.Text, Value = "Kiel" } },
             });
@@ -200,7 +201,10 @@ namespace WorkFlow.Tests
             client.GetUser(login.RequestUser.userGuid, login.RequestUser.RequestCode);
             Assert.Contains(client.GetNext(login.RequestUser.userGuid), j => j.ID == id);
 
-            GalveRixLib.Job task = client.EditTask(login.RequestUser, id).job;
+            GalveRixLib.TaskResponse edited = client.EditTask(login.RequestUser, id);
+            GalveRixLib.Job task = edited.job;
+            // The history starts when this task's workflow did, not with another workflow's task.
+            Assert.Equal(GalveRixLib.Extensions.ToUnixTimestamp(task.CreationDate), Convert.ToInt64(edited.History[0]["TICKS"]));
             Assert.Equal("Kiel", task.Attributes[0].Value);
             task.Attributes[0].Value = "Husum";
             client.SaveTask(task, login.RequestUser);

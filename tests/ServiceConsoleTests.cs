@@ -46,6 +46,18 @@ namespace WorkFlow.Tests
         }
 
         [Fact]
+        public void FirstDirectoryLogonOnAnEmptyUserListNeedsThePasswordAndGivesAnAdmin()
+        {
+            using (new RunningService(folder => File.WriteAllText(Path.Combine(folder, "users/users.usr"), "<ArrayOfUserSession />")))
+            {
+                var client = new WorkFlowUserSync.wfRef.FrontEndWCFClient(new System.ServiceModel.InstanceContext(new LDAP.CallbackDummy()),
+                    new System.ServiceModel.NetTcpBinding(System.ServiceModel.SecurityMode.None), new System.ServiceModel.EndpointAddress("net.tcp://localhost:4530/"));
+                Assert.Equal("wrong credentials", client.Login("bernd", RunningService.B64("falsch"), "").ErrorMsg);
+                Assert.Equal("admin", client.Login("bernd", RunningService.B64("Bernd-2026"), "").RequestUser.UserLvl);
+            }
+        }
+
+        [Fact]
         public void NightlyBackupCopiesTheLiveConfigurationAndRemovesBackupsOlderThanThirtyDays()
         {
             string folder = Path.Combine(Path.GetTempPath(), "wf-" + Guid.NewGuid().ToString("N")), current = Directory.GetCurrentDirectory();

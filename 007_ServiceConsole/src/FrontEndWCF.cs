@@ -1059,6 +1059,13 @@ namespace ServiceConsole
                 }
                 else
                 {
+                    // With no users yet, the directory account that logs on with its password
+                    // becomes the first admin.
+                    if (!SimpleWfAdGear.Login(name, Encryption.B64Decode(password), DomainServerName))
+                    {
+                        toRet.ErrorMsg = "wrong credentials";
+                        return toRet;
+                    }
                     Principal pri = Principal.FindByIdentity(new PrincipalContext(ContextType.Domain), name);
                     Guid userGuid = Guid.Parse(pri.Guid.ToString());
                     UserSession user = UserManagement.GetUser(userGuid);
@@ -1481,7 +1488,8 @@ namespace ServiceConsole
 
             foreach (var job in Core.OpenJobs.Values.OrderBy(i => i.LastAction))
             {
-                if (!start.ContainsKey("TICKS"))
+                // The start is the creation of the workflow's first job.
+                if (job.WorkFlowID == WorkFlowID && !start.ContainsKey("TICKS"))
                     start.Add("TICKS", job.CreationDate.ToUnixTimestamp());
                 if (job.WorkFlowID == WorkFlowID) toRet.Add(job.GetHistoryView());
             }

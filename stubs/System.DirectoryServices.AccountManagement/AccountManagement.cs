@@ -25,19 +25,14 @@ namespace System.DirectoryServices.AccountManagement
 
         public PrincipalContext(ContextType contextType, string name, string container, string userName, string password)
         {
-            if (string.IsNullOrEmpty(name))
-                throw new PrincipalServerDownException("No domain server is known for this machine");
+            // Without a name the machine's own domain: a path without a server, which the
+            // System.DirectoryServices stand-in sends to this machine's domain controller.
             Path = "LDAP://" + name + (string.IsNullOrEmpty(container) ? "" : "/" + container);
             UserName = userName;
             Password = password;
         }
 
         public void Dispose() { }
-    }
-
-    public class PrincipalServerDownException : Exception
-    {
-        public PrincipalServerDownException(string message) : base(message) { }
     }
 
     public class Principal

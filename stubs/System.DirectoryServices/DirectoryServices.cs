@@ -129,16 +129,13 @@ namespace System.DirectoryServices
 
         public string NativeGuid => string.Concat(((byte[])Properties["objectGUID"].Value).Select(b => b.ToString("x2")));
 
-        public IEnumerable Children
-        {
-            get
-            {
-                // A path without a DN lists the children of the directory's root, as a bind to it
-                // does; the entry with the empty DN (the root DSE) is never its own child.
-                string dn = Dn != "" ? Dn : Search("", LdapConnection.SCOPE_BASE, "(objectClass=*)")[0].getAttribute("defaultNamingContext").StringValue;
-                return Search(dn, LdapConnection.SCOPE_ONE, "(objectClass=*)").Select(found => FromResult(this, found)).ToList();
-            }
-        }
+        /// <summary>
+        /// The DN that children and searches start at: a path without a DN stands for the
+        /// directory's root, as a bind to it does; the root DSE is never its own child.
+        /// </summary>
+        internal string BaseDn => Dn != "" ? Dn : Search("", LdapConnection.SCOPE_BASE, "(objectClass=*)")[0].getAttribute("defaultNamingContext").StringValue;
+
+        public IEnumerable Children => Search(BaseDn, LdapConnection.SCOPE_ONE, "(objectClass=*)").Select(found => FromResult(this, found)).ToList();
 
         public void Close() { }
 
@@ -203,7 +200,7 @@ namespace System.DirectoryServices
             // Active Directory takes blanks between the parts of a filter; the LDAP syntax does not.
             string filter = Regex.Replace(string.IsNullOrEmpty(Filter) ? "(objectClass=*)" : Filter, @"\)\s+\(", ")(");
             var found = new SearchResultCollection();
-            foreach (LdapEntry entry in root.Search(root.Dn, (int)SearchScope, filter))
+            foreach (LdapEntry entry in root.Search(root.BaseDn, (int)SearchScope, filter))
                 found.Add(new SearchResult(DirectoryEntry.FromResult(root, entry)));
             return found;
         }
