@@ -129,6 +129,13 @@ namespace WorkFlow.Tests
             JToken merged = RunningService.Post("configimport?type=lists&mergeareas=false&replacelists=false&pathkeep=true&newwflkeep=false", "[{\"AreaName\":\"Vertrieb\",\"listNames\":[\"Angebote\",\"Rechnungen\"]}]", Admin)["Content"];
             Assert.Equal("Rechnungen(1)", (string)merged["lists"][4]["title"]);
             Assert.Equal(new[] { "3", "4" }, merged["areas"].Single(a => (string)a["title"] == "Vertrieb")["wfLists"]["lists"].Select(l => (string)l["indexOfList"]));
+
+            // Into an empty live config: the chosen area with the import's lists, each once.
+            File.Delete(Path.Combine(live, "WorkFlowLists.json"));
+            File.WriteAllText(Path.Combine(import, "IMPORT_WorkFlowLists.json"), "{\"areas\":[{\"title\":\"Vertrieb\",\"wfLists\":{\"lists\":[{\"indexOfList\":\"0\"},{\"indexOfList\":\"1\"}]}},{\"title\":\"Service\",\"wfLists\":{\"lists\":[]}}],\"lists\":[" + list("Angebote") + "," + list("Rechnungen") + "]}");
+            merged = RunningService.Post("configimport?type=lists&mergeareas=false&replacelists=false&pathkeep=true&newwflkeep=false", "[{\"AreaName\":\"Vertrieb\",\"listNames\":[\"Angebote\",\"Rechnungen\"]}]", Admin)["Content"];
+            Assert.Equal(new[] { "Angebote", "Rechnungen" }, merged["lists"].Select(l => (string)l["title"]));
+            Assert.Equal(new[] { "Vertrieb" }, merged["areas"].Select(a => (string)a["title"]));
         }
 
         [Fact]
