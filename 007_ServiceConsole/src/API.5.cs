@@ -98,9 +98,7 @@ namespace ServiceConsole {
 
             // Only an admin creates users or sets their passwords here.
             if (co.UserInfo == null || co.UserInfo.UserLvl != "admin") {
-                result = ApiResp.Post("", null, ApiResult.Denied);
-                WebOperationContext.Current.OutgoingResponse.ContentType = "application/json; charset=UTF-8";
-                return new MemoryStream(Encoding.UTF8.GetBytes(result));
+                return Denied();
             }
 
             try {

@@ -375,7 +375,7 @@ namespace ServiceConsole
             WebOperationContext.Current.OutgoingResponse.ContentType = "application/json; charset=UTF-8";
             // The maintenance message is set by an admin only.
             if (call.UserInfo == null || call.UserInfo.UserLvl != "admin")
-                return new MemoryStream(Encoding.UTF8.GetBytes(ApiResp.Post("", null, ApiResult.Denied)));
+                return Denied();
 
             String maintanancefile = "cfg/maintanance.json";
             GalveRixLib.Models.Maintanance maintanancemessage = JsonConvert.DeserializeObject<GalveRixLib.Models.Maintanance>(call.Content.ToString());

@@ -258,14 +258,9 @@ namespace ServiceConsole
             bool seccussfullydeleted = true;
             try
             {
-                // LockOpenJobs is a flag shared with PublishJob and waited on by polling; the wait
-                // and the claim are one step under openJobsGuard. A failure here still reaches the
+                // LockOpenJobs is a flag shared with PublishJob. A failure here still reaches the
                 // reset after the catch, so the flag does not stay set.
-                lock (openJobsGuard)
-                {
-                    while (LockOpenJobs) { Thread.Sleep(100); }
-                    LockOpenJobs = true;
-                }
+                ClaimOpenJobs();
                 lock (OpenJobs)
                 {
                     DataSources.jobQuery Dquery = FileWorker.DeletJob(JobID);
@@ -368,11 +363,7 @@ namespace ServiceConsole
         {
             try
             {
-                lock (openJobsGuard)
-                {
-                    while (LockOpenJobs) { Thread.Sleep(100); }
-                    LockOpenJobs = true;
-                }
+                ClaimOpenJobs();
                 if (UnpublishedJobs.ContainsKey(jobId))
                 {
                     var job = UnpublishedJobs[jobId];

@@ -532,6 +532,17 @@ namespace ServiceConsole {
             return new System.IO.MemoryStream(BinXAP);
         }
 
+        /// <summary>
+        /// Waits for LockOpenJobs to clear, polling every 100 ms, and claims it; the wait and the
+        /// claim are one step under openJobsGuard, so two threads cannot claim it at once.
+        /// </summary>
+        private static void ClaimOpenJobs() {
+            lock (openJobsGuard) {
+                while (LockOpenJobs) { Thread.Sleep(100); }
+                LockOpenJobs = true;
+            }
+        }
+
         private static bool LockOpenJobs {
             get { return jobsLocked; }
             set {

@@ -247,14 +247,8 @@ namespace ServiceConsole
                 {
                     try
                     {
-                        // LockOpenJobs is a flag shared with other code touching OpenJobs; this
-                        // waits for it to clear before claiming it, polling every 100 ms.
-                        lock (openJobsGuard)
-                        {
-                            while (LockOpenJobs)
-                                Thread.Sleep(100);
-                            LockOpenJobs = true;
-                        }
+                        // LockOpenJobs is a flag shared with other code touching OpenJobs.
+                        ClaimOpenJobs();
                         List<Guid> usersToUpdate = new List<Guid>();
                         List<Job> escJobs = new List<Job>();
                         foreach (Job job in Core.OpenJobs.Values)
