@@ -32,37 +32,37 @@ namespace DBCreationTool
 
             bool exit = false;
             bool proceed = false;
-            bool readed = false;
+            bool loaded = false;
 
 
             if (File.Exists(settingsFile))
             {
                 try
                 {
-                    // Any read or deserialize failure falls back to an empty source with readed
+                    // Any read or deserialize failure falls back to an empty source with loaded
                     // false, so the user is asked for every value instead.
                     sds = (SystemDataSource)XSerializer.DeSerialize(typeof(SystemDataSource), File.ReadAllText(settingsFile));
-                    readed = true;
+                    loaded = true;
 
                 }
                 catch
                 {
                     sds = new SystemDataSource();
-                    readed = false;
+                    loaded = false;
                 }
                 
             }
             else
             {
                 sds = new SystemDataSource();
-                readed = false;
+                loaded = false;
             }
 
             while (!proceed)
             {
                 exit = false;
 
-                if (!readed)
+                if (!loaded)
                 {
                     Console.WriteLine("Enter server address:[localhost]");
                     server = Console.ReadLine();
@@ -93,7 +93,7 @@ namespace DBCreationTool
                     // Clearing the flag makes the loaded settings skip the prompts only on the
                     // first pass. After answering "y" to change them, the next pass asks for every
                     // value.
-                    readed = false;
+                    loaded = false;
                 }
 
                 Console.WriteLine("");
