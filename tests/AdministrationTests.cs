@@ -28,9 +28,9 @@ namespace WorkFlow.Tests
             string file = Guid.NewGuid() + ".job";
             for (int i = 0; i < 20; i++)
             {
-                Assert.False(DBManager.DataBaseManager.failedFinaly(file));
+                Assert.False(DBManager.DataBaseManager.failedFinally(file));
             }
-            Assert.True(DBManager.DataBaseManager.failedFinaly(file));
+            Assert.True(DBManager.DataBaseManager.failedFinally(file));
         }
     }
 }

@@ -9,10 +9,10 @@ namespace DBManager
 {
     public class DataBaseManager
     {
-        private static List<FileInfo> que = new List<FileInfo>();
+        private static List<FileInfo> queue = new List<FileInfo>();
         private static List<jobQuery> waitForDelete = new List<jobQuery>();
         private static bool working = false;
-        private static bool queRunning = false;
+        private static bool queueRunning = false;
         private static FileSystemWatcher fsw = new FileSystemWatcher();
         private static Thread updater;
         private static Dictionary<string, int> failedCounter = new Dictionary<string, int>();
@@ -24,7 +24,7 @@ namespace DBManager
         /// Counts failures per full path and returns true once a file has failed more than 20
         /// times, on the 21st call.
         /// </summary>
-        public static bool failedFinaly(string file)
+        public static bool failedFinally(string file)
         {
             if (!failedCounter.ContainsKey(file))
             {
@@ -63,7 +63,7 @@ namespace DBManager
         public static void DeleteJob(jobQuery query)
         {
             lock (waitForDelete) waitForDelete.Add(query);
-            startQue();
+            startQueue();
         }
 
 
@@ -84,24 +84,24 @@ namespace DBManager
             {
                 // Only *.job files are picked up, so errors.txt and the failed subfolder never
                 // enter the queue.
-                var temp = new DirectoryInfo("dbcache").GetFiles("*.job");
-                lock (que)
-                foreach (var file in temp)
+                var files = new DirectoryInfo("dbcache").GetFiles("*.job");
+                lock (queue)
+                foreach (var file in files)
                 {
-                    bool insight = false;
+                    bool queued = false;
                     // Entries are matched by file name, so a file already waiting is not queued
                     // twice when several Created events trigger a rescan.
-                    foreach (var queFile in que)
+                    foreach (var queuedFile in queue)
                     {
-                        if (queFile.Name == file.Name)
+                        if (queuedFile.Name == file.Name)
                         {
-                            insight = true;
+                            queued = true;
                             break;
                         }
                     }
-                    if (!insight)
+                    if (!queued)
                     {
-                        que.Add(file);
+                        queue.Add(file);
                     }
                 }
             }
@@ -115,11 +115,11 @@ namespace DBManager
             Console.WriteLine("dbmanager: start db update que");
             // Each update starts a new thread, and a thread that finds a pass already running just
             // logs and exits.
-            updater = new Thread(startQue);
+            updater = new Thread(startQueue);
             updater.Start();
         }
 
-        private static void startQue()
+        private static void startQueue()
         {
           
             Console.WriteLine("dbmanager: start transaction");
@@ -128,29 +128,29 @@ namespace DBManager
             failedCounter.Clear();
             // This flag keeps a second thread from draining the same lists while a pass is
             // running.
-            if (!queRunning)
+            if (!queueRunning)
             {
                 try
                 {
-                    queRunning = true;
-                    while (que.Count > 0)
+                    queueRunning = true;
+                    while (queue.Count > 0)
                     {
                         try
                         {
-                            Job job = (Job)XSerializer.DeSerialize(typeof(Job), File.ReadAllText(que[0].FullName));
-                            if (written != que[0])
+                            Job job = (Job)XSerializer.DeSerialize(typeof(Job), File.ReadAllText(queue[0].FullName));
+                            if (written != queue[0])
                             {
                                 SystemDataSource.StartTransaction(job.toQuery());
-                                written = que[0];
+                                written = queue[0];
                             }
                             //delete/move file
 
-                            if (File.Exists(que[0].FullName))
+                            if (File.Exists(queue[0].FullName))
                             {
                                 if (!SystemDataSource.UseFileBackup)
                                 {
-                                    Console.WriteLine("Deleting file: " + que[0].FullName);
-                                    File.Delete(que[0].FullName);
+                                    Console.WriteLine("Deleting file: " + queue[0].FullName);
+                                    File.Delete(queue[0].FullName);
                                     
                                 }
                                 else
@@ -166,34 +166,34 @@ namespace DBManager
                                     {
                                         File.Delete(Path.Combine(Settings.settings.jobFolder, name));
                                     }
-                                    Console.WriteLine("moving file: " + que[0].FullName + " --> " +
+                                    Console.WriteLine("moving file: " + queue[0].FullName + " --> " +
                                                               Path.Combine(Settings.settings.jobFolder, name));
-                                    File.Move(que[0].FullName, Path.Combine(Settings.settings.jobFolder, name));
+                                    File.Move(queue[0].FullName, Path.Combine(Settings.settings.jobFolder, name));
                                   
                                 }
                             }
-                            lock (que) que.RemoveAt(0);
+                            lock (queue) queue.RemoveAt(0);
                             Console.WriteLine("dbmanager: added to DB");
 
                         }
                         catch (FileNotFoundException ex)
                         {
                             // A missing or locked file is not removed from the queue, so the loop
-                            // retries the same head entry after a short pause until failedFinaly
+                            // retries the same head entry after a short pause until failedFinally
                             // gives up.
                             Thread.Sleep(100);
-                            if (failedFinaly(que[0].FullName))
+                            if (failedFinally(queue[0].FullName))
                             {
-                                //Log, that we have make for than 20 attempts!
-                                logError("FileNotFoundException at :" + que[0].FullName + " - over 20 times!!");
+                                //Log that we have made more than 20 attempts!
+                                logError("FileNotFoundException at :" + queue[0].FullName + " - over 20 times!!");
                                 logError(ex.ToString());
-                                if (File.Exists(que[0].FullName))
+                                if (File.Exists(queue[0].FullName))
                                 {
                                     // The file goes to dbcache/failed under its own name.
-                                    moveToFailed(que[0]);
+                                    moveToFailed(queue[0]);
                                   
                                 }
-                                lock (que) que.RemoveAt(0);
+                                lock (queue) queue.RemoveAt(0);
 
                             }
                         }
@@ -202,29 +202,29 @@ namespace DBManager
                         catch (Exception exIO) when (exIO is IOException || exIO.InnerException is System.Xml.XmlException)
                         {
                             Thread.Sleep(100);
-                            if (failedFinaly(que[0].FullName))
+                            if (failedFinally(queue[0].FullName))
                             {
-                                //Log, that we have make for than 20 attempts!
-                                logError("FileNotFoundException at :" + que[0].FullName + " - over 20 times!!");
+                                //Log that we have made more than 20 attempts!
+                                logError("FileNotFoundException at :" + queue[0].FullName + " - over 20 times!!");
                                 logError(exIO.ToString());
-                                if (File.Exists(que[0].FullName))
+                                if (File.Exists(queue[0].FullName))
                                 {
-                                    moveToFailed(que[0]);
+                                    moveToFailed(queue[0]);
                                    
                                 }
-                                lock (que) que.RemoveAt(0);
+                                lock (queue) queue.RemoveAt(0);
 
                             }
                         }
                         catch (Exception ex)
                         {
                             logError(ex.ToString());
-                            if (File.Exists(que[0].FullName))
+                            if (File.Exists(queue[0].FullName))
                             {
-                                moveToFailed(que[0]);
+                                moveToFailed(queue[0]);
                                 
                             }
-                            lock (que) que.RemoveAt(0);
+                            lock (queue) queue.RemoveAt(0);
                             Console.WriteLine("dbmanager: failed - view error.txt");
                         }
 
@@ -253,13 +253,13 @@ namespace DBManager
                   
                     // The flag is also cleared in the outer catch, so a later call can start a new
                     // pass after an error.
-                    queRunning = false;
+                    queueRunning = false;
                 }
                 catch (Exception e)
                 {
                     Console.WriteLine("dbmanager: error on transaction");
                     logError(e.ToString());
-                    queRunning = false;
+                    queueRunning = false;
                 }
             }
             else
