@@ -30,18 +30,18 @@ namespace GalveRixAdministration
 
         public static void printuser()
         {
-            foreach (var b in userliste) { 
-                 Console.WriteLine("Name: " + b.sAMAccountName);
+            foreach (var user in userliste) { 
+                 Console.WriteLine("Name: " + user.sAMAccountName);
                 
-                 Console.WriteLine("UserGUID: " + b.userGuid);
+                 Console.WriteLine("UserGUID: " + user.userGuid);
                 
-                 Console.WriteLine("UserFullName: "+b.UserFullName);
+                 Console.WriteLine("UserFullName: "+user.UserFullName);
                 
-                 Console.WriteLine("UserLvl: " + b.UserLvl);
+                 Console.WriteLine("UserLvl: " + user.UserLvl);
                 
                  Console.WriteLine("PW-Hash: ***");
                 
-                 Console.WriteLine("User-Hash: " + b.UserHash);
+                 Console.WriteLine("User-Hash: " + user.UserHash);
                 
                  Console.WriteLine("\n\n\n");
             }
@@ -57,11 +57,11 @@ namespace GalveRixAdministration
         {
             try
             {
-                foreach (var b in userliste)
+                foreach (var user in userliste)
                 {
-                    if(b.userGuid.ToString()== id)
+                    if(user.userGuid.ToString()== id)
                     {
-                        userliste.Remove(b);
+                        userliste.Remove(user);
                         Create_Userfile();
                         return true;
                     }
@@ -79,20 +79,20 @@ namespace GalveRixAdministration
         {
             try
             {
-                foreach (var temp in userliste)
+                foreach (var user in userliste)
                 {
-                  if(temp.userGuid == session.userGuid)
+                  if(user.userGuid == session.userGuid)
                         {
                            
-                            temp.sAMAccountName = loginName;
+                            user.sAMAccountName = loginName;
                             
-                            temp.UserFullName = name;
+                            user.UserFullName = name;
                             
-                            temp.UserLvl = rights;
+                            user.UserLvl = rights;
 
                             if (pw != null && pw != "")
                             {
-                                temp.PasswordHash = Create_SHA1_Hash(Create_SHA1_String(temp, pw));
+                                user.PasswordHash = Create_SHA1_Hash(Create_SHA1_String(user, pw));
                             
                             }
 
@@ -174,9 +174,7 @@ namespace GalveRixAdministration
             String HASHCODE = "rtgt3g54658kugs6fq653wkg678ffpnd";
 
 
-            String temp = User + HASHCODE + User.sAMAccountName + pw + HASHCODE;
-           
-            return temp;
+            return User + HASHCODE + User.sAMAccountName + pw + HASHCODE;
         }
 
 
@@ -220,9 +218,9 @@ namespace GalveRixAdministration
 
         public static void Create_Userfile()
         {
-            foreach (var b in userliste)
+            foreach (var user in userliste)
             {
-                b.UserHash = Create_SHA1_Hash(Create_SHA1_String(b.userGuid.ToString()));
+                user.UserHash = Create_SHA1_Hash(Create_SHA1_String(user.userGuid.ToString()));
             }
 
 
