@@ -30,7 +30,7 @@ namespace update
             bool nativeGuid = false;
             bool noDisableUsers = false;
             bool error = false;
-            string temaplatePath = "";
+            string templatePath = "";
             string outputPath = "";
             string userLvlFile = "";
 
@@ -69,8 +69,8 @@ namespace update
                 {
                     i++;
                     if (i >= args.Length) { error = true; break; }
-                    temaplatePath = args[i];
-                    if (temaplatePath.StartsWith("-")) { error = true; }
+                    templatePath = args[i];
+                    if (templatePath.StartsWith("-")) { error = true; }
                 } else if (par.ToLower() == "-l")
                 {
                     i++;
@@ -83,7 +83,7 @@ namespace update
                 }
             }
             // The template is required; without -t the usage is shown.
-            if (temaplatePath == "") { error = true; }
+            if (templatePath == "") { error = true; }
 
             if (!error)
             {
@@ -93,7 +93,7 @@ namespace update
                 Log("Inject:          " + inject.ToString());
                 Log("Nativ Guid:      " + nativeGuid.ToString());
                 Log("Logging:         " + logs.ToString());
-                Log("Template Path:   " + temaplatePath);
+                Log("Template Path:   " + templatePath);
                 Log("Disabled Users:  " + noDisableUsers.ToString());
                 Log("Outputfile:      " + outputPath);
                 Log("UserLevel.xml    " + userLvlFile);
@@ -113,8 +113,8 @@ namespace update
                         Log("Outputfile:      no outputfile");
                     }
 
-                    temaplatePath = Path.GetFullPath(temaplatePath);
-                    Log("Template Path:   " + temaplatePath);
+                    templatePath = Path.GetFullPath(templatePath);
+                    Log("Template Path:   " + templatePath);
                 } catch
                 {
                     // An invalid template path makes Path.GetFullPath throw.
@@ -124,7 +124,7 @@ namespace update
                 Log("-- Parsing Templates ---------------");
                 try
                 {
-                    string templatesText = File.ReadAllText(temaplatePath);
+                    string templatesText = File.ReadAllText(templatePath);
                     GroupMapping.Mappings = (List<GroupMapping>)XS.DeSerialize(typeof(List<GroupMapping>), templatesText);
 
                     foreach (GroupMapping gm in GroupMapping.Mappings)
@@ -140,7 +140,7 @@ namespace update
                 } catch (Exception ex)
                 {
                     Console.WriteLine(ex.ToString());
-                    Log("Error parsing: " + temaplatePath);
+                    Log("Error parsing: " + templatePath);
                     // Stops before any user file is built, so a template that fails to parse never
                     // overwrites the output.
                     StopThis(logs);
@@ -210,7 +210,7 @@ namespace update
                     }
                     Log("Users: " + userCount + " (A:" + superUsers + " | S:" + watchUsers + ")");
                     // Written as the server keeps its users (groups and domain included), as -inject sends them.
-                    string serialzedusers = XS.Serialize(typeof(List<GalveRixLib.UserSession>), GalveRixLib.Helper.ConvertUserSessionList(users));
+                    string serializedUsers = XS.Serialize(typeof(List<GalveRixLib.UserSession>), GalveRixLib.Helper.ConvertUserSessionList(users));
 
                     // Moving the old file away before writing leaves the output path free for the
                     // new file.
@@ -229,7 +229,7 @@ namespace update
 
                     if (outputPath != "")
                     {
-                        File.WriteAllText(outputPath, serialzedusers);
+                        File.WriteAllText(outputPath, serializedUsers);
                     }
 
                 }
