@@ -10,7 +10,7 @@ namespace DataSourceTool2
     public partial class CsvRow : UserControl
     {
         private DataSourceCSV dataSource;
-        private int vN;
+        private int columnIndex;
         public CsvRow()
         {
             IsEnabled = false;
@@ -27,9 +27,9 @@ namespace DataSourceTool2
             IsEnabled = false;
             InitializeComponent();
             dataSource = ds;
-            vN = valNumber;
-            tbCSVcolumn.Text = dataSource.ViewColumns[vN];
-            if (dataSource.ViewColumns[vN] == ds.ValueColumn)
+            columnIndex = valNumber;
+            tbCSVcolumn.Text = dataSource.ViewColumns[columnIndex];
+            if (dataSource.ViewColumns[columnIndex] == ds.ValueColumn)
             {
                 rbIsValue.IsChecked = true;
             }
@@ -39,7 +39,7 @@ namespace DataSourceTool2
         private void btnDel_Click(object sender, RoutedEventArgs e)
         {
             // Removing shifts later indices, so the full redraw gives every row its new index.
-            dataSource.ViewColumns.RemoveAt(vN);
+            dataSource.ViewColumns.RemoveAt(columnIndex);
             CsvControl.Instance.redraw();
         }
 
@@ -67,7 +67,7 @@ namespace DataSourceTool2
                 {
                     // Writes by index; stays correct only because every add or delete redraws all
                     // rows.
-                    dataSource.ViewColumns[vN] = tbCSVcolumn.Text;
+                    dataSource.ViewColumns[columnIndex] = tbCSVcolumn.Text;
                 }
             }
         }

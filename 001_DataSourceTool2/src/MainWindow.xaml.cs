@@ -64,7 +64,7 @@ namespace DataSourceTool2
 
             // Bound after the try so the lists are attached even when loading failed; later adds
             // to these collections show up in the list boxes.
-            lbSCV.ItemsSource = dscsv;
+            lbCSV.ItemsSource = dscsv;
             lbSQL.ItemsSource = dssql;
             lbMySQL.ItemsSource = dsmysql;
             lbOracle.ItemsSource = dsorcl;
@@ -125,14 +125,14 @@ namespace DataSourceTool2
 
         }
 
-        private void lbSCV_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        private void lbCSV_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             // SelectionChanged also fires when the selection is cleared, for example when items
             // are removed, so a null item is skipped and the editor keeps its last entry.
-            if (lbSCV.SelectedItem != null)
+            if (lbCSV.SelectedItem != null)
             {
                 
-                csvControl.Init((DataSourceCSV)lbSCV.SelectedItem);
+                csvControl.Init((DataSourceCSV)lbCSV.SelectedItem);
             }
         }
 
@@ -177,42 +177,42 @@ namespace DataSourceTool2
             {
                 // Copied into a List so the type passed to the serializer is List<DataSourceCSV>
                 // rather than the ObservableCollection.
-                var l = new System.Collections.Generic.List<DataSourceCSV>();
-                foreach (var ds in dscsv) { l.Add(ds); }
+                var sources = new System.Collections.Generic.List<DataSourceCSV>();
+                foreach (var ds in dscsv) { sources.Add(ds); }
                 // WriteAllText replaces the whole file. The kinds are written one after another,
                 // so an exception here leaves the kinds before it saved and the ones after it not
                 // written.
-                System.IO.File.WriteAllText(System.IO.Path.Combine(path, "DataSourcesCSV.xml"), XSerializer.Serialize(l.GetType(), l));
+                System.IO.File.WriteAllText(System.IO.Path.Combine(path, "DataSourcesCSV.xml"), XSerializer.Serialize(sources.GetType(), sources));
             }
             if (dssql.Count > 0)
             {
-                var l = new System.Collections.Generic.List<DataSourceSQL>();
-                foreach (var ds in dssql) { l.Add(ds); }
-                System.IO.File.WriteAllText(System.IO.Path.Combine(path, "DataSourcesSQL.xml"), XSerializer.Serialize(l.GetType(), l));
+                var sources = new System.Collections.Generic.List<DataSourceSQL>();
+                foreach (var ds in dssql) { sources.Add(ds); }
+                System.IO.File.WriteAllText(System.IO.Path.Combine(path, "DataSourcesSQL.xml"), XSerializer.Serialize(sources.GetType(), sources));
             }
             if (dsmysql.Count > 0)
             {
-                var l = new System.Collections.Generic.List<DataSourceMySQL>();
-                foreach (var ds in dsmysql) { l.Add(ds); }
-                System.IO.File.WriteAllText(System.IO.Path.Combine(path, "DataSourcesMySQL.xml"), XSerializer.Serialize(l.GetType(), l));
+                var sources = new System.Collections.Generic.List<DataSourceMySQL>();
+                foreach (var ds in dsmysql) { sources.Add(ds); }
+                System.IO.File.WriteAllText(System.IO.Path.Combine(path, "DataSourcesMySQL.xml"), XSerializer.Serialize(sources.GetType(), sources));
             }
             if (dsadb.Count > 0)
             {
-                var l = new System.Collections.Generic.List<DataSourceSAW>();
-                foreach (var ds in dsadb) { l.Add(ds); }
-                System.IO.File.WriteAllText(System.IO.Path.Combine(path, "DataSourcesSAW.xml"), XSerializer.Serialize(l.GetType(), l));
+                var sources = new System.Collections.Generic.List<DataSourceSAW>();
+                foreach (var ds in dsadb) { sources.Add(ds); }
+                System.IO.File.WriteAllText(System.IO.Path.Combine(path, "DataSourcesSAW.xml"), XSerializer.Serialize(sources.GetType(), sources));
             }
             if (dsta.Count > 0)
             {
-                var l = new System.Collections.Generic.List<DataSourceTA>();
-                foreach (var ds in dsta) { l.Add(ds); }
-                System.IO.File.WriteAllText(System.IO.Path.Combine(path, "DataSourcesTA.xml"), XSerializer.Serialize(l.GetType(), l));
+                var sources = new System.Collections.Generic.List<DataSourceTA>();
+                foreach (var ds in dsta) { sources.Add(ds); }
+                System.IO.File.WriteAllText(System.IO.Path.Combine(path, "DataSourcesTA.xml"), XSerializer.Serialize(sources.GetType(), sources));
             }
             if (dsorcl.Count > 0)
             {
-                var l = new System.Collections.Generic.List<DataSourceOracle>();
-                foreach (var ds in dsorcl) { l.Add(ds); }
-                System.IO.File.WriteAllText(System.IO.Path.Combine(path, "DataSourcesOracle.xml"), XSerializer.Serialize(l.GetType(), l));
+                var sources = new System.Collections.Generic.List<DataSourceOracle>();
+                foreach (var ds in dsorcl) { sources.Add(ds); }
+                System.IO.File.WriteAllText(System.IO.Path.Combine(path, "DataSourcesOracle.xml"), XSerializer.Serialize(sources.GetType(), sources));
             }
 
         }
