@@ -17,29 +17,29 @@ namespace WorkFlowUserSync
         /// Editable copy of UserLevel.lvels bound to lbUserLevels; the static list is only
         /// overwritten from it on save or apply, so edits can be dropped by closing the window.
         /// </summary>
-        public System.Collections.ObjectModel.ObservableCollection<UserLevel> lvls { get; set; }
+        public System.Collections.ObjectModel.ObservableCollection<UserLevel> levels { get; set; }
         /// <summary>
         /// Level currently shown in the editor; stays set after the list selection clears, since
         /// the selection handler only assigns non-null items.
         /// </summary>
-        private UserLevel ul = null;
+        private UserLevel currentLevel = null;
         /// <summary>
-        /// Filter currently shown in the filter group box; like ul, it is only replaced by a
+        /// Filter currently shown in the filter group box; like currentLevel, it is only replaced by a
         /// non-null selection.
         /// </summary>
-        private TaskFilter tf = null;
+        private TaskFilter currentFilter = null;
         public FilterWindows()
         {
             InitializeComponent();
 
-            lvls = new System.Collections.ObjectModel.ObservableCollection<UserLevel>();
+            levels = new System.Collections.ObjectModel.ObservableCollection<UserLevel>();
 
-            foreach (UserLevel l in UserLevel.lvels)
+            foreach (UserLevel level in UserLevel.lvels)
             {
-                lvls.Add(l);
+                levels.Add(level);
             }
-            lbUserLevels.ItemsSource = lvls;
-            // resetUi runs before any level is selected, so ul is null and its lvls.Remove(null)
+            lbUserLevels.ItemsSource = levels;
+            // resetUi runs before any level is selected, so currentLevel is null and its levels.Remove(null)
             // call is a no-op; it disables the level editors until a selection is made.
             resetUi();
             resetFilter();
@@ -47,26 +47,26 @@ namespace WorkFlowUserSync
 
         private void tbPropname_TextChanged(object sender, TextChangedEventArgs e)
         {
-            if (tf != null)
+            if (currentFilter != null)
             {
-                tf.PropertyName = tbPropname.Text;
+                currentFilter.PropertyName = tbPropname.Text;
                 // Resetting ItemsSource forces the list to re-read the item text, which a plain
-                // property change on the filter does not trigger; reselecting tf keeps the editor
+                // property change on the filter does not trigger; reselecting currentFilter keeps the editor
                 // on the same filter.
                 lbFilters.ItemsSource = null;
-                lbFilters.ItemsSource = ul.OFilters;
-                lbFilters.SelectedItem = tf;
+                lbFilters.ItemsSource = currentLevel.OFilters;
+                lbFilters.SelectedItem = currentFilter;
             }
         }
 
 
         private void btnAdd_Click(object sender, RoutedEventArgs e)
         {
-            lvls.Add(new UserLevel());
+            levels.Add(new UserLevel());
         }
 
         /// <summary>
-        /// Removes the current level through resetUi, which calls lvls.Remove(ul) and clears the
+        /// Removes the current level through resetUi, which calls levels.Remove(currentLevel) and clears the
         /// editors.
         /// </summary>
         private void btnRem_Click(object sender, RoutedEventArgs e)
@@ -76,14 +76,14 @@ namespace WorkFlowUserSync
 
         private void btnAddfilter_Click(object sender, RoutedEventArgs e)
         {
-            if (ul != null)
+            if (currentLevel != null)
             {
-                ul.OFilters.Add(new TaskFilter());
+                currentLevel.OFilters.Add(new TaskFilter());
             }
         }
 
         /// <summary>
-        /// Removes the current filter through resetFilter, which deletes tf from ul.OFilters.
+        /// Removes the current filter through resetFilter, which deletes currentFilter from currentLevel.OFilters.
         /// </summary>
         private void btnRemfilter_Click(object sender, RoutedEventArgs e)
         {
@@ -92,20 +92,20 @@ namespace WorkFlowUserSync
 
         private void btnLoad_Click(object sender, RoutedEventArgs e)
         {
-            System.Windows.Forms.OpenFileDialog Dlg = new System.Windows.Forms.OpenFileDialog();
-            Dlg.Filter = "XML Template (*.xml)|*.xml|Alle (*.*)|*.*";
-            System.Windows.Forms.DialogResult result = Dlg.ShowDialog();
-            if (Dlg.FileName != "" && result == System.Windows.Forms.DialogResult.OK)
+            System.Windows.Forms.OpenFileDialog dialog = new System.Windows.Forms.OpenFileDialog();
+            dialog.Filter = "XML Template (*.xml)|*.xml|Alle (*.*)|*.*";
+            System.Windows.Forms.DialogResult result = dialog.ShowDialog();
+            if (dialog.FileName != "" && result == System.Windows.Forms.DialogResult.OK)
             {
                 try
                 {
                     // UserLevel.load fills the static list; the local copy is refilled only if
                     // loading does not throw, so a bad file leaves the editor contents untouched.
-                    UserLevel.load(Dlg.FileName);
-                    lvls.Clear();
-                    foreach (UserLevel l in UserLevel.lvels)
+                    UserLevel.load(dialog.FileName);
+                    levels.Clear();
+                    foreach (UserLevel level in UserLevel.lvels)
                     {
-                        lvls.Add(l);
+                        levels.Add(level);
                     }
                 }
                 catch
@@ -118,26 +118,26 @@ namespace WorkFlowUserSync
 
         private void btnSave_Click(object sender, RoutedEventArgs e)
         {
-            System.Windows.Forms.SaveFileDialog Dlg = new System.Windows.Forms.SaveFileDialog();
-            Dlg.DefaultExt = ".xml";
-            Dlg.FileName = "userlevels.xml";
-            Dlg.Filter = "WorkFlow UserLevels (*.xml)|*.xml|Alle (*.*)|*.*";
-            Dlg.OverwritePrompt = true;
-            System.Windows.Forms.DialogResult result = Dlg.ShowDialog();
-            if (Dlg.FileName != "" && result == System.Windows.Forms.DialogResult.OK)
+            System.Windows.Forms.SaveFileDialog dialog = new System.Windows.Forms.SaveFileDialog();
+            dialog.DefaultExt = ".xml";
+            dialog.FileName = "userlevels.xml";
+            dialog.Filter = "WorkFlow UserLevels (*.xml)|*.xml|Alle (*.*)|*.*";
+            dialog.OverwritePrompt = true;
+            System.Windows.Forms.DialogResult result = dialog.ShowDialog();
+            if (dialog.FileName != "" && result == System.Windows.Forms.DialogResult.OK)
             {
                 // The static list is replaced by the edited copy before writing, so the saved file
                 // and the in-memory levels stay the same even when save then fails.
                 UserLevel.lvels.Clear();
-                foreach (UserLevel l in lvls)
+                foreach (UserLevel level in levels)
                 {
-                    UserLevel.lvels.Add(l);
+                    UserLevel.lvels.Add(level);
                 }
                
                 try
                 {
                    
-                    UserLevel.save(Dlg.FileName);
+                    UserLevel.save(dialog.FileName);
                 }
                 catch
                 {
@@ -149,51 +149,51 @@ namespace WorkFlowUserSync
 
         private void tbName_TextChanged(object sender, TextChangedEventArgs e)
         {
-            if (ul != null)
+            if (currentLevel != null)
             {
-                ul.name = tbName.Text;
+                currentLevel.name = tbName.Text;
                 // Same rebind as for filters: the level list shows the name only after ItemsSource
-                // is reset, and reselecting ul keeps it as the edited level.
+                // is reset, and reselecting currentLevel keeps it as the edited level.
                 lbUserLevels.ItemsSource = null;
-                lbUserLevels.ItemsSource = lvls;
-                lbUserLevels.SelectedItem = ul;
+                lbUserLevels.ItemsSource = levels;
+                lbUserLevels.SelectedItem = currentLevel;
             }
         }
 
         private void tbValue_TextChanged(object sender, TextChangedEventArgs e)
         {
-            if (tf != null)
+            if (currentFilter != null)
             {
-                tf.Value = tbValue.Text;
+                currentFilter.Value = tbValue.Text;
                 lbFilters.ItemsSource = null;
-                lbFilters.ItemsSource = ul.OFilters;
-                lbFilters.SelectedItem = tf;
+                lbFilters.ItemsSource = currentLevel.OFilters;
+                lbFilters.SelectedItem = currentFilter;
             }
         }
 
         private void lbUserLevels_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             if ((UserLevel)lbUserLevels.SelectedItem != null)
-            { ul = (UserLevel)lbUserLevels.SelectedItem;}
+            { currentLevel = (UserLevel)lbUserLevels.SelectedItem;}
             loadUi();
             // A filter of the level shown before is no longer the one the editors change.
-            if (tf != null && !ul.OFilters.Contains(tf)) { tf = null; resetFilter(); }
+            if (currentFilter != null && !currentLevel.OFilters.Contains(currentFilter)) { currentFilter = null; resetFilter(); }
         }
 
         private void cbxFtype_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            if (tf != null)
+            if (currentFilter != null)
             {
                 if (cbxFtype.SelectedItem != null)
                 {
                     // Comparing first avoids a rebind when loadFilter sets SelectedItem to the
                     // value the filter already has.
-                    if ((TaskFilter.PropertyTypes)cbxFtype.SelectedItem != tf.PropertyType)
+                    if ((TaskFilter.PropertyTypes)cbxFtype.SelectedItem != currentFilter.PropertyType)
                     {
-                        tf.PropertyType = (TaskFilter.PropertyTypes)cbxFtype.SelectedItem;
+                        currentFilter.PropertyType = (TaskFilter.PropertyTypes)cbxFtype.SelectedItem;
                         lbFilters.ItemsSource = null;
-                        lbFilters.ItemsSource = ul.OFilters;
-                        lbFilters.SelectedItem = tf;
+                        lbFilters.ItemsSource = currentLevel.OFilters;
+                        lbFilters.SelectedItem = currentFilter;
                     }
                 }
             }
@@ -203,9 +203,9 @@ namespace WorkFlowUserSync
         {
             if (cbxSysLVL.SelectedItem != null)
             {
-                // ul is not checked here; loadUi, which fills this box, only runs after a level
+                // currentLevel is not checked here; loadUi, which fills this box, only runs after a level
                 // was selected.
-                ul.syslvl = (UserLevel.SysLevel)cbxSysLVL.SelectedItem;
+                currentLevel.syslvl = (UserLevel.SysLevel)cbxSysLVL.SelectedItem;
             }
         }
 
@@ -213,9 +213,9 @@ namespace WorkFlowUserSync
         {
             if ((TaskFilter)lbFilters.SelectedItem != null)
             {
-                if ((TaskFilter)lbFilters.SelectedItem != tf)
+                if ((TaskFilter)lbFilters.SelectedItem != currentFilter)
                 {
-                    tf = (TaskFilter)lbFilters.SelectedItem;
+                    currentFilter = (TaskFilter)lbFilters.SelectedItem;
                 }
             }
             loadFilter();
@@ -227,8 +227,8 @@ namespace WorkFlowUserSync
             lbFilters.IsEnabled = true;
             cbxSysLVL.IsEnabled = true;
 
-            tbName.Text = ul.name;
-            lbFilters.ItemsSource = ul.OFilters;
+            tbName.Text = currentLevel.name;
+            lbFilters.ItemsSource = currentLevel.OFilters;
 
             // Items are rebuilt on every load because resetUi clears them; the fixed order is
             // superuser, superuserReadOnly, admin.
@@ -238,8 +238,8 @@ namespace WorkFlowUserSync
             cbxSysLVL.Items.Add(UserLevel.SysLevel.admin);
 
             // Setting SelectedItem raises cbxSysLVL_SelectionChanged, which writes the same value
-            // back to ul.
-            cbxSysLVL.SelectedItem = ul.syslvl;
+            // back to currentLevel.
+            cbxSysLVL.SelectedItem = currentLevel.syslvl;
         }
 
         private void resetUi()
@@ -249,8 +249,8 @@ namespace WorkFlowUserSync
             lbFilters.ItemsSource = null;
             cbxSysLVL.Items.Clear();
             // Deleting the level happens here, so every call to resetUi also removes the current
-            // ul from lvls.
-            lvls.Remove(ul);
+            // currentLevel from levels.
+            levels.Remove(currentLevel);
 
             tbName.IsEnabled = false;
             lbFilters.IsEnabled = false;
@@ -264,17 +264,17 @@ namespace WorkFlowUserSync
             cbxFtype.IsEnabled = true;
             cbxOperator.IsEnabled = true;
 
-            tbPropname.Text = tf.PropertyName;
-            tbValue.Text = tf.Value;
+            tbPropname.Text = currentFilter.PropertyName;
+            tbValue.Text = currentFilter.Value;
             cbxFtype.Items.Clear();
             cbxFtype.Items.Add(TaskFilter.PropertyTypes.Task);
             cbxFtype.Items.Add(TaskFilter.PropertyTypes.User);
             // Only Task and User are offered; Contains is the only operator offered below.
-            cbxFtype.SelectedItem = tf.PropertyType;
+            cbxFtype.SelectedItem = currentFilter.PropertyType;
 
             cbxOperator.Items.Clear();
             cbxOperator.Items.Add(TaskFilter.Operators.Contains);
-            cbxOperator.SelectedItem = tf.Operator;
+            cbxOperator.SelectedItem = currentFilter.Operator;
         }
 
         private void resetFilter()
@@ -283,11 +283,11 @@ namespace WorkFlowUserSync
             tbValue.Text = "";
             cbxFtype.Items.Clear();
             cbxOperator.Items.Clear();
-            // Deleting the filter happens here, so every call to resetFilter also removes tf from
+            // Deleting the filter happens here, so every call to resetFilter also removes currentFilter from
             // the current level.
-            if (ul != null && ul.OFilters.Contains(tf))
+            if (currentLevel != null && currentLevel.OFilters.Contains(currentFilter))
             {
-                ul.OFilters.Remove(tf);
+                currentLevel.OFilters.Remove(currentFilter);
             }
             
             tbPropname.IsEnabled = false;
@@ -298,16 +298,16 @@ namespace WorkFlowUserSync
 
         private void cbxOperator_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            if (tf != null)
+            if (currentFilter != null)
             {
                 if (cbxOperator.SelectedItem != null)
                 {
-                    if ((TaskFilter.Operators)cbxOperator.SelectedItem != tf.Operator)
+                    if ((TaskFilter.Operators)cbxOperator.SelectedItem != currentFilter.Operator)
                     {
-                        tf.Operator = (TaskFilter.Operators)cbxOperator.SelectedItem;
+                        currentFilter.Operator = (TaskFilter.Operators)cbxOperator.SelectedItem;
                         lbFilters.ItemsSource = null;
-                        lbFilters.ItemsSource = ul.OFilters;
-                        lbFilters.SelectedItem = tf;
+                        lbFilters.ItemsSource = currentLevel.OFilters;
+                        lbFilters.SelectedItem = currentFilter;
                     }
                 }
             }
@@ -318,9 +318,9 @@ namespace WorkFlowUserSync
             // Same copy step as on save: the static list takes over the edited levels before the
             // main window refreshes from it.
             UserLevel.lvels.Clear();
-            foreach (UserLevel l in lvls)
+            foreach (UserLevel level in levels)
             {
-                UserLevel.lvels.Add(l);
+                UserLevel.lvels.Add(level);
             }
             // The main window reads UserLevel.lvels, so this call must follow the copy above.
             MainWindow.UpdateUserLVL();

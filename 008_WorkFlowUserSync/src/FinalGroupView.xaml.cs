@@ -23,12 +23,12 @@ namespace WorkFlowUserSync
         /// Builds one line per member under the group name, each with a user icon and the full
         /// name, styled by access level.
         /// </summary>
-        public FinalGroupView(string groupName, List<UserSession> userNames)
+        public FinalGroupView(string groupName, List<UserSession> users)
         {
             InitializeComponent();
             txtGrp.Text = groupName;
 
-            foreach (UserSession us in userNames)
+            foreach (UserSession us in users)
             {
                 StackPanel sp = new StackPanel();
                 sp.Orientation = Orientation.Horizontal; 

@@ -80,14 +80,14 @@ namespace WorkFlowUserSync
             myUser = us;
 
             // Each entry of GroupsH becomes one line with a group icon, listed in the same order.
-            foreach (string s in us.GroupsH)
+            foreach (string group in us.GroupsH)
             {
-                StackPanel sp = new StackPanel();
-                sp.Orientation = Orientation.Horizontal;
-                sp.Children.Add(MainWindow.GetIcon(MainWindow.ico.group));
-                sp.Children.Add(new TextBlock() { Text = s });
+                StackPanel row = new StackPanel();
+                row.Orientation = Orientation.Horizontal;
+                row.Children.Add(MainWindow.GetIcon(MainWindow.ico.group));
+                row.Children.Add(new TextBlock() { Text = group });
 
-                stpGroups.Children.Add(sp);
+                stpGroups.Children.Add(row);
             }
         }
 
@@ -95,19 +95,19 @@ namespace WorkFlowUserSync
         /// Lists the users to choose from, after two placeholder entries told apart by their Guids:
         /// the fixed one labelled "Unverändert" and Guid.Empty labelled "Keiner".
         /// </summary>
-        public void SetUserList(List<UserSession> usrs)
+        public void SetUserList(List<UserSession> users)
         {
 
-            UserSession noUser = new UserSession();
-            noUser.userGuid = new Guid("00000000-1337-0000-0000-000000000000");
-            noUser.UserFullName = " -- Unverändert -- ";
+            UserSession unchangedUser = new UserSession();
+            unchangedUser.userGuid = new Guid("00000000-1337-0000-0000-000000000000");
+            unchangedUser.UserFullName = " -- Unverändert -- ";
 
-            UserSession anyUser = new UserSession();
-            anyUser.userGuid = Guid.Empty;
-            anyUser.UserFullName = " -- Keiner -- ";
+            UserSession noUser = new UserSession();
+            noUser.userGuid = Guid.Empty;
+            noUser.UserFullName = " -- Keiner -- ";
 
             stpGroups.Children.Clear();
-            foreach (UserSession us in new[] { noUser, anyUser }.Concat(usrs))
+            foreach (UserSession us in new[] { unchangedUser, noUser }.Concat(users))
             {
                 stpGroups.Children.Add(new TextBlock() { Text = us.UserFullName, Tag = us.userGuid });
             }
