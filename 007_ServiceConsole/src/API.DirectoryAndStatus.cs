@@ -384,10 +384,10 @@ namespace ServiceConsole
                         }
                     }
                     Job job = null;
-                    Guid teskId = Guid.Parse(taskID);
-                    if (Core.OpenJobs.ContainsKey(teskId))
+                    Guid taskId = Guid.Parse(taskID);
+                    if (Core.OpenJobs.ContainsKey(taskId))
                     {
-                        job = Core.OpenJobs[teskId];
+                        job = Core.OpenJobs[taskId];
                     }
                     json = ApiResp.Post(fec.SearchInSQLDatasource("", args, DataSource.DecodeFrom64(database),job), apicall.UserInfo);
                 }

@@ -236,9 +236,9 @@ namespace ServiceConsole
         public Stream ExtendSession(Stream post)
         {
             ApiCall call = ApiCall.Get(post);
-            double minutessFromStart = double.Parse(call.Content.ToString());
+            double minutesFromStart = double.Parse(call.Content.ToString());
             DateTime now = DateTime.Now;
-            now = now.AddMinutes(minutessFromStart);
+            now = now.AddMinutes(minutesFromStart);
             string result = now.ToString("dd.MM.yyyy HH:mm:ss");
             string response = ApiResp.Post(result, null);
 

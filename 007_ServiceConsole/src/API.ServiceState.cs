@@ -19,7 +19,7 @@ namespace ServiceConsole
     class Diag : IDiag
     {
         public static List<string> ErrorsOccurred = new List<string>();
-        public static void AddExep(Exception e)
+        public static void AddException(Exception e)
         {
             // The full exception text is stored, including stack trace; the inner exception is
             // stored again as its own entry, so one failure may add two entries.

@@ -60,7 +60,7 @@ namespace ServiceConsole
 								// found or not deletable answers EA_DBO_FILE_NOT_EXIST.
 								if(docInfo.isDeletable && docInfo.FileID == fileID)
                                 {
-									Core.RemoveFileToJob(job.ID, docInfo.FileName);
+									Core.RemoveFileFromJob(job.ID, docInfo.FileName);
 									job.Save("");
 									resp = ApiResp.Post(job.GetVFolders(info.UserInfo), info.UserInfo, ApiResult.EA_SUCCESS);
 									break;

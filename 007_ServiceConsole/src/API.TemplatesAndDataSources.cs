@@ -98,7 +98,7 @@ namespace ServiceConsole
             WebOperationContext.Current.OutgoingResponse.ContentType = "application/json; charset=UTF-8";
             return new MemoryStream(Encoding.UTF8.GetBytes(result));
         }
-        public Stream ChangedocType(Stream post,string id,string fID, string newDt)
+        public Stream ChangeDocType(Stream post,string id,string fID, string newDt)
         {
 
             GalveRixLib.ApiCall apiCall = GalveRixLib.ApiCall.Get(post);

@@ -94,7 +94,7 @@ namespace ServiceConsole {
             ApiCall co = ApiCall.Get(post);
             ManualUserModel data = JsonConvert.DeserializeObject<ManualUserModel>(co.Content.ToString());
             string result = ApiResp.Post();
-            UserSession uz;
+            UserSession user;
 
             // Only an admin creates users or sets their passwords here.
             if (co.UserInfo == null || co.UserInfo.UserLvl != "admin") {
@@ -103,31 +103,31 @@ namespace ServiceConsole {
 
             try {
                 string Login = data.Login.ToLower();
-                uz = UserManagement.WFUser.FirstOrDefault( x => x.sAMAccountName.ToLower() == Login );
+                user = UserManagement.WFUser.FirstOrDefault( x => x.sAMAccountName.ToLower() == Login );
 
 
 
-                if (uz != null) {
+                if (user != null) {
                     if (updatePW) {
-                        uz.PasswordHash = Encryption.CreateSHAHash(Encryption.Create_SHA1_String(Login, Encryption.B64Decode(data.Password)));
+                        user.PasswordHash = Encryption.CreateSHAHash(Encryption.Create_SHA1_String(Login, Encryption.B64Decode(data.Password)));
                     }
                 } else {
                     data.Groups = data.Groups ?? new List<string>();
-                    uz = new UserSession() {
+                    user = new UserSession() {
                         PasswordHash = Encryption.CreateSHAHash(Encryption.Create_SHA1_String(Login, Encryption.B64Decode(data.Password))),
                         userGuid = Guid.NewGuid()
                     };
                 }
 
 
-                uz.Groups = data.Groups;
-                uz.UserLvl = data.UserLvl;
-                uz.sAMAccountName = Login;
-                uz.Mail = data.EMail;
-                uz.UserFullName = data.FullName;
+                user.Groups = data.Groups;
+                user.UserLvl = data.UserLvl;
+                user.sAMAccountName = Login;
+                user.Mail = data.EMail;
+                user.UserFullName = data.FullName;
 
 
-                fec.Inject( new List<UserSession>() { uz }, false );
+                fec.Inject( new List<UserSession>() { user }, false );
             } catch (Exception ex) {
                 EventLog.WriteEntry( "WorkFlowPortal", ex.ToString(), EventLogEntryType.Error, 1000 );
                 result = ApiResp.Post( "Error injecting manual User", null, ApiResult.internalERR );
@@ -148,24 +148,24 @@ namespace ServiceConsole {
                 string Login = data.Login.ToLower();
                 string pwHash = Encryption.CreateSHAHash(Encryption.Create_SHA1_String(Login, Encryption.B64Decode(data.CurrentPassword)));
 
-                UserSession uz = UserManagement.WFUser.Find(x => x.sAMAccountName.ToLower() == Login);
+                UserSession user = UserManagement.WFUser.Find(x => x.sAMAccountName.ToLower() == Login);
 
-                if (uz == null) {
+                if (user == null) {
                     result = ApiResp.Post("Error User not found", null, ApiResult.internalERR);
 
                     return new MemoryStream(Encoding.UTF8.GetBytes(result));
                 } else {
-                    if (uz.PasswordHash != pwHash) {
+                    if (user.PasswordHash != pwHash) {
                         result = ApiResp.Post("Error wrong Password", null, ApiResult.internalERR);
 
                         return new MemoryStream(Encoding.UTF8.GetBytes(result));
                     } else {
-                        uz.PasswordHash = Encryption.CreateSHAHash(Encryption.Create_SHA1_String( Login, Encryption.B64Decode( data.Password )));
+                        user.PasswordHash = Encryption.CreateSHAHash(Encryption.Create_SHA1_String( Login, Encryption.B64Decode( data.Password )));
                     }
                 }
 
 
-                fec.Inject( new List<UserSession>() { uz }, false );
+                fec.Inject( new List<UserSession>() { user }, false );
             } catch (Exception ex) {
                 EventLog.WriteEntry( "WorkFlowPortal", ex.ToString(), EventLogEntryType.Error, 1000 );
                 result = ApiResp.Post( "Error injecting new Password", null, ApiResult.internalERR );

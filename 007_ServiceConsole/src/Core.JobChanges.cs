@@ -84,7 +84,7 @@ namespace ServiceConsole
                     break;
                 case ("Bool"):
                     job.Attributes[index].valBool = bool.Parse(value);
-                    job.Attributes[index].Value = (bool)bool.Parse(value);
+                    job.Attributes[index].Value = bool.Parse(value);
                     break;
                 case ("Memo"):
                     job.Attributes[index].valString = value;

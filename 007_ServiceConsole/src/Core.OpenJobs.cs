@@ -255,7 +255,7 @@ namespace ServiceConsole
         /// <returns></returns>
         public static bool DeleteJob(Guid JobID)
         {
-            bool seccussfullydeleted = true;
+            bool successfullyDeleted = true;
             try
             {
                 // LockOpenJobs is a flag shared with PublishJob. A failure here still reaches the
@@ -287,12 +287,12 @@ namespace ServiceConsole
             }
             catch (Exception e)
             {
-                seccussfullydeleted = false;
+                successfullyDeleted = false;
                 Console.WriteLine("deleting job failed " + e.ToString());
             }
 
             LockOpenJobs = false;
-            return seccussfullydeleted;
+            return successfullyDeleted;
         }
         /// <summary>
         /// Returns the task with the given ID, or null if it is not loaded.
@@ -400,7 +400,7 @@ namespace ServiceConsole
         /// <param name="jobId"></param>
         /// <param name="FileName"></param>
         /// <returns></returns>
-        public static bool RemoveFileToJob(Guid jobId, String FileName) {
+        public static bool RemoveFileFromJob(Guid jobId, String FileName) {
             // GetTask returns null for an unknown ID, and then job.files throws.
             Job job = GetTask(jobId);
             foreach (DocumentInfo file in job.files)

@@ -26,7 +26,7 @@ namespace ServiceConsole
         public static List<Guid> ChangedMaps = new List<Guid>();
         public static bool isService = false;
         public static Guid LastChange = Guid.Empty;
-        public static int MaxFileLngth = 12;
+        public static int MaxFileLength = 12;
         public static object lockPushVar = new object();
         public static ConcurrentDictionary<Guid, IClient> onlineUsers = new ConcurrentDictionary<Guid, IClient>();
         public static Dictionary<Guid, Job> OpenJobs = new Dictionary<Guid, Job>();
@@ -102,8 +102,7 @@ namespace ServiceConsole
 
                     Dictionary<string, int> ht = new Dictionary<string, int>();
                     // ht is passed in empty and is not read afterwards.
-                    var tmp = FilterJobsForUser(ht, userGuid, affectedJob);
-                    foreach (FJob j in tmp)
+                    foreach (FJob j in FilterJobsForUser(ht, userGuid, affectedJob))
                     {
                         // A later change to the same job overwrites the earlier one, so a user
                         // only ever receives the newest FJob per job ID.
@@ -128,7 +127,7 @@ namespace ServiceConsole
             }
             // Removal is deferred until the enumeration of onlineUsers.Keys is finished.
             foreach (Guid guid in rmv)
-                onlineUsers.TryRemove(guid, out oo);
+                onlineUsers.TryRemove(guid, out _);
 
             Console.WriteLine("++++++++++++++++ finish job update +++++++++++++++");
         }
@@ -400,7 +399,7 @@ namespace ServiceConsole
                             string username = UserManagement.GetWFUserByGuid(g)?.UserFullName;
                             if (onlineUsers.ContainsKey(g))
                             { // nur wenn sich der user noch nicht neu angemeldet hat löschen
-                                onlineUsers.TryRemove(g, out oo);
+                                onlineUsers.TryRemove(g, out _);
                             }
                         }
                     }

@@ -135,33 +135,33 @@ namespace ServiceConsole {
         /// <returns>eine Auflistung von möglichen Antworten in der Datenquelle</returns>
         public static List<GalveRixLib.AutoCompleteItem> SearchInDatasource(string filter,Dictionary<string,string> args,string ID) {
             List<GalveRixLib.AutoCompleteItem> res = new List<GalveRixLib.AutoCompleteItem>();
-            String querry_file = "";
+            String queryFile = "";
             String datasource_id = "";
             if (ID.Split(".".ToCharArray()).Length == 3)
                 {
-                    querry_file = ID.Split(".".ToCharArray())[1];
+                    queryFile = ID.Split(".".ToCharArray())[1];
                     datasource_id = ID.Split(".".ToCharArray())[0];
                     if (ID.Split(".".ToCharArray())[2] == "query")
                     {
-                        querry_file += ".query";
+                        queryFile += ".query";
                     }
                 }
             if (ID.Split(".".ToCharArray()).Length == 2)
             {
-                querry_file = ID.Split(".".ToCharArray())[0];
+                queryFile = ID.Split(".".ToCharArray())[0];
                 datasource_id = "";
                 if (ID.Split(".".ToCharArray())[1] == "query")
                 {
-                    querry_file += ".query";
+                    queryFile += ".query";
                 }
             }
             Console.WriteLine("datasource id: " + datasource_id);
-            Console.WriteLine("query file   : " + querry_file);
+            Console.WriteLine("query file   : " + queryFile);
             if (GalveRixLib.DataSources.DataSource.Sources.Count == 1)
             {
                 try
                 {
-                    res = GalveRixLib.DataSources.DataSource.Sources.First().Value.Query(querry_file,"",args,null);
+                    res = GalveRixLib.DataSources.DataSource.Sources.First().Value.Query(queryFile,"",args,null);
                 }
                 catch (Exception e)
                 {
@@ -175,7 +175,7 @@ namespace ServiceConsole {
                 {
                     IDataSource used_datasource = GalveRixLib.DataSources.DataSource.Sources[datasource_id];
                     Console.WriteLine("using datasource: " + used_datasource.ToString());
-                    res = used_datasource.Query(querry_file,"",args,null);
+                    res = used_datasource.Query(queryFile,"",args,null);
                     
                 }
                 else
@@ -207,7 +207,7 @@ namespace ServiceConsole {
                     }
                   }
                 foreach (Guid r in remove) {
-                    onlineUsers.TryRemove(r, out oo);
+                    onlineUsers.TryRemove(r, out _);
                 }
                 
             }
@@ -320,15 +320,15 @@ namespace ServiceConsole {
             }
             List<string> splittedQuery = new List<string>();
             bool InHochkommata = false;
-            string tmpInternalQuerry = "";
+            string queryPart = "";
             foreach (char c in query) {
                 if (c == '"') InHochkommata = !InHochkommata;
                 if (InHochkommata)
-                    tmpInternalQuerry += c;
+                    queryPart += c;
                 else {
-                    if (tmpInternalQuerry != "") {
-                        splittedQuery.Add(tmpInternalQuerry.Replace("\"", ""));
-                        tmpInternalQuerry = "";
+                    if (queryPart != "") {
+                        splittedQuery.Add(queryPart.Replace("\"", ""));
+                        queryPart = "";
                     }
                 }
             }
@@ -525,9 +525,9 @@ namespace ServiceConsole {
 
         public static Stream NewXAP(string url) {
             Console.WriteLine("create XAP");
-            Stream _XAP = new System.IO.MemoryStream(GalveRixLib.Zipper.SetHostToXAP(XAP, url, GalveRixLib.Settings.settings.FrontEndListenPort, GalveRixLib.Settings.settings.NetTcpListenPort));
-            BinXAP = new byte[_XAP.Length];
-            _XAP.Read(BinXAP, 0, (int)_XAP.Length);
+            Stream newXap = new System.IO.MemoryStream(GalveRixLib.Zipper.SetHostToXAP(XAP, url, GalveRixLib.Settings.settings.FrontEndListenPort, GalveRixLib.Settings.settings.NetTcpListenPort));
+            BinXAP = new byte[newXap.Length];
+            newXap.Read(BinXAP, 0, (int)newXap.Length);
             Console.WriteLine("send XAP. size:" + BinXAP.Length.ToString());
             return new System.IO.MemoryStream(BinXAP);
         }

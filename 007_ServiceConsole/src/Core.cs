@@ -28,7 +28,6 @@ namespace ServiceConsole
         public static Thread JobChecker;
         private static Thread KeepSessionAlive;
         public static LogServiceClient LogSrvc;
-        private static IClient oo;
         private static Thread TotalEscalation;
 
         private static Timer deputyTimer;
@@ -45,13 +44,13 @@ namespace ServiceConsole
 
                 {
 
-                    Stream WBST = GetResPath( "clientaccesspolicy.xml");
+                    Stream resource = GetResPath( "clientaccesspolicy.xml");
 
-                    BinClnt = new byte[WBST.Length];
+                    BinClnt = new byte[resource.Length];
 
                     // This is a single Read call for the whole length, and its return count is not
                     // checked.
-                    WBST.Read(BinClnt, 0, (int)WBST.Length);
+                    resource.Read(BinClnt, 0, (int)resource.Length);
                 
                 }
 
@@ -68,11 +67,11 @@ namespace ServiceConsole
 
                 {
 
-                    Stream WBST = GetResPath("WorkFlow.html");
+                    Stream resource = GetResPath("WorkFlow.html");
 
-                    BinWeb = new byte[WBST.Length];
+                    BinWeb = new byte[resource.Length];
 
-                    WBST.Read(BinWeb, 0, (int)WBST.Length);
+                    resource.Read(BinWeb, 0, (int)resource.Length);
 
                 }
 
@@ -88,11 +87,11 @@ namespace ServiceConsole
 
                 {
 
-                    Stream WBST = GetResPath("status.html");
+                    Stream resource = GetResPath("status.html");
 
-                    BinStat = new byte[WBST.Length];
+                    BinStat = new byte[resource.Length];
 
-                    WBST.Read(BinStat, 0, (int)WBST.Length);
+                    resource.Read(BinStat, 0, (int)resource.Length);
 
                 }
 
@@ -108,11 +107,11 @@ namespace ServiceConsole
 
                 {
 
-                    Stream WBST = GetResPath("wplog.ico");
+                    Stream resource = GetResPath("wplog.ico");
 
-                    BinIcon = new byte[WBST.Length];
+                    BinIcon = new byte[resource.Length];
 
-                    WBST.Read(BinIcon, 0, (int)WBST.Length);
+                    resource.Read(BinIcon, 0, (int)resource.Length);
 
                 }
 
@@ -128,11 +127,11 @@ namespace ServiceConsole
 
                 {
 
-                    Stream WBST = GetResPath("SplashScreen.xaml");
+                    Stream resource = GetResPath("SplashScreen.xaml");
 
-                    BinSplsh = new byte[WBST.Length];
+                    BinSplsh = new byte[resource.Length];
 
-                    WBST.Read(BinSplsh, 0, (int)WBST.Length);
+                    resource.Read(BinSplsh, 0, (int)resource.Length);
 
                 }
 
@@ -150,11 +149,11 @@ namespace ServiceConsole
 
                 {
 
-                    Stream WBST = GetResPath("LogOff.html");
+                    Stream resource = GetResPath("LogOff.html");
 
-                    BinLOFF = new byte[WBST.Length];
+                    BinLOFF = new byte[resource.Length];
 
-                    WBST.Read(BinLOFF, 0, (int)WBST.Length);
+                    resource.Read(BinLOFF, 0, (int)resource.Length);
 
                 }
 
@@ -173,11 +172,11 @@ namespace ServiceConsole
 
                     {
                     
-                        Stream WBST =GetResPath("EWorkFlow.xap"); 
+                        Stream resource =GetResPath("EWorkFlow.xap"); 
                         
-                        BinXAP = new byte[WBST.Length];
+                        BinXAP = new byte[resource.Length];
 
-                        WBST.Read(BinXAP, 0, (int)WBST.Length);
+                        resource.Read(BinXAP, 0, (int)resource.Length);
 
                     }
 
@@ -299,7 +298,7 @@ namespace ServiceConsole
              // Allows a path budget of 247 characters, less the length of the working folder and a
              // reserve of 90. For example, if the folder prefix of "C:\srv\wf\config.cfg" is 10
              // characters long, the budget is 247 - (10 + 90) = 147.
-             MaxFileLngth = 247 - (fi.FullName.Length - "config.cfg".Length +90);
+             MaxFileLength = 247 - (fi.FullName.Length - "config.cfg".Length +90);
             // Removes the last 10 characters, the length of "config.cfg", which leaves the folder
             // path with its trailing separator.
             string cfgPath = fi.FullName.Substring(0, fi.FullName.Length - 10);
@@ -451,7 +450,7 @@ namespace ServiceConsole
             }
 
             CheckForPHPErrorLogs();
-            Console.WriteLine("max file l: " + MaxFileLngth);
+            Console.WriteLine("max file l: " + MaxFileLength);
 
             //Generische Job Sachen
 
@@ -708,8 +707,8 @@ namespace ServiceConsole
 
             // Rewrites the whole user list through FileAction after every check, including when no
             // flag has changed.
-            String sXML = XSerializer.Serialize(typeof(List<UserSession>), UserManagement.WFUser);
-            FileAction newXMLFile = FileAction.CreateNewFile(Path.Combine(Settings.settings.userManagers, "users.usr"), sXML);
+            String serializedUsers = XSerializer.Serialize(typeof(List<UserSession>), UserManagement.WFUser);
+            FileAction newXMLFile = FileAction.CreateNewFile(Path.Combine(Settings.settings.userManagers, "users.usr"), serializedUsers);
             FileAction.Add(newXMLFile);
         }
 
@@ -743,15 +742,15 @@ namespace ServiceConsole
                 //Aktuelle Uhrzeit
                 var currTime = DateTime.Now;
                 //Uhrzeit zu der DeputyDurationObserver das erste mal aufgerufen werden soll
-                var firstTimeObserv = new DateTime(currTime.Year, currTime.Month, currTime.Day, 13, 12, 00);
+                var firstObservation = new DateTime(currTime.Year, currTime.Month, currTime.Day, 13, 12, 00);
                 // If the start is at exactly 13:12:00, the first run is moved to the next day,
                 // because the equality case also adds a day.
-                if (currTime >= firstTimeObserv)
+                if (currTime >= firstObservation)
                 {
                     //wenn es zu spät ist, dann verschiebe um einen Tag
-                    firstTimeObserv = firstTimeObserv.AddDays(1);
+                    firstObservation = firstObservation.AddDays(1);
                 }
-                TimeSpan FirstIntervall = firstTimeObserv - currTime;
+                TimeSpan FirstIntervall = firstObservation - currTime;
                 int diffms = (int)FirstIntervall.TotalMilliseconds;
                 return diffms;
             }

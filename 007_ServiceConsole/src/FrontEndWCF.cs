@@ -121,16 +121,16 @@ namespace ServiceConsole
 
         public bool ChangeDeputyGroup(Guid user, string deputy)
         {
-            var userX = UserManagement.GetWFUserByGuid(user);
+            var wfUser = UserManagement.GetWFUserByGuid(user);
 
-            var index = userX.AssignedDeputyGroups.FindIndex(element => element == deputy);
+            var index = wfUser.AssignedDeputyGroups.FindIndex(element => element == deputy);
             if (index != -1)
             {
-                userX.AssignedDeputyGroups.RemoveAt(index);
+                wfUser.AssignedDeputyGroups.RemoveAt(index);
             }
             else
             {
-                userX.AssignedDeputyGroups.Add(deputy);
+                wfUser.AssignedDeputyGroups.Add(deputy);
             }
             var serializedFile = XSerializer.Serialize(typeof(List<UserSession>), UserManagement.WFUser);
 
@@ -155,7 +155,7 @@ namespace ServiceConsole
 
             if (trueUserSession != null)
             {
-                bool accessPrivilages = false;
+                bool accessPrivileges = false;
 
                 toRet.RequestUser = trueUserSession;
 
@@ -175,12 +175,12 @@ namespace ServiceConsole
                         {
                             if (user.guid == trueUserSession.userGuid)
                             {
-                                accessPrivilages = true;
+                                accessPrivileges = true;
                                 break;
                             }
                             if (trueUserSession.AssignedDeputyUsers.Contains(user.guid.ToString()))
                             {
-                                accessPrivilages = true;
+                                accessPrivileges = true;
                                 break;
                             }
 
@@ -190,12 +190,12 @@ namespace ServiceConsole
                             {
                                 if (trueUserSession.AssignedDeputyGroups.Contains(x))
                                 {
-                                    accessPrivilages = true;
+                                    accessPrivileges = true;
                                     break;
                                 }
                             }
                         }
-                        if (!accessPrivilages)
+                        if (!accessPrivileges)
                         {
                             foreach (EString x in job.Groups)
                             {
@@ -203,17 +203,17 @@ namespace ServiceConsole
                                 {
                                     if (y.ToLower() == x.str.ToLower())
                                     {
-                                        accessPrivilages = true;
+                                        accessPrivileges = true;
                                         break;
                                     }
                                 }
-                                if (accessPrivilages)
+                                if (accessPrivileges)
                                 { break; }
                             }
                         }
 
                         //check if user has assigned deputygroups that are sufficient to open job
-                        if (!accessPrivilages)
+                        if (!accessPrivileges)
                         {
                             foreach (EGUID x in job.Users)
                             {
@@ -222,14 +222,14 @@ namespace ServiceConsole
                                 {
                                     if (assignedUser.AssignedDeputyUsers.Contains(trueUserSession.userGuid.ToString()))
                                     {
-                                        accessPrivilages = true;
+                                        accessPrivileges = true;
                                         break;
                                     }
                                     foreach (var y in trueUserSession.Groups)
                                     {
                                         if (assignedUser.AssignedDeputyGroups.Contains(y))
                                         {
-                                            accessPrivilages = true;
+                                            accessPrivileges = true;
                                             break;
                                         }
                                     }
@@ -238,7 +238,7 @@ namespace ServiceConsole
                         }
                     }
                     toRet.job = job;
-                    if (!accessPrivilages && ((Settings.settings.superUserReadOnly && trueUserSession.MaxLVL == "superuser") || (trueUserSession.MaxLVL == "superuserReadOnly")))
+                    if (!accessPrivileges && ((Settings.settings.superUserReadOnly && trueUserSession.MaxLVL == "superuser") || (trueUserSession.MaxLVL == "superuserReadOnly")))
                         toRet.ErrorMsg = "READONLY";
 
                     return toRet;
@@ -485,7 +485,7 @@ namespace ServiceConsole
                 DomainServerNames.Add(dsi.ServerName);
             toRet.DomainServerNames = DomainServerNames;
             toRet.ActiveModuls = Settings.settings.Moduls;
-            toRet.FileLength = Core.MaxFileLngth;
+            toRet.FileLength = Core.MaxFileLength;
             toRet.sets = Settings.SetDict;
             toRet.Groups = UserManagement.GetUserGroups();
             toRet.Groups.Sort();
@@ -1475,8 +1475,6 @@ namespace ServiceConsole
                 return toRet;
             }
         }
-
-        static DateTime tmp = DateTime.Now;
 
         public static List<Dictionary<string, object>> GetHistory(Guid WorkFlowID)
         {

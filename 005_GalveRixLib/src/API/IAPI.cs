@@ -117,7 +117,7 @@ namespace GalveRixLib.API
         /// </summary>
         [OperationContract]
         [WebInvoke(Method = "POST", UriTemplate = "/api/changedoctype?id={id}&fileid={fileid}&newDocType={newDt}")]
-        Stream ChangedocType(Stream post, string id, string fileid, string newDt);
+        Stream ChangeDocType(Stream post, string id, string fileid, string newDt);
 
         /// <summary>
         /// The query key is taskid here, unlike the other file operations, which use id.
