@@ -48,7 +48,7 @@ namespace WorkFlow.Tests
         [Fact]
         public void SyncMergesLevelsOverNestedGroupsAndKeepsDisabledUsersOnlyWhenAsked()
         {
-            List<UserSession> users = LdapReader.GenerateFinalUseres(Template(), true);
+            List<UserSession> users = LdapReader.GenerateFinalUsers(Template(), true);
 
             Assert.Equal(new[] { "Anna Admin", "Bernd Berger", "Carla Closed" }, users.Select(u => u.UserFullName));
             UserSession anna = users[0];
@@ -62,13 +62,13 @@ namespace WorkFlow.Tests
             Assert.Equal(anna.userGuid, file[0].userGuid);
             Assert.Equal("bernd", file[1].sAMAccountName);
 
-            Assert.DoesNotContain(LdapReader.GenerateFinalUseres(Template(), false), u => u.sAMAccountName == "carla");
+            Assert.DoesNotContain(LdapReader.GenerateFinalUsers(Template(), false), u => u.sAMAccountName == "carla");
         }
 
         [Fact]
         public void PathWithoutServerOrEntryReachesTheUsersBelowTheDirectoryRoot()
         {
-            List<UserSession> users = LdapReader.GenerateFinalUseres(new List<GroupMapping> { new GroupMapping("Alle", "LDAP://") }, false);
+            List<UserSession> users = LdapReader.GenerateFinalUsers(new List<GroupMapping> { new GroupMapping("Alle", "LDAP://") }, false);
             Assert.Equal(new[] { "anna", "bernd", "wfsync" }, users.Select(u => u.sAMAccountName).OrderBy(n => n));
         }
 

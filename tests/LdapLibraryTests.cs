@@ -25,13 +25,13 @@ namespace WorkFlow.Tests
         public void CustomUserLevelsAreSavedLoadedAndRanked()
         {
             string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xml");
-            UserLevel.lvels = new List<UserLevel> { new UserLevel() { name = "Buchhaltung" } };
-            UserLevel.lvels[0].OFilters.Add(new TaskFilter() { PropertyName = "Mandator", Value = "Nord" });
+            UserLevel.levels = new List<UserLevel> { new UserLevel() { name = "Buchhaltung" } };
+            UserLevel.levels[0].OFilters.Add(new TaskFilter() { PropertyName = "Mandator", Value = "Nord" });
             UserLevel.save(file);
-            UserLevel.lvels = new List<UserLevel>();
+            UserLevel.levels = new List<UserLevel>();
 
             UserLevel.load(file);
-            Assert.Equal("Nord", UserLevel.lvels[0].OFilters[0].Value);
+            Assert.Equal("Nord", UserLevel.levels[0].OFilters[0].Value);
             Assert.Equal(10, UserLevel.GetAllUserLvl("buchhaltung"));
             Assert.True(UserLevel.GetAllUserLvl("admin") > UserLevel.GetAllUserLvl("superuser"));
             Assert.Throws<Exception>(() => UserLevel.GetAllUserLvl("Buchhaltung"));

@@ -107,7 +107,7 @@ namespace WorkFlow.Tests
             GalveRixLib.Settings.settings = new GalveRixLib.Settings() { RootFolder = root, jobFolder = "jobs/" };
             GalveRixLib.DataSources.SystemDataSource.UseSQL = false;
 
-            GalveRixLib.FileWorker.DeletJob(id);
+            GalveRixLib.FileWorker.DeleteJob(id);
             Assert.False(File.Exists(root + "jobs/" + id + ".job"));
             GalveRixLib.FileWorker.SaveFile("", "<Action>Ok</Action>", GalveRixLib.FileWorker.FileType.JobDone, "sonder/");
             Assert.Single(Directory.GetFiles(root + "sonder"));

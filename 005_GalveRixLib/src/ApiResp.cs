@@ -7,7 +7,7 @@ namespace GalveRixLib
     {
         #region Public Methods
 
-        private static readonly JsonSerializerSettings jss = new JsonSerializerSettings()
+        private static readonly JsonSerializerSettings jsonSettings = new JsonSerializerSettings()
         {
             TypeNameHandling = TypeNameHandling.None // Prevents adding the $type property
         };
@@ -19,7 +19,7 @@ namespace GalveRixLib
                 Result = result.ToString(),
                 Content = o
             };
-            var json = JsonConvert.SerializeObject(ar, Formatting.None,jss);
+            var json = JsonConvert.SerializeObject(ar, Formatting.None,jsonSettings);
             return json;
         }
 

@@ -186,9 +186,9 @@ namespace GalveRixLib
                             // Finds the first list with this title, so if a list is chosen in two
                             // areas the earlier entry is the one found, and the list appears twice
                             // in newNeededLists.
-                            int newinded = newNeededLists.FindIndex(entry => entry.title == list);
+                            int newIndex = newNeededLists.FindIndex(entry => entry.title == list);
 
-                            newNeededLists[newinded].userVisibility = new userVisibility() { groupAndUser = new List<groupAndUser>() };
+                            newNeededLists[newIndex].userVisibility = new userVisibility() { groupAndUser = new List<groupAndUser>() };
 
                             // Indexes are renumbered by ListCounter across all areas, matching the
                             // order lists are appended to newNeededLists, so each reference points

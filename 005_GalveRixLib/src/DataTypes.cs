@@ -13,7 +13,7 @@ namespace GalveRixLib
         public Guid id;
         public static Dictionary<Guid, DownloadTicket> tickets = new Dictionary<Guid, DownloadTicket>();
 
-        public static DownloadTicket Creat(string path)
+        public static DownloadTicket Create(string path)
         {
             DownloadTicket ticket = new DownloadTicket();
             ticket.FilePath = path;

@@ -14,7 +14,7 @@ namespace GalveRixLib
     public static class FileWorker
     {
         public static bool WriteForSystemAction = false;
-        public static double PupblicStatus = 0;
+        public static double PublicStatus = 0;
 
         private static int doneCounter = 1;
 
@@ -36,7 +36,7 @@ namespace GalveRixLib
         /// </summary>
         /// <param name="JobID">Benötigt nur eine JobID als String</param>
         /// <returns>Enthählt Ergebnis der Löschen Operation</returns>
-        public static jobQuery DeletJob(Guid JobID)
+        public static jobQuery DeleteJob(Guid JobID)
         {
             jobQuery jQ = new jobQuery();
             jQ.ID = Guid.Empty.ToString();
@@ -76,7 +76,7 @@ namespace GalveRixLib
             int counter = 1;
             foreach (var fileInfo in files)
             {
-                PupblicStatus = System.Math.Round ((counter * 100) / (double)files.Length, 0);
+                PublicStatus = System.Math.Round ((counter * 100) / (double)files.Length, 0);
                 counter++;
                 if (fileInfo.Extension == ".job")
                 {
@@ -120,7 +120,7 @@ namespace GalveRixLib
                     job.Value.Save("");
                 }
             }
-            PupblicStatus = 101;
+            PublicStatus = 101;
             return ls.OrderBy(x => x.Value.CreationDate).ToDictionary(x => x.Key, x => x.Value);
         }
 
@@ -141,7 +141,7 @@ namespace GalveRixLib
 
             Parallel.For(0, files.Length, new ParallelOptions { MaxDegreeOfParallelism = Environment.ProcessorCount }, (i) =>
             {
-                PupblicStatus = System.Math.Round((counter * 100) / (double)files.Length, 0);
+                PublicStatus = System.Math.Round((counter * 100) / (double)files.Length, 0);
                 counter++;
                 if (files[i].Extension == ".job")
                 {
@@ -189,7 +189,7 @@ namespace GalveRixLib
                     job.Save("");
                 }
             }
-            PupblicStatus = 101;
+            PublicStatus = 101;
             return tempJobs.OrderBy(x => x.CreationDate).ToDictionary(x => x.ID, x => x);
         }
         /// <summary>

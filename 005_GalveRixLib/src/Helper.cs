@@ -14,7 +14,7 @@ namespace GalveRixLib
         /// </summary>
         public static List<UserSession> ConvertUserSessionList(List<LDAP.UserSession> lUsers) {
 
-            List<UserSession> lRet = new List<UserSession>();
+            List<UserSession> result = new List<UserSession>();
 
             foreach (LDAP.UserSession u in lUsers) {
                 UserSession us = new UserSession()
@@ -39,18 +39,18 @@ namespace GalveRixLib
                     us.AssignedDeputyUsers.Add(u.deputySid.ToString());
                 }
 
-                lRet.Add(us);
+                result.Add(us);
             }
 
-            return lRet;
+            return result;
 
         }
 
         /// <summary>
-        /// True as soon as one of the groups matches an entry of jobList under EStringcompar. A
+        /// True as soon as one of the groups matches an entry of jobList under EStringComparer. A
         /// null jobList gives false, but a null groups with a non-null jobList throws.
         /// </summary>
-        public static bool JobgoupContainsGroup(List<EString> jobList, List<string> groups)
+        public static bool JobGroupContainsGroup(List<EString> jobList, List<string> groups)
         {
 
             if (jobList != null)
@@ -58,7 +58,7 @@ namespace GalveRixLib
 
                 foreach (string group in groups)
                 {
-                    if (jobList.Contains(new EString(group), new EStringcompar()))
+                    if (jobList.Contains(new EString(group), new EStringComparer()))
                     {
                         return true;
                     }

@@ -307,7 +307,7 @@ namespace GalveRixLib
                 UserLevel lvl = null;
                 if (us.UserLvl != "admin" && us.UserLvl != "user" && us.UserLvl != "superuser" && us.UserLvl != "superuserReadOnly")
                 {
-                    foreach (UserLevel l in UserLevel.lvels)
+                    foreach (UserLevel l in UserLevel.levels)
                     {
                         if (l.name == us.UserLvl)
                         {
@@ -420,7 +420,7 @@ namespace GalveRixLib
                     }
                     else if (u.UserLvl != "admin" && u.UserLvl != "superuser" && u.UserLvl != "superuserReadOnly" && u.UserLvl != "user")
                     {
-                        foreach (UserLevel l in UserLevel.lvels)
+                        foreach (UserLevel l in UserLevel.levels)
                         {
                             if (l.name.ToLower() == u.UserLvl.ToLower())
                             {
@@ -476,7 +476,7 @@ namespace GalveRixLib
                 {
                     if (u.UserLvl != "admin" && u.UserLvl != "superuser" && u.UserLvl != "superuserReadOnly" && u.UserLvl != "user")
                     {
-                        foreach (UserLevel l in UserLevel.lvels)
+                        foreach (UserLevel l in UserLevel.levels)
                         {
                             if (l.name.ToLower() == u.UserLvl.ToLower())
                             {

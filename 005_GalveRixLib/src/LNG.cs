@@ -10,7 +10,7 @@ namespace GalveRixLib
     public class LNG
     {
         public static LNG TL;
-        private static LNG.lng slng = LNG.lng.GER;
+        private static LNG.lng selectedLanguage = LNG.lng.GER;
 
         private static Dictionary<string, string> lngs =
             new Dictionary<string, string>();
@@ -27,11 +27,11 @@ namespace GalveRixLib
             }
         }
 
-        public static LNG.lng SettetLanguage
+        public static LNG.lng SelectedLanguage
         {
             get
             {
-                return LNG.slng;
+                return LNG.selectedLanguage;
             }
         }
 
@@ -43,7 +43,7 @@ namespace GalveRixLib
         {
 
             Dictionary<string, string> csv = new Dictionary<string, string>();
-            LNG.lng before = slng;
+            LNG.lng before = selectedLanguage;
 
             // Init replaces the shared dictionary with one language's texts.
             LNG.Init(LNG.lng.ENG);
@@ -79,7 +79,7 @@ namespace GalveRixLib
         public static void Init(LNG.lng l)
         {
             TL = new LNG();
-            slng = l;
+            selectedLanguage = l;
             lngs.Clear();
             // Every key added for one language should also be added for the other, so a language
             // switch and ToCSV find the same set.

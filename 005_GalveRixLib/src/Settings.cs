@@ -341,7 +341,7 @@ namespace GalveRixLib
             }
 
             var atts = Path.Combine(settings.RootFolder, settings.cfgFolder, "VisibleAttributes.xml");
-            var posi = Path.Combine(settings.RootFolder, settings.cfgFolder, "VisiblePositions.xml");
+            var positionsFile = Path.Combine(settings.RootFolder, settings.cfgFolder, "VisiblePositions.xml");
 
             if (File.Exists(atts))
             {
@@ -353,9 +353,9 @@ namespace GalveRixLib
             }
 
 
-            if (File.Exists(posi))
+            if (File.Exists(positionsFile))
             {
-                List<ItemTemplate> res = (List<ItemTemplate>)XSerializer.DeSerialize(typeof(List<ItemTemplate>), File.ReadAllText(posi));
+                List<ItemTemplate> res = (List<ItemTemplate>)XSerializer.DeSerialize(typeof(List<ItemTemplate>), File.ReadAllText(positionsFile));
                 settings.VisiblePositions = res;
                 ItemTemplates.Templates = res;
             }
@@ -371,8 +371,8 @@ namespace GalveRixLib
         /// </summary>
         public static void ReadIniFromFile()
         {
-            var buo = false;
-            var bol = false;
+            var timeoutConverted = false;
+            var hasSetupModeKey = false;
             foreach (var _line in File.ReadAllLines("config.ini"))
             {
                 // Any line starting with "/" is treated as a comment, including the section
@@ -406,17 +406,17 @@ namespace GalveRixLib
 
                     if (pair[0] == "SetupModeActive")
                     {
-                        bol = true;
+                        hasSetupModeKey = true;
                     }
 
-                    // An old value of 3600 is rewritten to 60, and buo forces the ini to be saved
+                    // An old value of 3600 is rewritten to 60, and timeoutConverted forces the ini to be saved
                     // with the new value.
                     if (pair[0] == "SessionTimeOut")
                     {
                         if (pair[1] == "3600")
                         {
                             pair[1] = "60";
-                            buo = true;
+                            timeoutConverted = true;
                         }
                     }
 
@@ -440,7 +440,7 @@ namespace GalveRixLib
 
             // Rewrites the ini when the timeout was converted or when the file had no
             // SetupModeActive key, so the default ends up in the file.
-            if (buo || !bol)
+            if (timeoutConverted || !hasSetupModeKey)
             { //damit die 60 minuten oder SetupModeActive in der Ini landen
                 WriteIni();
             }
@@ -657,7 +657,7 @@ namespace GalveRixLib
         /// </summary>
         private static int AdjustFirstTimerInterval()
         {
-            int defaultRTval = 24 * 60 * 60 * 1000; // Standardintervall von 24 Stunden in Millisekunden
+            int defaultInterval = 24 * 60 * 60 * 1000; // Standardintervall von 24 Stunden in Millisekunden
 
             try
             {
@@ -677,7 +677,7 @@ namespace GalveRixLib
             catch (Exception ex)
             {
                 Console.WriteLine(ex.ToString());
-                return defaultRTval;
+                return defaultInterval;
             }
         }
     }

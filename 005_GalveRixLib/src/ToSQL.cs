@@ -22,12 +22,12 @@ namespace GalveRixLib
         public static string toSQL(List<EGUID> l) => ListID((l ?? new List<EGUID>()).Select(e => e.guid).ToList());
         public static string toSQL(List<KeyValue<Guid, Guid>> l) => ListID(l);
 
-        public static string toSQLCaptionID(string s) => SystemDataSource.GetCatptionID(s ?? "").ToString();
+        public static string toSQLCaptionID(string s) => SystemDataSource.GetCaptionID(s ?? "").ToString();
         public static string toSQLStringID(string s) => SystemDataSource.GetStringID(s ?? "").ToString();
         public static string toSQLTaskMetaID(string s) => SystemDataSource.GetTaskMetaID(s ?? "").ToString();
         public static string toSQLAttributeMetaID(string s) => SystemDataSource.GetAttributeMetaID(s ?? "").ToString();
 
-        public static string minStringLenght(string s, int length) => (s ?? "").PadRight(length);
+        public static string minStringLength(string s, int length) => (s ?? "").PadRight(length);
 
         public static List<string> ToListString(string s) => FromList<string>(s);
         public static List<EString> ToListEString(string s) => FromList<string>(s).Select(x => new EString() { str = x }).ToList();

@@ -3,14 +3,14 @@ using System.Collections.Generic;
 namespace GalveRixLib
 {
     /// <summary>
-    /// A named user level with a system level and task filters; lvels is a shared static list of
+    /// A named user level with a system level and task filters; levels is a shared static list of
     /// all levels.
     /// </summary>
     public class UserLevel
     {
         public SysLevel syslvl;
         public string name = "Neues Userlevel";
-        public static List<UserLevel> lvels = new List<UserLevel>();
+        public static List<UserLevel> levels = new List<UserLevel>();
         public enum SysLevel
         {
             superuser = 0,

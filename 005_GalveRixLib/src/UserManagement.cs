@@ -60,18 +60,18 @@ namespace GalveRixLib
         {
             List<DirectoryEntry> entries = new List<DirectoryEntry>();
             // Searches the directory under Settings.settings.LdapRootPath, as GetUserMemberOf does.
-            DirectorySearcher srchr = new DirectorySearcher(new DirectoryEntry(Settings.settings.LdapRootPath));
-            srchr.Filter = "(objectClass=user)";
+            DirectorySearcher searcher = new DirectorySearcher(new DirectoryEntry(Settings.settings.LdapRootPath));
+            searcher.Filter = "(objectClass=user)";
             // A nonzero PageSize turns on paged search, so results above the server's per-query
             // limit still come back, page by page.
-            srchr.PageSize = int.MaxValue;
-            srchr.SizeLimit = int.MaxValue;
+            searcher.PageSize = int.MaxValue;
+            searcher.SizeLimit = int.MaxValue;
             SearchResultCollection coll = null;
             try
             {
                 // If the search throws, the error is only printed and the method returns an empty
                 // list.
-                coll = srchr.FindAll();
+                coll = searcher.FindAll();
             }
             catch (Exception e)
             {
@@ -320,7 +320,7 @@ namespace GalveRixLib
         public static void ReadDeputies()
         {
             Console.WriteLine("\nEstablishing Deputylist...");
-            int cntDeputys = 0;
+            int deputyCount = 0;
             foreach (UserSession Us in WFUser)
             {
 
@@ -333,7 +333,7 @@ namespace GalveRixLib
                             // A user is never registered as their own deputy through a group.
                             if (Us.userGuid != ul.userGuid)
                             {
-                                cntDeputys++;
+                                deputyCount++;
                                 ul.AddUserToDeputyForUsers(Us.userGuid);
                                 foreach (string s in Us.Groups)
                                 {
@@ -349,7 +349,7 @@ namespace GalveRixLib
                         UserSession ul = GetWFUserByGuid(Guid.Parse(s));
                         if (ul != null)
                         {
-                            cntDeputys++;
+                            deputyCount++;
                             ul.AddUserToDeputyForUsers(Us.userGuid);
                             foreach (string x in Us.Groups)
                             {
@@ -360,7 +360,7 @@ namespace GalveRixLib
 
                 }
             }
-            Console.WriteLine("Deputylist created with: "+ cntDeputys.ToString() + " Deputy entrys!");
+            Console.WriteLine("Deputylist created with: "+ deputyCount.ToString() + " Deputy entrys!");
         }
 
         public static void ReadWFUser()
@@ -371,10 +371,10 @@ namespace GalveRixLib
             if (System.IO.File.Exists(Settings.settings.RootFolder + Settings.settings.userManagers + "userlevels.xml"))
             {
                 string uLevelXML = System.IO.File.ReadAllText(Settings.settings.RootFolder + Settings.settings.userManagers + "userlevels.xml");
-                UserLevel.lvels = (List<UserLevel>)XSerializer.DeSerialize(typeof(List<UserLevel>), uLevelXML);
+                UserLevel.levels = (List<UserLevel>)XSerializer.DeSerialize(typeof(List<UserLevel>), uLevelXML);
                 Console.ForegroundColor = ConsoleColor.Yellow;
                 Console.WriteLine("\nFound 'userlevels.xml' with:");
-                Console.WriteLine(UserLevel.lvels.Count.ToString() + " custom userlevel!");
+                Console.WriteLine(UserLevel.levels.Count.ToString() + " custom userlevel!");
             }
             if (System.IO.File.Exists(Settings.settings.RootFolder + Settings.settings.userManagers + "users.usr"))
             {
@@ -442,15 +442,15 @@ namespace GalveRixLib
         }
         public static Guid SidToGUID(System.Security.Principal.SecurityIdentifier sid)
         {
-            DirectoryEntry oEntry1 = new DirectoryEntry($@"LDAP://<SID={sid.Value}>");
-            return oEntry1.Guid;
+            DirectoryEntry entry = new DirectoryEntry($@"LDAP://<SID={sid.Value}>");
+            return entry.Guid;
         }
 
         /// <summary>
         /// Renews the timeout of the stored session that has the same guid and returns that stored
         /// instance, not the one passed in.
         /// </summary>
-        public static UserSession ValidtateUser(UserSession usession)
+        public static UserSession ValidateUser(UserSession usession)
         {
             if (usession == null)
             {

@@ -195,11 +195,11 @@ namespace GalveRixLib
             {
                 if (Value == null)
                 {
-                    Console.WriteLine(ToSQL.minStringLenght(Caption, 12) + " Attribute val: null");
+                    Console.WriteLine(ToSQL.minStringLength(Caption, 12) + " Attribute val: null");
                 }
                 else
                 {
-                    Console.WriteLine(ToSQL.minStringLenght(Caption, 12) + " Attribute val: " + Value.ToString() + " id:" + ToSQL.toSQLStringID(Value.ToString()));
+                    Console.WriteLine(ToSQL.minStringLength(Caption, 12) + " Attribute val: " + Value.ToString() + " id:" + ToSQL.toSQLStringID(Value.ToString()));
                 }
             }
             catch
@@ -211,11 +211,11 @@ namespace GalveRixLib
             {
                 if (valString == null)
                 {
-                    Console.WriteLine(ToSQL.minStringLenght(Caption, 12) + " Attribute valString: null");
+                    Console.WriteLine(ToSQL.minStringLength(Caption, 12) + " Attribute valString: null");
                 }
                 else
                 {
-                    Console.WriteLine(ToSQL.minStringLenght(Caption, 12) + " Attribute valString: " + valString + " id:" + ToSQL.toSQLStringID(valString));
+                    Console.WriteLine(ToSQL.minStringLength(Caption, 12) + " Attribute valString: " + valString + " id:" + ToSQL.toSQLStringID(valString));
                 }
             }
             catch

@@ -98,9 +98,9 @@ namespace update
                 Log("Outputfile:      " + outputPath);
                 Log("UserLevel.xml    " + userLvlFile);
                 Log("");
-                // Must be set before GenerateFinalUseres so the chosen GUID form applies to every
+                // Must be set before GenerateFinalUsers so the chosen GUID form applies to every
                 // generated user.
-                LdapReader.UseNativGuids = nativeGuid;
+                LdapReader.UseNativeGuids = nativeGuid;
                 Log("-- Get absolut path ----------------");
                 try
                 {
@@ -162,13 +162,13 @@ namespace update
 
 
                     Log("all existing userlevels");
-                    foreach (UserLevel userLevel in UserLevel.lvels)
+                    foreach (UserLevel userLevel in UserLevel.levels)
                     {
                         Log(" + " + userLevel);
                     }
 
                     Log("GenerateFinalUseres for inject ");
-                    users = LdapReader.GenerateFinalUseres(GroupMapping.Mappings, noDisableUsers);
+                    users = LdapReader.GenerateFinalUsers(GroupMapping.Mappings, noDisableUsers);
 
                     Log("create Prefixes ");
 

@@ -330,7 +330,7 @@ namespace ServiceConsole
 
         public Stream GetFileWorkerJobStatus()
         {
-            string json = ApiResp.Post(FileWorker.PupblicStatus);
+            string json = ApiResp.Post(FileWorker.PublicStatus);
             return new MemoryStream(Encoding.UTF8.GetBytes(json));
         }
 

@@ -354,13 +354,13 @@ namespace ServiceConsole
             return s;
         }
 
-        public Stream GetMaintanance(Stream post)
+        public Stream GetMaintenance(Stream post)
         {
             ApiCall call = ApiCall.Get(post);
             string response = "No current maintanance message active.";
-            GalveRixLib.Models.Maintanance maintanancemessage = Core.maintananceMessage;
-            if (maintanancemessage != null)
-                response = ApiResp.Post(maintanancemessage, call.UserInfo);
+            GalveRixLib.Models.Maintenance maintenanceMessage = Core.maintenanceMessage;
+            if (maintenanceMessage != null)
+                response = ApiResp.Post(maintenanceMessage, call.UserInfo);
 
             WebOperationContext.Current.OutgoingResponse.ContentType = "application/json; charset=UTF-8";
             Stream s = new MemoryStream(Encoding.UTF8.GetBytes(response));
@@ -368,7 +368,7 @@ namespace ServiceConsole
             return s;
         }
 
-        public Stream SetMaintanance(Stream post)
+        public Stream SetMaintenance(Stream post)
         {
             ApiCall call = ApiCall.Get(post);
 
@@ -377,15 +377,15 @@ namespace ServiceConsole
             if (call.UserInfo == null || call.UserInfo.UserLvl != "admin")
                 return Denied();
 
-            String maintanancefile = "cfg/maintanance.json";
-            GalveRixLib.Models.Maintanance maintanancemessage = JsonConvert.DeserializeObject<GalveRixLib.Models.Maintanance>(call.Content.ToString());
-            maintanancemessage.Id = Guid.NewGuid().ToString(); //Makes sure first message replaces everything else.
-            string response = ApiResp.Post(maintanancemessage, call.UserInfo);
-            if (!File.Exists(maintanancefile))
+            String maintenanceFile = "cfg/maintanance.json";
+            GalveRixLib.Models.Maintenance maintenanceMessage = JsonConvert.DeserializeObject<GalveRixLib.Models.Maintenance>(call.Content.ToString());
+            maintenanceMessage.Id = Guid.NewGuid().ToString(); //Makes sure first message replaces everything else.
+            string response = ApiResp.Post(maintenanceMessage, call.UserInfo);
+            if (!File.Exists(maintenanceFile))
             {
                 try
                 {
-                    File.Create(maintanancefile).Dispose();
+                    File.Create(maintenanceFile).Dispose();
                 }
                 catch (Exception e)
                 {
@@ -398,9 +398,9 @@ namespace ServiceConsole
             try
             {
                 String mm = "";
-                mm = JsonConvert.SerializeObject(maintanancemessage, Formatting.Indented);
-                File.WriteAllText(maintanancefile, mm);
-                Core.maintananceMessage = maintanancemessage;
+                mm = JsonConvert.SerializeObject(maintenanceMessage, Formatting.Indented);
+                File.WriteAllText(maintenanceFile, mm);
+                Core.maintenanceMessage = maintenanceMessage;
             }
             catch (Exception e)
             {

@@ -49,7 +49,7 @@ namespace ServiceConsole
 
             if (api.UserInfo != null)
             {
-                TaksListData data = new TaksListData();
+                TaskListData data = new TaskListData();
                 data.ActiveModuls = Settings.settings.Moduls;
                 data.sets = Settings.SetDict;
                 data.Groups = UserManagement.GetUserGroups();

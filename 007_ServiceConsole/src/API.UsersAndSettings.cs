@@ -81,7 +81,7 @@ namespace ServiceConsole {
 
             List<string> userLevels = new List<string>() { "disabled", "admin", "user", "superuser" };
 
-            userLevels.AddRange( UserLevel.lvels.Select( x => x.name ) );
+            userLevels.AddRange( UserLevel.levels.Select( x => x.name ) );
 
             result = ApiResp.Post( userLevels );
 
@@ -426,7 +426,7 @@ namespace ServiceConsole {
                                 Core.ReadLDAPPaths();
                             }
 
-                            fec.Inject(Helper.ConvertUserSessionList(LdapReader.GenerateFinalUseres(GroupMapping.Mappings, Convert.ToBoolean(addDisabled), Core.LDAPPaths)), true);
+                            fec.Inject(Helper.ConvertUserSessionList(LdapReader.GenerateFinalUsers(GroupMapping.Mappings, Convert.ToBoolean(addDisabled), Core.LDAPPaths)), true);
                         }
                     }
 

@@ -24,7 +24,7 @@ namespace ServiceConsole
             // user_lvl stays null when no configured level matches the session's level name. The
             // switch then adds every matching job without applying filters.
             UserLevel user_lvl = null;
-            foreach (UserLevel lv in UserLevel.lvels)
+            foreach (UserLevel lv in UserLevel.levels)
             {
                 if (lv.name == user.UserLvl)
                 {
@@ -120,7 +120,7 @@ namespace ServiceConsole
                             // own group is then not flagged as a deputy job.
                             bool isInMandat = job.Groups.Any(jGroup => Deputies.Any(g => g.Groups.FindIndex(gGroup => gGroup.Equals(jGroup.str, StringComparison.OrdinalIgnoreCase)) != -1 && user.Groups.FindIndex(gGroup => gGroup.Equals(jGroup.str, StringComparison.OrdinalIgnoreCase)) == -1));
 
-                            if ((job.Users.Contains(new EGUID() { guid = user.userGuid }, new EGUIDcompar()) || Helper.JobgoupContainsGroup(job.Groups, user.Groups)) || foundInDeputies || isInMandat)
+                            if ((job.Users.Contains(new EGUID() { guid = user.userGuid }, new EGUIDComparer()) || Helper.JobGroupContainsGroup(job.Groups, user.Groups)) || foundInDeputies || isInMandat)
                             {
                                 List<Guid> Mandats = job.InvolvedMandat();
                                 FJob FJ = FJob.GetFjob(job, "user", Mandats);
@@ -263,7 +263,7 @@ namespace ServiceConsole
                 ClaimOpenJobs();
                 lock (OpenJobs)
                 {
-                    DataSources.jobQuery Dquery = FileWorker.DeletJob(JobID);
+                    DataSources.jobQuery Dquery = FileWorker.DeleteJob(JobID);
 
                     // The empty-Guid ID from FileWorker means there is no database row to delete,
                     // so only the in-memory job is removed.

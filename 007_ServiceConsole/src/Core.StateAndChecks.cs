@@ -32,7 +32,7 @@ namespace ServiceConsole
         public static Dictionary<Guid, Job> OpenJobs = new Dictionary<Guid, Job>();
         public static Version WorkFlowVersion = new Version();
         public static List<LDAPPaths> LDAPPaths = new List<LDAPPaths>();
-        public static Maintanance maintananceMessage = new Maintanance();
+        public static Maintenance maintenanceMessage = new Maintenance();
         public static int ApiPort = 9084;
 
         static private byte[] BinClnt = null;

@@ -380,7 +380,7 @@ namespace ServiceConsole
                     string mJson = sr.ReadToEnd();
                     if (!String.IsNullOrEmpty(mJson))
                     {
-                        maintananceMessage = Newtonsoft.Json.JsonConvert.DeserializeObject<GalveRixLib.Models.Maintanance>(mJson);
+                        maintenanceMessage = Newtonsoft.Json.JsonConvert.DeserializeObject<GalveRixLib.Models.Maintenance>(mJson);
 
                     }
                 }

@@ -26,7 +26,7 @@ namespace ServiceConsole
 
         public EpicResponse AddAttributeToJob(Guid jobId,WFAttribute attribute, UserSession userSession)
         {
-            userSession = UserManagement.ValidtateUser(userSession);
+            userSession = UserManagement.ValidateUser(userSession);
             var toRet = new EpicResponse();
 
             if (userSession != null)
@@ -43,7 +43,7 @@ namespace ServiceConsole
         }
         public EpicResponse ChangeAttributeInJob(Guid jobId, string attributeCaption, string value, UserSession userSession)
         {
-            userSession = UserManagement.ValidtateUser(userSession);
+            userSession = UserManagement.ValidateUser(userSession);
             var toRet = new EpicResponse();
 
             if (userSession != null)
@@ -67,7 +67,7 @@ namespace ServiceConsole
 
         public TaskOperationResponse AddJob(Job job, UserSession userSession)
         {
-            userSession = UserManagement.ValidtateUser(userSession);
+            userSession = UserManagement.ValidateUser(userSession);
             var toRet = new TaskOperationResponse();
 
             toRet.RequestUser = userSession;
@@ -149,7 +149,7 @@ namespace ServiceConsole
         {
             UserSession trueUserSession;
 
-            trueUserSession = UserManagement.ValidtateUser(providedUserSession);
+            trueUserSession = UserManagement.ValidateUser(providedUserSession);
 
             var toRet = new TaskResponse();
 
@@ -264,7 +264,7 @@ namespace ServiceConsole
         {
             UserSession trueUserSession = null;
 
-            trueUserSession = UserManagement.ValidtateUser(userSession);
+            trueUserSession = UserManagement.ValidateUser(userSession);
 
             var toRet = new UserSessionsResponse();
 
@@ -292,14 +292,14 @@ namespace ServiceConsole
         public DownloadTicket GetDownloadTicket(System.Guid id)
         {
             string file = "";
-            var toRet = DownloadTicket.Creat(file);
+            var toRet = DownloadTicket.Create(file);
             toRet.FilePath = new FileInfo(file).Name;
             return toRet;
         }
 
         public EpicResponse GetJobs(GalveRixLib.UserSession userSession)
         {
-            var trueUserSession = GalveRixLib.UserManagement.ValidtateUser(userSession);
+            var trueUserSession = GalveRixLib.UserManagement.ValidateUser(userSession);
             EpicResponse toRet = new EpicResponse();
 
             if (trueUserSession != null)
@@ -352,7 +352,7 @@ namespace ServiceConsole
 
         public AttributeResponse GetTaskAttributes(Guid TaskID, UserSession userSession)
         {
-            UserSession trueUserSession = UserManagement.ValidtateUser(userSession);
+            UserSession trueUserSession = UserManagement.ValidateUser(userSession);
             AttributeResponse toRet = new AttributeResponse();
 
             if (trueUserSession != null)
@@ -438,7 +438,7 @@ namespace ServiceConsole
             var toRet = new UserRegistResponse();
 
             UserSession us = new UserSession() { userGuid = userGuid, RequestCode = Request };
-            toRet.RequestUser = UserManagement.ValidtateUser(us);
+            toRet.RequestUser = UserManagement.ValidateUser(us);
             if (toRet.RequestUser == null)
             {
                 toRet.ErrorMsg = "Invalid userrequest";
@@ -447,7 +447,7 @@ namespace ServiceConsole
             toRet.RequestUser.lastFUpdate = 0;
             us.dtLastUpdate = DateTime.MinValue;
 
-            foreach (var z in UserLevel.lvels)
+            foreach (var z in UserLevel.levels)
                 if (z.name == toRet.RequestUser.UserLvl)
                 {
                     toRet.RequestUser.MaxLVL = z.syslvl.ToString();
@@ -545,7 +545,7 @@ namespace ServiceConsole
 
         public UserSessionsResponse GetUserStats(UserSession userSession)
         {
-            UserSession trueUserSession = UserManagement.ValidtateUser(userSession);
+            UserSession trueUserSession = UserManagement.ValidateUser(userSession);
 
             var toRet = new UserSessionsResponse();
 
@@ -746,7 +746,7 @@ namespace ServiceConsole
         public UserInformationResponse IsInUse(Guid task, UserSession userSession)
         {
             UserInformationResponse toRet = new UserInformationResponse();
-            UserSession trueUserSession = UserManagement.ValidtateUser(userSession);
+            UserSession trueUserSession = UserManagement.ValidateUser(userSession);
             if (trueUserSession != null)
             {
                 if (Core.OpenJobs.ContainsKey(task))
@@ -767,7 +767,7 @@ namespace ServiceConsole
             return toRet;
         }
 
-        public void KeepAlive(UserSession us) { UserManagement.ValidtateUser(us); }
+        public void KeepAlive(UserSession us) { UserManagement.ValidateUser(us); }
 
         public void KickMe(Guid user)
         {
@@ -1268,7 +1268,7 @@ namespace ServiceConsole
 
         public EpicResponse SaveLastTab(UserSession userSession, string lastTab)
         {
-            UserSession trueUserSession = UserManagement.ValidtateUser(userSession);
+            UserSession trueUserSession = UserManagement.ValidateUser(userSession);
             var toRet = new EpicResponse();
 
             if (trueUserSession != null)
@@ -1287,7 +1287,7 @@ namespace ServiceConsole
         public EpicResponse SaveTask(Job jobToSave, UserSession userSession)
         {
             EpicResponse toRet = new EpicResponse();
-            UserSession trueUserSession = UserManagement.ValidtateUser(userSession);
+            UserSession trueUserSession = UserManagement.ValidateUser(userSession);
 
             if (trueUserSession != null)
             {
@@ -1328,7 +1328,7 @@ namespace ServiceConsole
 
         public EpicResponse SaveUserOrder(UserSortDefinition userSort, UserSession userSession)
         {
-            UserSession trueUserSession = UserManagement.ValidtateUser(userSession);
+            UserSession trueUserSession = UserManagement.ValidateUser(userSession);
             var toRet = new EpicResponse();
 
             if (trueUserSession != null)
@@ -1406,7 +1406,7 @@ namespace ServiceConsole
 
         public EpicResponse SendJobToUser(Guid newUseId, Guid jobId, UserSession userSessin)
         {
-            var trueUserSession = UserManagement.ValidtateUser(userSessin);
+            var trueUserSession = UserManagement.ValidateUser(userSessin);
             var toRet = new EpicResponse();
 
             if (trueUserSession != null)
@@ -1430,7 +1430,7 @@ namespace ServiceConsole
         public EpicResponse SetTaskFree(Guid JobID, UserSession userSession)
         {
             Console.WriteLine("set task " + JobID.ToString() + " free");
-            UserSession trueUserSession = UserManagement.ValidtateUser(userSession);
+            UserSession trueUserSession = UserManagement.ValidateUser(userSession);
             var toRet = new EpicResponse();
 
             if (trueUserSession != null)
@@ -1452,7 +1452,7 @@ namespace ServiceConsole
 
         public CheckResponse TaskExists(string UniqueIdentifier, UserSession userSession)
         {
-            UserSession trueUserSession = UserManagement.ValidtateUser(userSession);
+            UserSession trueUserSession = UserManagement.ValidateUser(userSession);
             CheckResponse toRet = new CheckResponse();
 
             if (trueUserSession != null)

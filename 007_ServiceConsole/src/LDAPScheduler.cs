@@ -76,7 +76,7 @@ namespace WorkFlowService.LDAPSchedule
                 {
                     Core.ReadLDAPPaths();
                 }
-                new FrontEndWCF().Inject(Helper.ConvertUserSessionList(LdapReader.GenerateFinalUseres(GroupMapping.Mappings, model.AddDisabled, Core.LDAPPaths)), true);
+                new FrontEndWCF().Inject(Helper.ConvertUserSessionList(LdapReader.GenerateFinalUsers(GroupMapping.Mappings, model.AddDisabled, Core.LDAPPaths)), true);
                 Console.WriteLine("LDAP schedule: users synced");
                 return true;
             }

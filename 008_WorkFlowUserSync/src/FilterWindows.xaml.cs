@@ -14,7 +14,7 @@ namespace WorkFlowUserSync
     public partial class FilterWindows : Window
     {
         /// <summary>
-        /// Editable copy of UserLevel.lvels bound to lbUserLevels; the static list is only
+        /// Editable copy of UserLevel.levels bound to lbUserLevels; the static list is only
         /// overwritten from it on save or apply, so edits can be dropped by closing the window.
         /// </summary>
         public System.Collections.ObjectModel.ObservableCollection<UserLevel> levels { get; set; }
@@ -34,7 +34,7 @@ namespace WorkFlowUserSync
 
             levels = new System.Collections.ObjectModel.ObservableCollection<UserLevel>();
 
-            foreach (UserLevel level in UserLevel.lvels)
+            foreach (UserLevel level in UserLevel.levels)
             {
                 levels.Add(level);
             }
@@ -103,7 +103,7 @@ namespace WorkFlowUserSync
                     // loading does not throw, so a bad file leaves the editor contents untouched.
                     UserLevel.load(dialog.FileName);
                     levels.Clear();
-                    foreach (UserLevel level in UserLevel.lvels)
+                    foreach (UserLevel level in UserLevel.levels)
                     {
                         levels.Add(level);
                     }
@@ -128,10 +128,10 @@ namespace WorkFlowUserSync
             {
                 // The static list is replaced by the edited copy before writing, so the saved file
                 // and the in-memory levels stay the same even when save then fails.
-                UserLevel.lvels.Clear();
+                UserLevel.levels.Clear();
                 foreach (UserLevel level in levels)
                 {
-                    UserLevel.lvels.Add(level);
+                    UserLevel.levels.Add(level);
                 }
                
                 try
@@ -317,12 +317,12 @@ namespace WorkFlowUserSync
         {
             // Same copy step as on save: the static list takes over the edited levels before the
             // main window refreshes from it.
-            UserLevel.lvels.Clear();
+            UserLevel.levels.Clear();
             foreach (UserLevel level in levels)
             {
-                UserLevel.lvels.Add(level);
+                UserLevel.levels.Add(level);
             }
-            // The main window reads UserLevel.lvels, so this call must follow the copy above.
+            // The main window reads UserLevel.levels, so this call must follow the copy above.
             MainWindow.UpdateUserLVL();
             this.Close();
         }

@@ -114,7 +114,7 @@ namespace WorkFlowUserSync
         {
             try
             {
-                finalUsers = LdapReader.GenerateFinalUseres(GroupMapping.Mappings, chkDisabled.IsChecked == true);
+                finalUsers = LdapReader.GenerateFinalUsers(GroupMapping.Mappings, chkDisabled.IsChecked == true);
             }
             catch (Exception ex)
             {

@@ -325,10 +325,10 @@ namespace GalveRixLib.API
         /// </summary>
         [OperationContract]
         [WebInvoke(Method = "POST", UriTemplate = "/api/getmaintanance")]
-        Stream GetMaintanance(Stream post);
+        Stream GetMaintenance(Stream post);
 
         [OperationContract]
         [WebInvoke(Method = "POST", UriTemplate = "/api/setmaintanance")]
-        Stream SetMaintanance(Stream post);
+        Stream SetMaintenance(Stream post);
     }
 }

@@ -332,7 +332,7 @@ namespace GalveRixLib.DataSources
         }
     }
 
-    public class TransactionQueItem
+    public class TransactionQueueItem
     {
         public Guid UserID;
         public string query;
@@ -343,14 +343,14 @@ namespace GalveRixLib.DataSources
     /// Despite its name, the backing store is a stack, so GetNext returns the most recently pushed
     /// item first.
     /// </summary>
-    public static class TransactionQue
+    public static class TransactionQueue
     {
-        static Stack<TransactionQueItem> que = new Stack<TransactionQueItem>();
-        public static TransactionQueItem GetNext()
+        static Stack<TransactionQueueItem> queue = new Stack<TransactionQueueItem>();
+        public static TransactionQueueItem GetNext()
         {
             // An empty queue gives null rather than throwing.
-            if (que.Count == 0) return null;
-            return que.Pop();
+            if (queue.Count == 0) return null;
+            return queue.Pop();
         }
 
         public static void Add() { }

@@ -10,7 +10,7 @@ namespace GalveRixLib.DataSources
 {
     public class SystemDataSource
     {
-        static SystemDataSource sdc;
+        static SystemDataSource instance;
 
         /// <summary>
         /// Represents a static instance of the SQL connection.
@@ -47,7 +47,7 @@ namespace GalveRixLib.DataSources
         public SystemDataSource()
         {
             Console.WriteLine("new SystemDataSource");
-            sdc = this;
+            instance = this;
             UseSQL = true;
 
         }
@@ -59,8 +59,8 @@ namespace GalveRixLib.DataSources
         /// <returns>The query string with variables replaced.</returns>
         public static string ReplaceVars(string query)
         {
-            query = query.Replace("[DB_PREFIX]", sdc.TablePrefix);
-            query = query.Replace("[DB_NAME]", sdc.DataBaseName);
+            query = query.Replace("[DB_PREFIX]", instance.TablePrefix);
+            query = query.Replace("[DB_NAME]", instance.DataBaseName);
             return query;
         }
 
@@ -70,7 +70,7 @@ namespace GalveRixLib.DataSources
         /// <param name="jq">The job query to be inserted.</param>
         public static void addQuery(jobQuery jq)
         {
-            qs.Push(jq);
+            pendingQueries.Push(jq);
             if(!InsertRunning)
             {
                 RunInsert();
@@ -85,9 +85,9 @@ namespace GalveRixLib.DataSources
             try
             {
                 ConnectToCoreDB();
-                while(qs.Count != 0)
+                while(pendingQueries.Count != 0)
                 {
-                    WriteJob(qs.Pop());
+                    WriteJob(pendingQueries.Pop());
                 }
             }
             finally
@@ -127,7 +127,7 @@ namespace GalveRixLib.DataSources
         /// </summary>
         /// <param name="item">The caption item.</param>
         /// <returns>The ID of the caption.</returns>
-        public static int GetCatptionID(string item)
+        public static int GetCaptionID(string item)
         {
             if (TemporaryCacheCaption.ContainsKey(item))
             {
@@ -139,7 +139,7 @@ namespace GalveRixLib.DataSources
                 string itemStringFix = item.Replace("[", "[[]").Replace("%", "[%]").Replace("_", "[_]");
                 SqlCommand comm = new SqlCommand(
                     ReplaceVars(
-                        "USE " + sdc.DataBaseName + "; "+
+                        "USE " + instance.DataBaseName + "; "+
                         "IF NOT EXISTS(SELECT dbID FROM [DB_PREFIX]Captions WHERE Caption LIKE @pattern)" +
                         "INSERT INTO [DB_PREFIX]Captions (Caption)" +
                         "VALUES(@item);" +
@@ -171,7 +171,7 @@ namespace GalveRixLib.DataSources
                 string itemStringFix = item.Replace("[", "[[]").Replace("%", "[%]").Replace("_", "[_]");
                 SqlCommand comm = new SqlCommand(
                     ReplaceVars(
-                        "USE " + sdc.DataBaseName + "; " +
+                        "USE " + instance.DataBaseName + "; " +
                         "IF NOT EXISTS(SELECT dbID FROM [DB_PREFIX]TaskMetaData WHERE Value LIKE @pattern)" +
                         "INSERT INTO [DB_PREFIX]TaskMetaData (Value)" +
                         "VALUES(@item);" +
@@ -204,7 +204,7 @@ namespace GalveRixLib.DataSources
                 string itemStringFix = item.Replace("[", "[[]").Replace("%", "[%]").Replace("_", "[_]");
                 SqlCommand comm = new SqlCommand(
                     ReplaceVars(
-                        "USE " + sdc.DataBaseName + "; " +
+                        "USE " + instance.DataBaseName + "; " +
                         "IF NOT EXISTS(SELECT dbID FROM [DB_PREFIX]AttributeMetaData WHERE Value LIKE @pattern)" +
                         "INSERT INTO [DB_PREFIX]AttributeMetaData (Value)" +
                         "VALUES(@item);" +
@@ -233,7 +233,7 @@ namespace GalveRixLib.DataSources
             else
             {
                 ConnectToCoreDB();
-                string buildString = "USE " + sdc.DataBaseName + "; ";
+                string buildString = "USE " + instance.DataBaseName + "; ";
                 string itemStringFix = item.Replace("[", "[[]").Replace("%", "[%]").Replace("_", "[_]");
                 SqlCommand comm = new SqlCommand(
                     ReplaceVars(
@@ -266,7 +266,7 @@ namespace GalveRixLib.DataSources
         public static void UpdateUserInDB(List<UserSession> usrs)
         {
             ConnectToCoreDB();
-            string buildString = "USE " + sdc.DataBaseName + "; ";
+            string buildString = "USE " + instance.DataBaseName + "; ";
             buildString += "IF object_id('[DB_PREFIX]WfUsers', 'U') is null ";
             buildString += "CREATE TABLE [DB_PREFIX]WfUsers (userGuid VARCHAR(50) NOT NULL, sAMAccountName VARCHAR(500) NOT NULL, UserFullName VARCHAR(500) NOT NULL, UserLvl VARCHAR(100), deputySid VARCHAR(50) NOT NULL, PRIMARY KEY(userGuid)); ";
             buildString += Environment.NewLine;
@@ -309,7 +309,7 @@ namespace GalveRixLib.DataSources
                 string itemStringFix = item.Replace("[", "[[]").Replace("%", "[%]").Replace("_", "[_]");
                 SqlCommand comm = new SqlCommand(
                     ReplaceVars(
-                        "USE " + sdc.DataBaseName + "; " +
+                        "USE " + instance.DataBaseName + "; " +
                         "IF NOT EXISTS(SELECT dbID FROM [DB_PREFIX]Lists WHERE ListContent LIKE @pattern)" +
                         "INSERT INTO [DB_PREFIX]Lists (ListContent)" +
                         "VALUES(@item);" +
@@ -335,15 +335,15 @@ namespace GalveRixLib.DataSources
             {
                 ConnectToCoreDB();
                 SqlCommand comm1 = new SqlCommand(
-                    "CREATE DATABASE "+sdc.DataBaseName+";", sql);
+                    "CREATE DATABASE "+instance.DataBaseName+";", sql);
                 comm1.ExecuteNonQuery();
                 SqlCommand comm2 = new SqlCommand(
-                    "USE " + sdc.DataBaseName + ";", sql);
+                    "USE " + instance.DataBaseName + ";", sql);
                 comm2.ExecuteNonQuery();
                 SqlCommand comm = new SqlCommand(
                     creation, sql);
                 comm.ExecuteNonQuery();
-                Console.WriteLine("Database: " + sdc.DataBaseName + " created;");
+                Console.WriteLine("Database: " + instance.DataBaseName + " created;");
             }
             catch(Exception e)
             {
@@ -365,7 +365,7 @@ namespace GalveRixLib.DataSources
         private static void ConnectToCoreDB(bool info)
         {
             if (info) { Console.Write("Create connection string: "); }
-            var connectionString = String.Format("Server={0};User ID={1};Password={2}", sdc.ServerAddress, sdc.UserID, DataSource.DecodeFrom64(sdc.Password));
+            var connectionString = String.Format("Server={0};User ID={1};Password={2}", instance.ServerAddress, instance.UserID, DataSource.DecodeFrom64(instance.Password));
             if (info) { Console.WriteLine("OK"); }
             sql = new SqlConnection(connectionString);
             if (info) { Console.Write("Open: "); }
@@ -380,14 +380,14 @@ namespace GalveRixLib.DataSources
         /// <returns>True if the connection is successful; otherwise, false.</returns>
         public static bool TestConnection()
         {
-            bool successfull = true;
+            bool successful = true;
             try
             {
                 ConnectToCoreDB(true);
             }
             catch (Exception e)
             {
-                successfull = false;
+                successful = false;
                 Console.WriteLine("Error: " + e.Message);
             }
             try
@@ -396,9 +396,9 @@ namespace GalveRixLib.DataSources
             }
             catch
             {
-                successfull = false;
+                successful = false;
             }
-            return successfull;
+            return successful;
         }
         private static string[] sep = new string[] { "INSERT INTO" };
         /// <summary>
@@ -410,7 +410,7 @@ namespace GalveRixLib.DataSources
             if (jq.justDelete)
             {
                 SqlCommand comm2 = new SqlCommand(
-                    "USE " + sdc.DataBaseName + ";"
+                    "USE " + instance.DataBaseName + ";"
                     , sql);
                 comm2.ExecuteNonQuery();
 
@@ -423,18 +423,18 @@ namespace GalveRixLib.DataSources
 
                 return;
             }
-            jq.metaCreation.Replace("[DB_PREFIX]", sdc.TablePrefix);
-            String j = jq.jobCreation.Replace("[DB_PREFIX]", sdc.TablePrefix);
+            jq.metaCreation.Replace("[DB_PREFIX]", instance.TablePrefix);
+            String j = jq.jobCreation.Replace("[DB_PREFIX]", instance.TablePrefix);
             SqlCommand comm3 = new SqlCommand(
-                "USE " + sdc.DataBaseName + ";"
+                "USE " + instance.DataBaseName + ";"
                 , sql);
             comm3.ExecuteNonQuery();
             try
             {
-                SqlCommand ddowh = new SqlCommand(
+                SqlCommand createJob = new SqlCommand(
                     j
                     , sql);
-                ddowh.ExecuteNonQuery();
+                createJob.ExecuteNonQuery();
             }
             catch (Exception e)
             {
@@ -455,7 +455,7 @@ namespace GalveRixLib.DataSources
 
             reader.Close();
 
-            foreach (string job in jq.metaCreation.Replace("[DBID]", dbIdOfTask.ToString()).Replace("[DB_PREFIX]", sdc.TablePrefix).Split(sep, StringSplitOptions.RemoveEmptyEntries))
+            foreach (string job in jq.metaCreation.Replace("[DBID]", dbIdOfTask.ToString()).Replace("[DB_PREFIX]", instance.TablePrefix).Split(sep, StringSplitOptions.RemoveEmptyEntries))
             {
                 try
                 {
@@ -474,7 +474,7 @@ namespace GalveRixLib.DataSources
         /// <summary>
         /// Stack of job queries.
         /// </summary>
-        private static Stack<jobQuery> qs = new Stack<jobQuery>();
+        private static Stack<jobQuery> pendingQueries = new Stack<jobQuery>();
         /// <summary>
         /// Returns true if insert is running, false otherwise.
         /// </summary>
@@ -542,9 +542,9 @@ namespace GalveRixLib.DataSources
             {
                 int ID = Convert.ToInt32(l);
                 Console.WriteLine("reading tasks (" + i + "/" + c + ")");
-                double perce = (double)(i * 100) / c;
+                double percent = (double)(i * 100) / c;
                 i++;
-                FileWorker.PupblicStatus = Math.Round(perce, 0);
+                FileWorker.PublicStatus = Math.Round(percent, 0);
                 SqlCommand comm2 = new SqlCommand(
                     ReplaceVars(
                     "" +

@@ -12,7 +12,7 @@ namespace LDAP
 {
     public static class LdapReader
     {
-        public static bool UseNativGuids = false;
+        public static bool UseNativeGuids = false;
 
         /// <summary>
         /// The directory entry the last walk was reading when it failed, for the error message;
@@ -48,13 +48,13 @@ namespace LDAP
         /// </summary>
         public static string CreatePreview(string json, bool addDisabled, List<LDAPPaths> paths)
         {
-            return JsonConvert.SerializeObject(GenerateFinalUseres(JsonConvert.DeserializeObject<List<GroupMapping>>(json), addDisabled, paths));
+            return JsonConvert.SerializeObject(GenerateFinalUsers(JsonConvert.DeserializeObject<List<GroupMapping>>(json), addDisabled, paths));
         }
 
-        public static List<LDAP.UserSession> GenerateFinalUseres(List<GroupMapping> mappings, bool disabledUseres, List<LDAPPaths> paths)
+        public static List<LDAP.UserSession> GenerateFinalUsers(List<GroupMapping> mappings, bool disabledUseres, List<LDAPPaths> paths)
         {
             Paths = paths ?? new List<LDAPPaths>();
-            return GenerateFinalUseres(mappings, disabledUseres);
+            return GenerateFinalUsers(mappings, disabledUseres);
         }
 
         private static string Server(string path)
@@ -128,7 +128,7 @@ namespace LDAP
         /// keeps the highest-ranked level and collects every group name of the mappings not
         /// excluded from the workflow.
         /// </summary>
-        public static List<LDAP.UserSession> GenerateFinalUseres(List<GroupMapping> mappings, bool disabledUseres)
+        public static List<LDAP.UserSession> GenerateFinalUsers(List<GroupMapping> mappings, bool disabledUseres)
         {
             // Reloads the custom levels first, since GetAllUserLvl throws on any level name it
             // does not know.
@@ -141,19 +141,19 @@ namespace LDAP
                 foreach (KeyValuePair<string, string> lPath in maping.LdapPaths)
                 {
                     ErrUser = lPath.Key;
-                    foreach (KeyValuePair<DirectoryEntry, bool> uDE in SearchForUseres(lPath.Key, disabledUseres))
+                    foreach (KeyValuePair<DirectoryEntry, bool> uDE in SearchForUsers(lPath.Key, disabledUseres))
                     {
                         // The level comes from the value of the path entry, so different paths of
                         // one mapping can grant different levels.
-                        string luslv = lPath.Value;
+                        string userLevel = lPath.Value;
                         // A disabled account (only returned when disabledUseres is true) gets the
                         // level "disabled", ranked int.MaxValue, so it outranks every other level
                         // the user holds.
                         if (uDE.Value == false) {
-                            luslv = "disabled";
+                            userLevel = "disabled";
                         }
                         ErrUser = uDE.Key.Path;
-                        LDAP.UserSession lUser = new LDAP.UserSession(uDE.Key, luslv);
+                        LDAP.UserSession lUser = new LDAP.UserSession(uDE.Key, userLevel);
                         
                         // The first hit creates the session with its own level; later hits only
                         // raise the level or add groups.
@@ -169,9 +169,9 @@ namespace LDAP
 
                         // Levels compare by rank: "user" 0 is replaced by "superuser" 50, but
                         // never the other way round.
-                        if (UserLevel.GetAllUserLvl(finalUsers[lUser.userGuid].UserLvl) < UserLevel.GetAllUserLvl(luslv))
+                        if (UserLevel.GetAllUserLvl(finalUsers[lUser.userGuid].UserLvl) < UserLevel.GetAllUserLvl(userLevel))
                         {
-                            finalUsers[lUser.userGuid].UserLvl = luslv;
+                            finalUsers[lUser.userGuid].UserLvl = userLevel;
                         }
                     }
                 }
@@ -194,14 +194,14 @@ namespace LDAP
         /// </summary>
         public static void InjectToWorkFlow(List<LDAP.UserSession> sessions)
         {
-            List<GalveRixLib.UserSession> uss = GalveRixLib.Helper.ConvertUserSessionList(sessions);
+            List<GalveRixLib.UserSession> workflowUsers = GalveRixLib.Helper.ConvertUserSessionList(sessions);
 
             // The client is duplex, so it needs an instance context with a callback object even
             // though no callback is handled here.
             var instanceContext = new InstanceContext(new CallbackDummy());
             FrontEndWCFClient client = new FrontEndWCFClient(instanceContext);
 
-            client.Inject(uss);
+            client.Inject(workflowUsers);
         }
 
 
@@ -211,7 +211,7 @@ namespace LDAP
         /// every DN in its member attribute. Disabled users (userAccountControl exactly 514) are
         /// flagged false when addDisabled is set, otherwise removed.
         /// </summary>
-        public static Dictionary<DirectoryEntry, bool> SearchForUseres(string path, bool addDisabled)
+        public static Dictionary<DirectoryEntry, bool> SearchForUsers(string path, bool addDisabled)
         {
             DirectoryEntry de = Bind(path);
 
@@ -232,7 +232,7 @@ namespace LDAP
                 }
                 else
                 {
-                    foreach (KeyValuePair<DirectoryEntry, bool> user in SearchForUseres(child.Path, addDisabled))
+                    foreach (KeyValuePair<DirectoryEntry, bool> user in SearchForUsers(child.Path, addDisabled))
                     {
                         individuums.Add(user.Key, user.Value);
                     }
@@ -263,7 +263,7 @@ namespace LDAP
                     {
                         // Member values are distinguished names, so the prefix makes them bindable
                         // paths.
-                        foreach (KeyValuePair<DirectoryEntry, bool> user in SearchForUseres("LDAP://" + item.ToString(), addDisabled))
+                        foreach (KeyValuePair<DirectoryEntry, bool> user in SearchForUsers("LDAP://" + item.ToString(), addDisabled))
                         {
                             // Add throws on duplicate keys, so a user reached twice within one
                             // search aborts it.

@@ -16,7 +16,7 @@ namespace LDAP
         public ObservableCollection<TaskFilter> OFilters = new ObservableCollection<TaskFilter>();
         public List<TaskFilter> Filters = new List<TaskFilter>();
 
-        public static List<UserLevel> lvels = new List<UserLevel>();
+        public static List<UserLevel> levels = new List<UserLevel>();
 
         /// <summary>
         /// Built fresh on each access: the fixed levels plus every loaded custom level under its
@@ -25,7 +25,7 @@ namespace LDAP
         public static Dictionary<string, int> AllUserLvl {
             get {
                 Dictionary<string, int> keyValuePairs= StaticUserLVL();
-                foreach (UserLevel l in lvels)
+                foreach (UserLevel l in levels)
                 {
                     // A custom level named like a fixed one, or two custom levels whose names
                     // differ only in case, makes Add throw.
@@ -71,7 +71,7 @@ namespace LDAP
         public SysLevel syslvl;
 
         /// <summary>
-        /// Replaces the static lvels only when the file exists; otherwise the previous levels stay.
+        /// Replaces the static levels only when the file exists; otherwise the previous levels stay.
         /// The returned list is always empty.
         /// </summary>
         public static List<UserLevel> load(string path)
@@ -85,9 +85,9 @@ namespace LDAP
 
                 string data = File.ReadAllText(path);
 
-                lvels = (List<UserLevel>)XS.DeSerialize(typeof(List<UserLevel>), data);
+                levels = (List<UserLevel>)XS.DeSerialize(typeof(List<UserLevel>), data);
 
-                foreach (UserLevel l in lvels)
+                foreach (UserLevel l in levels)
                 {
                     // OFilters is not serialized, so it is rebuilt from Filters after reading.
                     l.OFilters.Clear();
@@ -106,7 +106,7 @@ namespace LDAP
         {
             // Copies the bound OFilters back into the serialized Filters before writing, since
             // edits happen in OFilters.
-            foreach (UserLevel l in lvels)
+            foreach (UserLevel l in levels)
             {
                 l.Filters.Clear();
                 foreach (TaskFilter tf in l.OFilters)
@@ -115,7 +115,7 @@ namespace LDAP
                 }
             }
 
-            string data = XS.Serialize(typeof(List<UserLevel>), lvels);
+            string data = XS.Serialize(typeof(List<UserLevel>), levels);
             File.WriteAllText(path, data);
         }
 

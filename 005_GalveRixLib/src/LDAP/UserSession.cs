@@ -27,7 +27,7 @@ namespace LDAP
         public Guid deputySid;
 
         /// <summary>
-        /// The key is the native GUID parsed from its string form when UseNativGuids is set, else
+        /// The key is the native GUID parsed from its string form when UseNativeGuids is set, else
         /// Guid; both modes must not be mixed, or one user shows up twice.
         /// </summary>
         public UserSession(DirectoryEntry De, string  usl)
@@ -35,7 +35,7 @@ namespace LDAP
 
             UserLvl = usl;
             UserFullName = LdapReader.GetNameFromDE(De);
-            if (LdapReader.UseNativGuids)
+            if (LdapReader.UseNativeGuids)
             {
                 userGuid = Guid.Parse(De.NativeGuid);
             } else

@@ -29,7 +29,7 @@ namespace GalveRixLib.Models
         public string? Password { get; set; }
     }
 
-    public class Maintanance
+    public class Maintenance
     {
         public string? Id { get; set; }
         public string? Message { get; set; }

@@ -12,7 +12,7 @@ namespace GalveRixLib
         }
     }
 
-    public class EGUIDcompar : IEqualityComparer<EGUID>
+    public class EGUIDComparer : IEqualityComparer<EGUID>
     {
         public bool Equals(EGUID x, EGUID y) {
             if (x.guid == y.guid) {
@@ -26,7 +26,7 @@ namespace GalveRixLib
         }
     }
 
-    public class EStringcompar : IEqualityComparer<EString>
+    public class EStringComparer : IEqualityComparer<EString>
     {
         public bool Equals(EString x, EString y) {
             if (x.str.ToLower() == y.str.ToLower()) {

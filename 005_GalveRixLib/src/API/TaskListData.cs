@@ -13,7 +13,7 @@ namespace GalveRixLib.API
     /// <summary>
     /// Represents the GUI configuration for task list data.
     /// </summary>
-    public class TaksListData
+    public class TaskListData
     {
         // A list of active modules
         public List<string> ActiveModuls;
