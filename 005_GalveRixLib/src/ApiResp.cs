@@ -19,8 +19,7 @@ namespace GalveRixLib
                 Result = result.ToString(),
                 Content = o
             };
-            var json = JsonConvert.SerializeObject(ar, Formatting.None,jsonSettings);
-            return json;
+            return JsonConvert.SerializeObject(ar, Formatting.None,jsonSettings);
         }
 
         #endregion Public Methods

@@ -716,7 +716,7 @@ namespace GalveRixLib
 
             return ReturnName;
         }
-        public static readonly string DEBUGPath = @"C:\Code\Frontend\Workflow\data\WorkFlow Configuration";
+        public static readonly string DEBUGPath = Settings.DEBUGPath;
         public static readonly string LIVEPath = Settings.LIVEPath;
 
         public static wfListConfigModel ListConfig = new wfListConfigModel();

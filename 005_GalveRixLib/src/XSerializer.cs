@@ -23,8 +23,7 @@ namespace GalveRixLib
         {
             XmlSerializer newS = new XmlSerializer(type);
             MemoryStream memStream = new MemoryStream(UTF8Encoding.UTF8.GetBytes(Xml));
-            object tmp = newS.Deserialize(memStream);
-            return tmp;
+            return newS.Deserialize(memStream);
         }
         public static string Serialize(Type type, object o)
         {

@@ -308,7 +308,7 @@ namespace GalveRixLib.DataSources
                                     }
                                     else
                                     {
-                                        accumulated_resultstring += (string)response[td_options[i]].ToString();
+                                        accumulated_resultstring += response[td_options[i]].ToString();
                                     }
                                 }
 

@@ -51,10 +51,10 @@ namespace LDAP
             return JsonConvert.SerializeObject(GenerateFinalUsers(JsonConvert.DeserializeObject<List<GroupMapping>>(json), addDisabled, paths));
         }
 
-        public static List<LDAP.UserSession> GenerateFinalUsers(List<GroupMapping> mappings, bool disabledUseres, List<LDAPPaths> paths)
+        public static List<LDAP.UserSession> GenerateFinalUsers(List<GroupMapping> mappings, bool disabledUsers, List<LDAPPaths> paths)
         {
             Paths = paths ?? new List<LDAPPaths>();
-            return GenerateFinalUsers(mappings, disabledUseres);
+            return GenerateFinalUsers(mappings, disabledUsers);
         }
 
         private static string Server(string path)
@@ -128,7 +128,7 @@ namespace LDAP
         /// keeps the highest-ranked level and collects every group name of the mappings not
         /// excluded from the workflow.
         /// </summary>
-        public static List<LDAP.UserSession> GenerateFinalUsers(List<GroupMapping> mappings, bool disabledUseres)
+        public static List<LDAP.UserSession> GenerateFinalUsers(List<GroupMapping> mappings, bool disabledUsers)
         {
             // Reloads the custom levels first, since GetAllUserLvl throws on any level name it
             // does not know.
@@ -141,12 +141,12 @@ namespace LDAP
                 foreach (KeyValuePair<string, string> lPath in maping.LdapPaths)
                 {
                     ErrUser = lPath.Key;
-                    foreach (KeyValuePair<DirectoryEntry, bool> uDE in SearchForUsers(lPath.Key, disabledUseres))
+                    foreach (KeyValuePair<DirectoryEntry, bool> uDE in SearchForUsers(lPath.Key, disabledUsers))
                     {
                         // The level comes from the value of the path entry, so different paths of
                         // one mapping can grant different levels.
                         string userLevel = lPath.Value;
-                        // A disabled account (only returned when disabledUseres is true) gets the
+                        // A disabled account (only returned when disabledUsers is true) gets the
                         // level "disabled", ranked int.MaxValue, so it outranks every other level
                         // the user holds.
                         if (uDE.Value == false) {
