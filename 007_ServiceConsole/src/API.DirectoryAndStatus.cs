@@ -324,8 +324,7 @@ namespace ServiceConsole
                 string json = ApiResp.Post(users);
 
             WebOperationContext.Current.OutgoingResponse.ContentType = "application/json; charset=UTF-8";
-            Stream stream = new MemoryStream(Encoding.UTF8.GetBytes(json));
-            return stream;
+            return new MemoryStream(Encoding.UTF8.GetBytes(json));
         }
 
         public Stream GetFileWorkerJobStatus()

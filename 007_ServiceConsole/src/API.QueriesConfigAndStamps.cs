@@ -125,8 +125,7 @@ namespace ServiceConsole
                 }
             }
             WebOperationContext.Current.OutgoingResponse.ContentType = "application/json; charset=UTF-8";
-            Stream s = new MemoryStream(Encoding.UTF8.GetBytes(Result));
-            return s;
+            return new MemoryStream(Encoding.UTF8.GetBytes(Result));
         }
 
         public Stream GetQuery(Stream post, string name)
@@ -161,8 +160,7 @@ namespace ServiceConsole
                 }
             }
             WebOperationContext.Current.OutgoingResponse.ContentType = "application/json; charset=UTF-8";
-            Stream s = new MemoryStream(Encoding.UTF8.GetBytes(Result));
-            return s;
+            return new MemoryStream(Encoding.UTF8.GetBytes(Result));
         }
         public Stream SaveQuery(Stream post, String strDelete)
         {
@@ -229,8 +227,7 @@ namespace ServiceConsole
                 Result = ApiResp.Post(querylist, call.UserInfo);
             }
             WebOperationContext.Current.OutgoingResponse.ContentType = "application/json; charset=UTF-8";
-            Stream s = new MemoryStream(Encoding.UTF8.GetBytes(Result));
-            return s;
+            return new MemoryStream(Encoding.UTF8.GetBytes(Result));
         }
 
         public Stream ExtendSession(Stream post)
@@ -243,8 +240,7 @@ namespace ServiceConsole
             string response = ApiResp.Post(result, null);
 
             WebOperationContext.Current.OutgoingResponse.ContentType = "application/json; charset=UTF-8";
-            Stream s = new MemoryStream(Encoding.UTF8.GetBytes(response));
-            return s;
+            return new MemoryStream(Encoding.UTF8.GetBytes(response));
         }
 
         public Stream DecomposeExportConfig(string type)
@@ -252,16 +248,14 @@ namespace ServiceConsole
             string response = ConfigActions.DecomposeExportConfigLogic(type);
 
             WebOperationContext.Current.OutgoingResponse.ContentType = "application/json; charset=UTF-8";
-            Stream s = new MemoryStream(Encoding.UTF8.GetBytes(response));
-            return s;
+            return new MemoryStream(Encoding.UTF8.GetBytes(response));
         }
 
         public Stream DecomposeImportConfig(Stream post, string type)
         {
             string response = ConfigActions.DecomposeImportConfigLogic(post, type);
             WebOperationContext.Current.OutgoingResponse.ContentType = "application/json; charset=UTF-8";
-            Stream s = new MemoryStream(Encoding.UTF8.GetBytes(response));
-            return s;
+            return new MemoryStream(Encoding.UTF8.GetBytes(response));
         }
 
         public Stream ExportConfig(Stream post, string type)
@@ -269,8 +263,7 @@ namespace ServiceConsole
             string response = ConfigActions.ExportConfigLogic(post, type);
 
             WebOperationContext.Current.OutgoingResponse.ContentType = "application/json; charset=UTF-8";
-            Stream s = new MemoryStream(Encoding.UTF8.GetBytes(response));
-            return s;
+            return new MemoryStream(Encoding.UTF8.GetBytes(response));
         }
 
         public Stream ImportConfig(Stream post, string type, string mergeAreas, string replace, string pathKeep, string newWFLKeep)
@@ -281,8 +274,7 @@ namespace ServiceConsole
 
             string response = ConfigActions.ImportConfigLogic(post, type, Convert.ToBoolean(mergeAreas), Convert.ToBoolean(replace), newWFLKeepBool, pathKeepBool);
             WebOperationContext.Current.OutgoingResponse.ContentType = "application/json; charset=UTF-8";
-            Stream s = new MemoryStream(Encoding.UTF8.GetBytes(response));
-            return s;
+            return new MemoryStream(Encoding.UTF8.GetBytes(response));
         }
 
         public Stream GetLayouts(Stream post)

@@ -354,8 +354,7 @@ namespace ServiceConsole
             }
 
             WebOperationContext.Current.OutgoingResponse.ContentType = "application/json; charset=UTF-8";
-            Stream stream = new MemoryStream(Encoding.UTF8.GetBytes(result));
-            return stream;
+            return new MemoryStream(Encoding.UTF8.GetBytes(result));
         }
     }
 }

@@ -171,8 +171,7 @@ namespace ServiceConsole
             try { System.IO.File.WriteAllText(file, json); } finally { waitHandle.Set(); }
             string res = ApiResp.Post(UCM, user, ApiResult.Success);
             WebOperationContext.Current.OutgoingResponse.ContentType = "application/json; charset=UTF-8";
-            Stream strm = new MemoryStream(Encoding.UTF8.GetBytes(res));
-            return strm;
+            return new MemoryStream(Encoding.UTF8.GetBytes(res));
         }
     }
 }

@@ -71,8 +71,7 @@ namespace ServiceConsole {
             result = ApiResp.Post( userConfig, session );
 
             WebOperationContext.Current.OutgoingResponse.ContentType = "application/json; charset=UTF-8";
-            Stream ret = new MemoryStream( Encoding.UTF8.GetBytes( result ) );
-            return ret;
+            return new MemoryStream( Encoding.UTF8.GetBytes( result ) );
         }
 
         public Stream GetUserLevel(Stream post) {
@@ -86,8 +85,7 @@ namespace ServiceConsole {
             result = ApiResp.Post( userLevels );
 
             WebOperationContext.Current.OutgoingResponse.ContentType = "application/json; charset=UTF-8";
-            Stream ret = new MemoryStream( Encoding.UTF8.GetBytes( result ) );
-            return ret;
+            return new MemoryStream( Encoding.UTF8.GetBytes( result ) );
         }
 
         public Stream SaveManualUser(Stream post, bool updatePW) {
@@ -399,8 +397,7 @@ namespace ServiceConsole {
             }
 
             WebOperationContext.Current.OutgoingResponse.ContentType = "application/json; charset=UTF-8";
-            Stream res = new MemoryStream(Encoding.UTF8.GetBytes(result));
-            return res;
+            return new MemoryStream(Encoding.UTF8.GetBytes(result));
         }
 
         public Stream GetLDAPTemplateInfo(Stream post, string inject, string addDisabled) {

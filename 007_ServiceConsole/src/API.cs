@@ -203,8 +203,7 @@ namespace ServiceConsole
             Console.WriteLine("Updated deputy entrys to: " + affectedEntries.ToString());
 
             System.ServiceModel.Web.WebOperationContext.Current.OutgoingResponse.ContentType = "application/json; charset=UTF-8";
-            Stream streamRespond = new MemoryStream(Encoding.UTF8.GetBytes(respond));
-            return streamRespond;
+            return new MemoryStream(Encoding.UTF8.GetBytes(respond));
         }
 
         // Function to handle deputy duration of requesting user

@@ -338,7 +338,6 @@ namespace ServiceConsole {
             splittedQuery.AddRange(query.Split(" ".ToCharArray(), StringSplitOptions.RemoveEmptyEntries).ToList());
 
             List<GalveRixLib.Job> Tasks = new List<GalveRixLib.Job>();
-            GalveRixLib.UserSession NullUser = new GalveRixLib.UserSession { userGuid = Guid.Empty};
 
             int hits = 0;
             lock (OpenJobs) {

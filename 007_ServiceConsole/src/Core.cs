@@ -412,7 +412,6 @@ namespace ServiceConsole
             NewJobPermissions.Permissions = FileWorker.ReadNewJobAssignment();
 
             UserAdministration.init(ref UserManagement.WFUser);
-            List<Guid> gone = new List<Guid>();
 
             ThreadStart ts = new ThreadStart(CheckUsersConnection);
             KeepSessionAlive = new Thread(ts);
@@ -751,8 +750,7 @@ namespace ServiceConsole
                     firstObservation = firstObservation.AddDays(1);
                 }
                 TimeSpan FirstIntervall = firstObservation - currTime;
-                int diffms = (int)FirstIntervall.TotalMilliseconds;
-                return diffms;
+                return (int)FirstIntervall.TotalMilliseconds;
             }
             catch (Exception e)
             {

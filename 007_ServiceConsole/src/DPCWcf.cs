@@ -500,8 +500,7 @@ namespace ServiceConsole
         private System.IO.Stream StringToStream(string s)
         {
             byte[] byteArray = Encoding.ASCII.GetBytes(s);
-            MemoryStream stream = new MemoryStream(byteArray);
-            return stream;
+            return new MemoryStream(byteArray);
         }
 
         public List<UserSession> GetUserStats()

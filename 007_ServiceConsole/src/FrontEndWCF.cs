@@ -85,8 +85,7 @@ namespace ServiceConsole
             UserManagement.GetWFUserByGuid(user).SortDefinitions.AutoOpenNextTask = AutoOpen;
             UserManagement.GetWFUserByGuid(user).SortDefinitions.showEmptyTabs = Empty;
             UserManagement.Save(user);
-            EpicResponse toRet = new EpicResponse();
-            return toRet;
+            return new EpicResponse();
         }
 
         public bool ChangeDeputy(Guid user, Guid deputy)
