@@ -173,7 +173,7 @@ namespace WorkFlowUserSync
 
         private void lbUserLevels_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            if ((UserLevel)lbUserLevels.SelectedItem != null)
+            if (lbUserLevels.SelectedItem != null)
             { currentLevel = (UserLevel)lbUserLevels.SelectedItem;}
             loadUi();
             // A filter of the level shown before is no longer the one the editors change.
@@ -211,7 +211,7 @@ namespace WorkFlowUserSync
 
         private void lbFilters_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            if ((TaskFilter)lbFilters.SelectedItem != null)
+            if (lbFilters.SelectedItem != null)
             {
                 if ((TaskFilter)lbFilters.SelectedItem != currentFilter)
                 {
