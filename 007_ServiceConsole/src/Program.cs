@@ -44,17 +44,17 @@ namespace ServiceConsole
                 // initialises it again inside the same process.
                 while (true)
                 {
-                    string at = Console.ReadLine();
-                    if (at.ToLower() == "list users")
+                    string command = Console.ReadLine();
+                    if (command.ToLower() == "list users")
                     {
                         foreach (Guid g in Core.onlineUsers.Keys)
                             Console.WriteLine(" - " + UserManagement.GetWFUserByGuid(g).sAMAccountName + "  (" + UserManagement.GetWFUserByGuid(g).UserFullName + ")");
                     }
-                    else if (at.ToLower().StartsWith("kick"))
+                    else if (command.ToLower().StartsWith("kick"))
                     {
                         // Text after "kick " is the account name; "kick all" disconnects every
                         // connected client.
-                        string username = at.Length > 5 ? at.Substring(5) : "";
+                        string username = command.Length > 5 ? command.Substring(5) : "";
                         if (username == "all")
                         {
                             // One client's failure is reported and the loop continues with the
@@ -84,11 +84,11 @@ namespace ServiceConsole
                             }
                         }
                     }
-                    else if (at.ToLower().StartsWith("msg"))
+                    else if (command.ToLower().StartsWith("msg"))
                     {
                         // Text after "msg " is broadcast to every connected client; failures are
                         // reported per client.
-                        string message = at.Length > 4 ? at.Substring(4) : "";
+                        string message = command.Length > 4 ? command.Substring(4) : "";
                         foreach (IClient client in Core.onlineUsers.Values)
                             try
                             {
@@ -99,18 +99,18 @@ namespace ServiceConsole
                                 Console.WriteLine("error - try again in a few seconds");
                             }
                     }
-                    else if (at.ToLower() == "shutdown")
+                    else if (command.ToLower() == "shutdown")
                     {
                         Core.ShutDownService();
                         break;
                     }
-                    else if (at.ToLower() == "restart")
+                    else if (command.ToLower() == "restart")
                     {
 
                         Core.ShutDownService();
                         Core.Init();
                     }
-                    else if (at.ToLower() == "help")
+                    else if (command.ToLower() == "help")
                     {
                         Console.WriteLine("possible commands:");
                         Console.WriteLine("  list users                - lists all current connected users");
