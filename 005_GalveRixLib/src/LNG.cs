@@ -51,7 +51,6 @@ namespace GalveRixLib
             {
                 csv.Add(l.Key, l.Value);
             }
-            lngs.Clear();
 
             // Every German key must also exist in English, because the lookup into csv throws for
             // a key added only in German.

@@ -123,6 +123,11 @@ namespace GalveRixLib.DataSources
         }
 
         /// <summary>
+        /// The item as a LIKE pattern that matches only itself: "[", "%" and "_" are escaped.
+        /// </summary>
+        private static string LikePattern(string item) => item.Replace("[", "[[]").Replace("%", "[%]").Replace("_", "[_]");
+
+        /// <summary>
         /// Retrieves the ID of a caption from the system data source.
         /// </summary>
         /// <param name="item">The caption item.</param>
@@ -136,7 +141,7 @@ namespace GalveRixLib.DataSources
             else
             {
                 ConnectToCoreDB();
-                string itemStringFix = item.Replace("[", "[[]").Replace("%", "[%]").Replace("_", "[_]");
+                string itemStringFix = LikePattern(item);
                 SqlCommand comm = new SqlCommand(
                     ReplaceVars(
                         "USE " + instance.DataBaseName + "; "+
@@ -168,7 +173,7 @@ namespace GalveRixLib.DataSources
             else
             {
                 ConnectToCoreDB();
-                string itemStringFix = item.Replace("[", "[[]").Replace("%", "[%]").Replace("_", "[_]");
+                string itemStringFix = LikePattern(item);
                 SqlCommand comm = new SqlCommand(
                     ReplaceVars(
                         "USE " + instance.DataBaseName + "; " +
@@ -201,7 +206,7 @@ namespace GalveRixLib.DataSources
             else
             {
                 ConnectToCoreDB();
-                string itemStringFix = item.Replace("[", "[[]").Replace("%", "[%]").Replace("_", "[_]");
+                string itemStringFix = LikePattern(item);
                 SqlCommand comm = new SqlCommand(
                     ReplaceVars(
                         "USE " + instance.DataBaseName + "; " +
@@ -234,7 +239,7 @@ namespace GalveRixLib.DataSources
             {
                 ConnectToCoreDB();
                 string buildString = "USE " + instance.DataBaseName + "; ";
-                string itemStringFix = item.Replace("[", "[[]").Replace("%", "[%]").Replace("_", "[_]");
+                string itemStringFix = LikePattern(item);
                 SqlCommand comm = new SqlCommand(
                     ReplaceVars(
                     buildString + "IF NOT EXISTS(SELECT dbID FROM [DB_PREFIX]Strings WHERE StringValue LIKE @pattern)" +
@@ -306,7 +311,7 @@ namespace GalveRixLib.DataSources
             else
             {
                 ConnectToCoreDB();
-                string itemStringFix = item.Replace("[", "[[]").Replace("%", "[%]").Replace("_", "[_]");
+                string itemStringFix = LikePattern(item);
                 SqlCommand comm = new SqlCommand(
                     ReplaceVars(
                         "USE " + instance.DataBaseName + "; " +
